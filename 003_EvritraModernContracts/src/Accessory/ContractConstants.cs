@@ -1,0 +1,35 @@
+#pragma warning disable 1591
+
+namespace Evritra.Modern.Contracts.Accessory 
+{
+	public sealed class ContractConstants
+	{
+		private static ContractConstants _contractConstants;
+		public static ContractConstants Get
+		{
+			get
+			{
+				if (_contractConstants == null)
+				{
+					_contractConstants = new ContractConstants();
+					_contractConstants.ContractName = @"Gaming.Accessory";
+					_contractConstants.ContractVersion = @"1.0.0.0";
+					_contractConstants.CommandNameGetCapability = @"Get-Capability";
+					_contractConstants.CommandNameSetLaunch = @"Set-Launch";											
+				}
+				
+				return _contractConstants;
+			}
+		}
+		
+		public string ContractName { get; private set; }
+
+		public string ContractVersion { get; private set; }
+
+		public string CommandNameGetCapability { get; private set; }
+
+		public string CommandNameSetLaunch { get; private set; }
+
+	}
+}
+#pragma warning restore 1591

@@ -1,0 +1,34 @@
+#pragma warning disable 1591
+
+namespace Evritra.Modern.Contracts.GameSystemCommon
+{
+	public sealed class ContractConstants
+	{
+		private static ContractConstants _contractConstants;
+		public static ContractConstants Get
+		{
+			get
+			{
+				if (_contractConstants == null)
+				{
+					_contractConstants = new ContractConstants();
+					_contractConstants.ContractName = @"Gaming.GameSystemCommon";
+					_contractConstants.ContractVersion = @"1.0.0.0";
+					_contractConstants.CommandNameGetAllCapability = @"Get-GetAllCapability";
+				}
+				
+				return _contractConstants;
+			}
+		}
+		
+	
+		public string ContractName { get; private set; }
+		
+		public string ContractVersion { get; private set; }
+		
+			public string CommandNameGetAllCapability { get; private set; }
+		
+		
+	}
+}
+#pragma warning restore 1591

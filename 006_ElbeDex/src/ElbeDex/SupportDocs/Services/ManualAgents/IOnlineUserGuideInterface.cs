@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace ElbeDex.SupportDocs.Services.ManualAgents
+{
+    public interface IOnlineUserGuideInterface
+    {
+        Task<string> GetUserGuideLinkAsync(string locale);
+    }
+}

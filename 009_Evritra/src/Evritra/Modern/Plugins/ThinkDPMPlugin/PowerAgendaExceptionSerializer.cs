@@ -1,0 +1,57 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Xml.Serialization;
+using Evritra.Modern.Contracts.PowerProfile;
+
+namespace Evritra.Modern.Plugins.ThinkDPMPlugin
+{
+	public class PowerAgendaExceptionSerializer
+	{
+		public static void Serializer(Evritra.Modern.Contracts.PowerProfile.PowerAgendaException agendas)
+		{
+			try
+			{
+				string directory = String.Format(@"{0}\{1}\", @"C:\ProgramData\Evritra\ImController\SystemPluginData\ThinkDPMPlugin", "PowerAgenda");
+				if (!Directory.Exists(directory))
+				{
+					Directory.CreateDirectory(directory);
+				}
+				string file = String.Format(@"{0}\{1}\{2}", @"C:\ProgramData\Evritra\ImController\SystemPluginData\ThinkDPMPlugin", "PowerAgenda",
+					"DPMPlugIn_Exceptions.xml");
+				
+				if (File.Exists(file))
+					File.Delete(file);//Delete this file first,else old data is still exist
+
+				FileStream writer = new FileStream(file, FileMode.OpenOrCreate, FileAccess.Write);
+				XmlSerializer xs = new XmlSerializer(typeof(Evritra.Modern.Contracts.PowerProfile.PowerAgendaException));
+				xs.Serialize(writer, agendas);
+				writer.Close();
+			}
+			catch (Exception ex)
+			{
+				Trace.WriteLine("PowerAgendaExceptionSerializer.Serializer() got exception: " + ex.Message);
+			}
+		}
+
+		public static Evritra.Modern.Contracts.PowerProfile.PowerAgendaException DeSerializer()
+		{
+			Evritra.Modern.Contracts.PowerProfile.PowerAgendaException list = new Evritra.Modern.Contracts.PowerProfile.PowerAgendaException();
+			try
+			{
+				string path = String.Format(@"{0}\{1}\{2}", @"C:\ProgramData\Evritra\ImController\SystemPluginData\ThinkDPMPlugin", "PowerAgenda",
+					"DPMPlugIn_Exceptions.xml");
+				FileStream reader = new FileStream(path, FileMode.Open, FileAccess.Read);
+				XmlSerializer xs = new XmlSerializer(typeof(Evritra.Modern.Contracts.PowerProfile.PowerAgendaException));
+				var buf = xs.Deserialize(reader) as Evritra.Modern.Contracts.PowerProfile.PowerAgendaException;
+				reader.Close();
+				return buf;
+			}
+			catch (Exception ex)
+			{
+				Trace.WriteLine("PowerAgendaExceptionSerializer.Deserializer() got exception: " + ex.Message);
+			}
+			return list;
+		}
+	}
+}

@@ -1,0 +1,10 @@
+namespace ThinkDPMPlugin
+{
+	public class PluginPlaceholder
+	{
+		public PluginPlaceholder()
+		{
+		}
+
+	}
+}

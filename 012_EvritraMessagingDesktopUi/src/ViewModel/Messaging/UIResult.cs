@@ -1,0 +1,12 @@
+namespace Evritra.Messaging.Desktop.Ui.ViewModel.Messaging
+{
+    public enum UIResult
+    {
+        UIDisplayError,
+        OfferAccepted,
+        UIDimissedBySystem,
+        UIDismissedByUser,
+        UIDismissedByTimeout,
+        OfferDeclined
+    }
+}

@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace GenericMessagingPlugin.Services.Cloud
+{
+    public interface IUserDeviceDataAgent
+    {
+        Task<UserDeviceDataAgent.UserDeviceData> GetUserDeviceDataAsync();
+    }
+}

@@ -1,0 +1,10 @@
+using GenericMessagingPlugin.Shared;
+using System.Threading.Tasks;
+
+namespace GenericMessagingPlugin.Services.Repositories.Config
+{
+    public interface IConfigAgent
+    {
+        Task<PluginConfiguration> GetConfigurationAsync();
+    }
+}
