@@ -1,0 +1,24 @@
+// Stand-in for the plug-in host's client SDK: an event the host hands to a plug-in, and its answer.
+using System.Xml.Serialization;
+
+namespace Evritra.Modern.ImController.ImClient.Models
+{
+    [XmlRoot("EventReaction")]
+    public class EventReaction
+    {
+        [XmlAttribute("monitorName")]
+        public string MonitorName { get; set; }
+
+        [XmlAttribute("triggerName")]
+        public string TriggerName { get; set; }
+
+        [XmlElement("Parameter")]
+        public string Parameter { get; set; }
+    }
+
+    [XmlRoot("EventResponse")]
+    public class EventResponse
+    {
+        public string Data { get; set; }
+    }
+}

@@ -1,0 +1,86 @@
+// Stand-in for the plug-in host: the broker that routes a contract request to the plug-in serving it.
+// The contract-to-assembly table is the manifest "plugins.manifest" (lines "<contract> <assembly file>"),
+// found through the PLUGIN_MANIFEST variable or beside the program; assemblies are loaded from its folder.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Evritra.Modern.ImController.ImClient.Models;
+using Evritra.Modern.ImController.ImClient.Plugin;
+using Evritra.Modern.Utilities.Services;
+
+namespace Evritra.Modern.ImController.ImClient.Services
+{
+    public static class PluginBroker
+    {
+        private static readonly Dictionary<string, IPlugin> _plugins = new Dictionary<string, IPlugin>(StringComparer.OrdinalIgnoreCase);
+        private static readonly object _lock = new object();
+
+        public static string ManifestPath
+        {
+            get
+            {
+                var fromEnvironment = Environment.GetEnvironmentVariable("PLUGIN_MANIFEST");
+                if (!string.IsNullOrEmpty(fromEnvironment))
+                    return fromEnvironment;
+                var beside = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "plugins.manifest");
+                return File.Exists(beside) ? beside : Path.Combine(Path.GetDirectoryName(typeof(PluginBroker).Assembly.Location), "plugins.manifest");
+            }
+        }
+
+        /// <summary>The assembly file that serves a contract, from the manifest; null when none does.</summary>
+        public static string FindAssembly(string contractName)
+        {
+            var manifest = ManifestPath;
+            if (!File.Exists(manifest))
+                return null;
+            foreach (var line in File.ReadAllLines(manifest))
+            {
+                var fields = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+                if (fields.Length == 2 && !fields[0].StartsWith("#") && string.Equals(fields[0], contractName, StringComparison.OrdinalIgnoreCase))
+                    return Path.Combine(Path.GetDirectoryName(Path.GetFullPath(manifest)), fields[1]);
+            }
+            return null;
+        }
+
+        /// <summary>Loads a plug-in assembly once and creates its PluginEntry through IPlugin, as the host does.</summary>
+        public static IPlugin GetPlugin(string assemblyPath)
+        {
+            var fullPath = Path.GetFullPath(assemblyPath);
+            lock (_lock)
+            {
+                if (!_plugins.TryGetValue(fullPath, out var plugin))
+                {
+                    var assembly = Assembly.LoadFrom(fullPath);
+                    var entryType = assembly.GetTypes().FirstOrDefault(t => t.Name == "PluginEntry" && typeof(IPlugin).IsAssignableFrom(t) && !t.IsAbstract)
+                        ?? throw new InvalidOperationException("No PluginEntry implementing IPlugin in " + fullPath);
+                    plugin = (IPlugin)Activator.CreateInstance(entryType);
+                    _plugins[fullPath] = plugin;
+                }
+                return plugin;
+            }
+        }
+
+        /// <summary>Sends a request to the plug-in that serves its contract and returns the final response.</summary>
+        public static BrokerResponseTask Request(ContractRequest request, Func<BrokerResponseTask, bool> intermediateResponse, CancellationToken cancellationToken)
+        {
+            var assembly = FindAssembly(request.Name);
+            if (assembly == null)
+            {
+                var message = "No plug-in serves contract " + request.Name;
+                return new BrokerResponseTask { IsComplete = true, PercentageComplete = 100, StatusComment = message, Error = new FailureData { ErrorCode = -1, Message = message } };
+            }
+            using (var cancel = new ManualResetEvent(false))
+            using (cancellationToken.Register(() => cancel.Set()))
+            {
+                var result = GetPlugin(assembly).HandleAppRequest(
+                    Serializer.Serialize(request),
+                    xml => intermediateResponse == null || intermediateResponse(Serializer.Deserialize<BrokerResponseTask>(xml)),
+                    cancel);
+                return Serializer.Deserialize<BrokerResponseTask>(result);
+            }
+        }
+    }
+}
