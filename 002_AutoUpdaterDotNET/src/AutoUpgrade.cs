@@ -31,7 +31,7 @@ namespace AutoUpdaterDotNET
         }
 
         public async Task UpgradeAsync() {
-            if(await IsLastAsync()) { return; }
+            if(await IsLastAsync() || upgradeInfo == null) { return; }
 
             await downLoader.DownLoadAsync(upgradeInfo.DownloadUri);
             await installer.InstallAsync();

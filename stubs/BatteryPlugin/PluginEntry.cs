@@ -1,0 +1,71 @@
+// Stand-in for the host's battery information plug-in (a device). It serves the battery contract's Get command
+// with a BatteryInformationResponse read from its data: the XML file that BATTERY_DATA names, else batteries.xml
+// beside this assembly (no file: no battery).
+using System;
+using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Xml.Serialization;
+using Evritra.Modern.CoreTypes.Contracts.SystemInformation.BatteryInformation;
+using Evritra.Modern.ImController.ImClient.Models;
+using Evritra.Modern.ImController.ImClient.Plugin;
+using Evritra.Modern.Utilities.Services;
+
+namespace BatteryPlugin
+{
+    public class BatteryInformation
+    {
+        public string BatterySlotNumber { get; set; }
+        public string CycleCount { get; set; }
+        public string FullChargeCapacity { get; set; }
+        public string DesignCapacity { get; set; }
+        public string FirstUsedDate { get; set; }
+        public string ManufactureDate { get; set; }
+    }
+
+    public class BatteryInformationResponse
+    {
+        [XmlArray("BatteryList")]
+        [XmlArrayItem("BatteryInformation")]
+        public BatteryInformation[] BatteryInformationList { get; set; } = new BatteryInformation[0];
+    }
+
+    public class PluginEntry : IPlugin
+    {
+        private readonly PluginEntryWrapper _wrapper;
+
+        public PluginEntry()
+        {
+            var mapper = new CommandMapper();
+            mapper.RegisterRequestCommandHandler(BatteryContractConstants.Get.ContractName, BatteryContractConstants.Get.CommandNameGetBatteryInformation, GetBatteryInformation);
+            _wrapper = new PluginEntryWrapper(mapper);
+        }
+
+        public string HandleEvent(string eventReaction)
+        {
+            return _wrapper.HandleEvent(eventReaction);
+        }
+
+        public string HandleAppRequest(string contractRequestXml, Func<string, bool> responseFunction, WaitHandle cancelEvent)
+        {
+            return _wrapper.HandleAppRequest(contractRequestXml, responseFunction, cancelEvent);
+        }
+
+        private static Task<BrokerResponseTask> GetBatteryInformation(ContractRequest request, Func<string, bool> intermediate, CancellationToken cancellationToken)
+        {
+            var path = Environment.GetEnvironmentVariable("BATTERY_DATA");
+            if (string.IsNullOrEmpty(path))
+                path = Path.Combine(Path.GetDirectoryName(typeof(PluginEntry).Assembly.Location), "batteries.xml");
+            var batteries = File.Exists(path) ? Serializer.Deserialize<BatteryInformationResponse>(File.ReadAllText(path)) : new BatteryInformationResponse();
+            return Task.FromResult(new BrokerResponseTask
+            {
+                IsComplete = true,
+                PercentageComplete = 100,
+                ContractResponse = new ContractResponse
+                {
+                    Response = new ResponseData { DataType = nameof(BatteryInformationResponse), Data = Serializer.Serialize(batteries) }
+                }
+            });
+        }
+    }
+}

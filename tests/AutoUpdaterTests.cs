@@ -1,0 +1,81 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using AutoUpdaterDotNET;
+using AutoUpdaterExample;
+using Xunit;
+
+namespace Backend.Tests
+{
+    /// <summary>002's job (check, download, install) against the example's local update server on 127.0.0.1.</summary>
+    public class AutoUpdaterTests : IDisposable
+    {
+        private readonly string work = Path.Combine(Path.GetTempPath(), "AutoUpdaterTests-" + Guid.NewGuid().ToString("N"));
+        private readonly string package;
+        private readonly UpdateServer server;
+        private readonly StringWriter log = new StringWriter();
+
+        public AutoUpdaterTests()
+        {
+            package = UpdateServer.MakePackage(work, "2.0.0.0");
+            var port = new TcpListener(IPAddress.Loopback, 0);
+            port.Start();
+            var prefix = $"http://127.0.0.1:{((IPEndPoint)port.LocalEndpoint).Port}/";
+            port.Stop();
+            server = new UpdateServer(prefix, "2.0.0.0", package);
+        }
+
+        private string Download => Path.Combine(work, "download");
+        private string Installation => Path.Combine(work, "app");
+
+        private AutoUpgrade Upgrade(string currentVersion, string trustedPrefix = null, string packageSha256 = null) =>
+            new AutoUpgrade(
+                new UpgradeParam { UpgradeInfoUri = server.InfoUri, DownloadPath = Download, InstallationPath = Installation, CurrentVersion = new Version(currentVersion) },
+                new PackageHashValidator(trustedPrefix ?? server.Prefix, packageSha256 ?? UpdateServer.Sha256(package)),
+                new TextLogger(log));
+
+        [Fact]
+        public void NewerVersionIsDownloadedAndUnpackedIntoTheInstallationPath()
+        {
+            Upgrade("1.0.0.0").UpgradeAsync().Wait();
+
+            // The installer starts the extractor and returns: wait for the package's file in the installation path.
+            var installed = Path.Combine(Installation, UpdateServer.PackedFile);
+            var expected = File.ReadAllText(Path.Combine(work, UpdateServer.PackedFile));
+            for (var i = 0; i < 300 && !(File.Exists(installed) && File.ReadAllText(installed) == expected); i++) { Thread.Sleep(100); }
+            Assert.Equal(expected, File.ReadAllText(installed));
+        }
+
+        [Fact]
+        public void NotNewerVersionDownloadsNothing()
+        {
+            var upgrade = Upgrade("2.0.0.0");
+            Assert.True(upgrade.IsLastAsync().Result);
+            upgrade.UpgradeAsync().Wait();
+            Assert.False(Directory.Exists(Download));
+        }
+
+        [Fact]
+        public void UntrustedUpdateIsNotInstalled()
+        {
+            // Update XML pointing off the trusted server: the check fails, nothing is downloaded (no null upgrade info).
+            Upgrade("1.0.0.0", trustedPrefix: "http://127.0.0.1:1/").UpgradeAsync().Wait();
+            Assert.False(Directory.Exists(Download));
+            Assert.Contains("certificate validation failed", log.ToString());
+
+            // Downloaded package with another hash: the installer refuses it and starts no extractor.
+            var error = Assert.Throws<AggregateException>(() => Upgrade("1.0.0.0", packageSha256: "00").UpgradeAsync().Wait());
+            Assert.Contains("Digital Signature is UnValid", error.InnerException.Message);
+            Assert.False(File.Exists(Path.Combine(Download, "ZipExtractor.exe")));
+            Assert.False(Directory.Exists(Installation));
+        }
+
+        public void Dispose()
+        {
+            server.Dispose();
+            Directory.Delete(work, true);
+        }
+    }
+}
