@@ -315,7 +315,7 @@ namespace FenvoRo
             new Thread(() =>
             {
                 PInvokeHelper.TimeChangedMonitorInterfaces(IntPtr.Zero, IntPtr.Zero, string.Empty, 0);
-            }).Start();
+            }) { IsBackground = true }.Start();
 
             timechangDelegate = new CallbackDelegate(TimeChangedEvent);
             devicechangeDelegate = new CallbackDelegate2(DeviceChangedEvent);
@@ -324,7 +324,7 @@ namespace FenvoRo
             new Thread(() =>
             {
                 StartRegMonitor();
-            }).Start();
+            }) { IsBackground = true }.Start();
 
             Logger.Log(Evritra.Modern.Utilities.Services.Logging.Logger.LogSeverity.Info, string.Format("OOBEValueFor3: {0} bPrevious3: {1} EyeMode State {2}, UserSetColor {3}, UserSetECMColor: {4}, MySchedule {5}", nOOBEValueFor3, bVersion3, isEyeModeOn, nUserSetColor, nUserSetECMColor, isMyScheduleOn));
         }

@@ -134,7 +134,7 @@ namespace ModeSwitcher
 
             switch (ee.ThreadProcessMode)
             {
-                case ModelScreenModeEvents.Pause:
+                case ModelScreenModeEvents.Suspend:
                     {
                         _sensorHandler?.StopSensorThreads();
                         break;

@@ -53,7 +53,7 @@ namespace ModeSwitcher
         {
             switch (message.MSWindowToDisplay)
             {
-                case ModeSwitcherWindows.SettingsMenu:
+                case ModeSwitcherWindows.SettingMenu:
                     {
                         try
                         {

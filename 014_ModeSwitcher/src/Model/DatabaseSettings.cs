@@ -1,4 +1,3 @@
-using ModeSwitcher.Resources;
 using ModeSwitcher.Utilities;
 using System.Management;
 using System.Windows;

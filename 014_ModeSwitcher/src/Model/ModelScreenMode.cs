@@ -1,6 +1,6 @@
 using ModeSwitcher.ViewModel;
 using ModeSwitcher.Utilities;
-using ModeSwitcher.Utilities.Win32;
+using static ModeSwitcher.Utilities.Win32;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
@@ -305,7 +305,7 @@ namespace ModeSwitcher.Model
                     _databaseSettings.SelectedViewMode);
 
             _databaseDeviceStatus.IsDockStateChanged = false;
-            if (ScreenModeViews.Extend == screenmodeviewtodisplay
+            if (ScreenModeViews.Docked == screenmodeviewtodisplay
                 && DockingStates.Docked != _databaseDeviceStatus.ScreenViewModeDockStatus)
             {
                 _modeSwitcherRegistry.SetKeyValue(RegistryType.RotationLockStateWhenKbdUndocked, OSRegistry.AutoRotationState);
@@ -516,7 +516,7 @@ namespace ModeSwitcher.Model
         {
             // Add new App details
             var appToAdd = new ExternalApplication(hWND);
-            _databaseExternalAppDetails.AddInAllExternalAppList(appToAdd);
+            _databaseExternalAppDetails.AddInAllExternalAppList(appToAdd, ExternalApplication.IsWindowCloaked(hWND));
             if (ViewModes.Single == _databaseSettings.SelectedViewMode)
             {
                 return false;
@@ -619,7 +619,7 @@ namespace ModeSwitcher.Model
                     return false;
                 }
 
-                if (_databaseSettings.SelectedViewMode == ViewModes.Single && _databaseDisplayModeView.GetCurrentModeView() != ScreenModeViews.Extend)
+                if (_databaseSettings.SelectedViewMode == ViewModes.Single && _databaseDisplayModeView.GetCurrentModeView() != ScreenModeViews.Docked)
                 {
                     return false;
                 }
@@ -674,7 +674,7 @@ namespace ModeSwitcher.Model
                 return false;
             }
 
-            if (ScreenModeViews.Extend == screenmodeviews)
+            if (ScreenModeViews.Docked == screenmodeviews)
             {
                 return false;
             }
@@ -800,7 +800,7 @@ namespace ModeSwitcher.Model
             ModelUtility.DisposeThumbnail();
 
             // losing desktop mode 
-            if (ScreenModeViews.Extend == _databaseDisplayModeView.GetCurrentModeView())
+            if (ScreenModeViews.Docked == _databaseDisplayModeView.GetCurrentModeView())
             {
                 DeviceEmbeddedDisplay.SetScreenToUndockDisplay();
                 OSRegistry.RevertAutoRotation();

@@ -241,5 +241,14 @@ namespace ModeSwitcher.Properties {
                 return ResourceManager.GetString("TERMS_CONS_MENU", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to End user license agreement..
+        /// </summary>
+        public static string EULA {
+            get {
+                return ResourceManager.GetString("EULA", resourceCulture);
+            }
+        }
     }
 }

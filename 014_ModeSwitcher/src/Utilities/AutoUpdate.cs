@@ -5,7 +5,7 @@ using System.Security.Principal;
 using System.Threading;
 using System.Windows;
 using static Evritra.ModeSwitcher.UpdateManager.UpdateManagerFactory;
-using static ModeSwitcher.LogCodess;
+using static ModeSwitcher.Utilities.LogCodess;
 namespace ModeSwitcher.Utilities
 {
     public class AutoUpdate

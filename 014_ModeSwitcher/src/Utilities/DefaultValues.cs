@@ -242,6 +242,7 @@ namespace ModeSwitcher.Utilities
         Restored = 1,
         Minimized,
         Maximized,
+        SW_SHOWMINIMIZED = 2,
         SW_MINIMIZE = 6,
         SW_SHOWMINNOACTIVE = 7
     }

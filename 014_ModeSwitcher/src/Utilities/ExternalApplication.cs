@@ -19,7 +19,7 @@ using System.Windows.Forms;
 using System.Diagnostics;
 using System.Windows.Automation;
 using ModeSwitcher.Utilities;
-using ModeSwitcher.Win32;
+using static ModeSwitcher.Utilities.Win32;
 using ModeSwitcher.View;
 using System.Runtime.InteropServices;
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Win32;
-using static ModeSwitcher.LogCodess;
+using static ModeSwitcher.Utilities.LogCodess;
 using ModeSwitcher.Model;
 namespace ModeSwitcher.Utilities
 {
@@ -25,6 +25,9 @@ namespace ModeSwitcher.Utilities
         };
 
         private static ModeSwitcherRegistry _instance;
+
+        // Worked out here, not through DatabaseSettings: DatabaseSettings reads this registry while it is set up.
+        private static int DefaultMenuSetting => (int)(OSRegistry.IsOSWindows11() ? MenuSettings.NeverAsk : MenuSettings.AlwaysAsk);
         private RegistryKey _ModeSwitcherRegKey;
 
         private ModeSwitcherRegistry()
@@ -64,7 +67,7 @@ namespace ModeSwitcher.Utilities
 
             if (_ModeSwitcherRegKey != null)
             {
-                _ModeSwitcherRegKey.SetValue(RegistrySubKeys[RegistryType.SelectedMenuSetting], (int)DatabaseSettings.Instance.GetDefaultMenuSettingsValue());
+                _ModeSwitcherRegKey.SetValue(RegistrySubKeys[RegistryType.SelectedMenuSetting], DefaultMenuSetting);
                 _ModeSwitcherRegKey.SetValue(RegistrySubKeys[RegistryType.SelectedViewMode], 1);
                 _ModeSwitcherRegKey.SetValue(RegistrySubKeys[RegistryType.SelectedSplitMode], 2);
                 _ModeSwitcherRegKey.SetValue(RegistrySubKeys[RegistryType.RotationLockStateWhenKbdUndocked], OSRegistry.AutoRotationState);
@@ -73,17 +76,17 @@ namespace ModeSwitcher.Utilities
                 _ModeSwitcherRegKey.SetValue(RegistrySubKeys[RegistryType.PrevDockState], 0);
                 _ModeSwitcherRegKey.SetValue(RegistrySubKeys[RegistryType.ScreenViewModeDockStatus], 0);
 
-                ControlPanel.OsDisplayMode.DeviceSensorOrientations currentOrientation = DeviceEmbeddedDisplay.CurrentOrientation;
-                if (ControlPanel.OsDisplayMode.DeviceSensorOrientations.Portrait == currentOrientation ||
-                    ControlPanel.OsDisplayMode.DeviceSensorOrientations.PortraitFlipped == currentOrientation)
+                DeviceSensorOrientations currentOrientation = DeviceEmbeddedDisplay.CurrentOrientation;
+                if (DeviceSensorOrientations.Portrait == currentOrientation ||
+                    DeviceSensorOrientations.PortraitFlipped == currentOrientation)
                 {
-                    _ModeSwitcherRegKey.SetValue(RegistrySubKeys[RegistryType.ResolutionWidth], (double)(1536));
-                    _ModeSwitcherRegKey.SetValue(RegistrySubKeys[RegistryType.ResolutionHeight], (double)(2048));
+                    _ModeSwitcherRegKey.SetValue(RegistrySubKeys[RegistryType.ResolutionWidth], 1536);
+                    _ModeSwitcherRegKey.SetValue(RegistrySubKeys[RegistryType.ResolutionHeight], 2048);
                 }
                 else
                 {
-                    _ModeSwitcherRegKey.SetValue(RegistrySubKeys[RegistryType.ResolutionWidth], (double)(2048));
-                    _ModeSwitcherRegKey.SetValue(RegistrySubKeys[RegistryType.ResolutionHeight], (double)(1536));
+                    _ModeSwitcherRegKey.SetValue(RegistrySubKeys[RegistryType.ResolutionWidth], 2048);
+                    _ModeSwitcherRegKey.SetValue(RegistrySubKeys[RegistryType.ResolutionHeight], 1536);
                 }
             }
             else
@@ -111,7 +114,7 @@ namespace ModeSwitcher.Utilities
 
             if (!_ModeSwitcherRegKey.GetValueNames().Contains(RegistrySubKeys[RegistryType.SelectedMenuSetting]))
             {
-                _ModeSwitcherRegKey.SetValue(RegistrySubKeys[RegistryType.SelectedMenuSetting], (int)DatabaseSettings.Instance.GetDefaultMenuSettingsValue());
+                _ModeSwitcherRegKey.SetValue(RegistrySubKeys[RegistryType.SelectedMenuSetting], DefaultMenuSetting);
             }
 
             if (!_ModeSwitcherRegKey.GetValueNames().Contains(RegistrySubKeys[RegistryType.IsDispPrevMode]))
@@ -134,31 +137,31 @@ namespace ModeSwitcher.Utilities
                 _ModeSwitcherRegKey.SetValue(RegistrySubKeys[RegistryType.ScreenViewModeDockStatus], 0);
             }
 
-            ControlPanel.OsDisplayMode.DeviceSensorOrientations currentOrientation = DeviceEmbeddedDisplay.CurrentOrientation;
+            DeviceSensorOrientations currentOrientation = DeviceEmbeddedDisplay.CurrentOrientation;
 
             if (!_ModeSwitcherRegKey.GetValueNames().Contains(RegistrySubKeys[RegistryType.ResolutionWidth]))
             {
-                if (ControlPanel.OsDisplayMode.DeviceSensorOrientations.Portrait == currentOrientation ||
-                ControlPanel.OsDisplayMode.DeviceSensorOrientations.PortraitFlipped == currentOrientation)
+                if (DeviceSensorOrientations.Portrait == currentOrientation ||
+                DeviceSensorOrientations.PortraitFlipped == currentOrientation)
                 {
-                    _ModeSwitcherRegKey.SetValue(RegistrySubKeys[RegistryType.ResolutionWidth], (double)(1536));
+                    _ModeSwitcherRegKey.SetValue(RegistrySubKeys[RegistryType.ResolutionWidth], 1536);
                 }
                 else
                 {
-                    _ModeSwitcherRegKey.SetValue(RegistrySubKeys[RegistryType.ResolutionWidth], (double)(2048));
+                    _ModeSwitcherRegKey.SetValue(RegistrySubKeys[RegistryType.ResolutionWidth], 2048);
                 }
             }
 
             if (!_ModeSwitcherRegKey.GetValueNames().Contains(RegistrySubKeys[RegistryType.ResolutionHeight]))
             {
-                if (ControlPanel.OsDisplayMode.DeviceSensorOrientations.Portrait == currentOrientation ||
-                ControlPanel.OsDisplayMode.DeviceSensorOrientations.PortraitFlipped == currentOrientation)
+                if (DeviceSensorOrientations.Portrait == currentOrientation ||
+                DeviceSensorOrientations.PortraitFlipped == currentOrientation)
                 {
-                    _ModeSwitcherRegKey.SetValue(RegistrySubKeys[RegistryType.ResolutionHeight], (double)(2048));
+                    _ModeSwitcherRegKey.SetValue(RegistrySubKeys[RegistryType.ResolutionHeight], 2048);
                 }
                 else
                 {
-                    _ModeSwitcherRegKey.SetValue(RegistrySubKeys[RegistryType.ResolutionHeight], (double)(1536));
+                    _ModeSwitcherRegKey.SetValue(RegistrySubKeys[RegistryType.ResolutionHeight], 1536);
                 }
             }
         }

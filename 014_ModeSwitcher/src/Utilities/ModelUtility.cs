@@ -1,5 +1,5 @@
 using ModeSwitcher.Model;
-using ModeSwitcher.Win32;
+using static ModeSwitcher.Utilities.Win32;
 using System;
 using System.Linq;
 using System.Management;
@@ -8,7 +8,7 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Automation;
 using static ModeSwitcher.ControlPanel.OsDisplayMode;
-using static ModeSwitcher.LogCodess;
+using static ModeSwitcher.Utilities.LogCodess;
 using static ModeSwitcher.Model.DatabaseDeviceStatus;
 
 namespace ModeSwitcher.Utilities

@@ -117,7 +117,7 @@ namespace ModeSwitcher.View
             foreach (ExternalApplication extApp in this._nonActiveExtAppList)
             {
                 extApp.SetAppNewArea(this._primaryScreenArea);
-                if (!extApp.DisplayNewArea())
+                if (!extApp.DisplayNewArea(0))
                 {
                     LogCodess.LOG_WARNING(LogCodess.WARNING_CODE.APPLICATION_ISMINIMIZED_NEED_TO_RESTORE);
                 }
@@ -132,7 +132,7 @@ namespace ModeSwitcher.View
             }
             //Display selected thumbnail Area
             this._selectedThumbnailApp.SetAppNewArea(this._secondaryScreenArea);
-            if (!this._selectedThumbnailApp.DisplayNewArea())
+            if (!this._selectedThumbnailApp.DisplayNewArea(0))
             {
                 LogCodess.LOG_WARNING(LogCodess.WARNING_CODE.APPLICATION_ISMINIMIZED_NEED_TO_RESTORE);
             }
@@ -205,7 +205,7 @@ namespace ModeSwitcher.View
             }
 
             this._activeApp.SetAppNewArea(screenarea);
-            if (!this._activeApp.DisplayNewArea())
+            if (!this._activeApp.DisplayNewArea(0))
             {
                 LogCodess.LOG_WARNING(LogCodess.WARNING_CODE.APPLICATION_ISMINIMIZED_NEED_TO_RESTORE);
             }
@@ -221,7 +221,7 @@ namespace ModeSwitcher.View
                 extApp.SetAppNewArea(this._activeAppScreenArea);
 
                 //Display            
-                if (!extApp.DisplayNewArea())
+                if (!extApp.DisplayNewArea(0))
                 {
                     LogCodess.LOG_WARNING(LogCodess.WARNING_CODE.APPLICATION_ISMINIMIZED_NEED_TO_RESTORE);
                 }

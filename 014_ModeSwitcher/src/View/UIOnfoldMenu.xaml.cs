@@ -18,8 +18,8 @@ namespace ModeSwitcher.View
         private const string HEX_BLUE = "#3399fe";
         private const string HEX_DARKGREY = "#696969";
 
-        private static UIOnfoldMenu onfoldMenu;
-        private static UISettingsMenu settingsMenu;
+        internal static UIOnfoldMenu onfoldMenu;
+        private static UISettingsMenu settingsMenu => UISettingsMenu.settingMenu;
 
         //Open UI_OnfoldMenu window directly
         public UIOnfoldMenu()
@@ -132,6 +132,8 @@ namespace ModeSwitcher.View
             BtnSetDual.Background = (Brush)(new BrushConverter().ConvertFrom(HEX_BLUE));
             BtnSetDualFlip.Background = (Brush)(new BrushConverter().ConvertFrom(HEX_DARKGREY));
             BtnSetSingle.Background = (Brush)(new BrushConverter().ConvertFrom(HEX_DARKGREY));
+            if (DataContext is ViewModelOnfoldMenu Vm)
+                Vm._splitScreenOptionClicked.Execute((object)null);
 
             if (SystemParameters.HighContrast == true)
             {
@@ -145,6 +147,8 @@ namespace ModeSwitcher.View
             BtnSetDual.Background = (Brush)(new BrushConverter().ConvertFrom(HEX_DARKGREY));
             BtnSetDualFlip.Background = (Brush)(new BrushConverter().ConvertFrom(HEX_BLUE));
             BtnSetSingle.Background = (Brush)(new BrushConverter().ConvertFrom(HEX_DARKGREY));
+            if (DataContext is ViewModelOnfoldMenu Vm)
+                Vm._flippedSplitScreenOptionClicked.Execute((object)null);
 
             if (SystemParameters.HighContrast == true)
             {
@@ -158,6 +162,8 @@ namespace ModeSwitcher.View
             BtnSetDual.Background = (Brush)(new BrushConverter().ConvertFrom(HEX_DARKGREY));
             BtnSetDualFlip.Background = (Brush)(new BrushConverter().ConvertFrom(HEX_DARKGREY));
             BtnSetSingle.Background = (Brush)(new BrushConverter().ConvertFrom(HEX_BLUE));
+            if (DataContext is ViewModelOnfoldMenu Vm)
+                Vm._singleScreenOptionClicked.Execute((object)null);
 
             if (SystemParameters.HighContrast == true)
             {

@@ -14,8 +14,8 @@ namespace ModeSwitcher.View
     /// </summary>
     public partial class UISettingsMenu
     {
-        private static UISettingsMenu settingMenu;
-        private static UIOnfoldMenu onFoldMenu;
+        internal static UISettingsMenu settingMenu;
+        private static UIOnfoldMenu onFoldMenu => UIOnfoldMenu.onfoldMenu;
 
         //Open UI_SettingsMenu window directly
         public UISettingsMenu()
@@ -197,6 +197,8 @@ namespace ModeSwitcher.View
             RBManual.Background = (Brush)(new BrushConverter().ConvertFrom("#FFFFFFFF"));
             RBAuto.Background = (Brush)(new BrushConverter().ConvertFrom("#FF04192C"));
             RBAsk.Background = (Brush)(new BrushConverter().ConvertFrom("#FF04192C"));
+            if (DataContext is ViewModelSettingsMenu Vm)
+                Vm._neverAskOptionClicked.Execute((object)null);
         }
 
         //Change Subscription to Always Auto
@@ -207,6 +209,8 @@ namespace ModeSwitcher.View
             RBManual.Background = (Brush)(new BrushConverter().ConvertFrom("#FF04192C"));
             RBAuto.Background = (Brush)(new BrushConverter().ConvertFrom("#FFFFFFFF"));
             RBAsk.Background = (Brush)(new BrushConverter().ConvertFrom("#FF04192C"));
+            if (DataContext is ViewModelSettingsMenu Vm)
+                Vm._alwaysChangeOptionClicked.Execute((object)null);
         }
 
         //Change Subscription to Always Ask
@@ -217,6 +221,8 @@ namespace ModeSwitcher.View
             RBManual.Background = (Brush)(new BrushConverter().ConvertFrom("#FF04192C"));
             RBAuto.Background = (Brush)(new BrushConverter().ConvertFrom("#FF04192C"));
             RBAsk.Background = (Brush)(new BrushConverter().ConvertFrom("#FFFFFFFF"));
+            if (DataContext is ViewModelSettingsMenu Vm)
+                Vm._alwaysAskOptionClicked.Execute((object)null);
         }
 
         //Handle Deactivated Event to Close

@@ -5,7 +5,7 @@ using ModeSwitcher.Model;
 using System.Drawing;
 using System.Windows.Forms;
 using ModeSwitcher.Properties;
-using ModeSwitcher.Utilities.Win32;
+using static ModeSwitcher.Utilities.Win32;
 using System.Runtime.InteropServices;
 using static ModeSwitcher.Utilities.Win32.NotifyIcon;
 using System.Windows;

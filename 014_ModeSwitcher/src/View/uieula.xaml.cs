@@ -65,6 +65,11 @@ namespace ModeSwitcher.View
             
         }
 
+        private void OKButton_Click(object sender, RoutedEventArgs e)
+        {
+            (this.DataContext as ViewModelEulaScreen)?._okButtonClicked.Execute(new Action(Close));
+        }
+
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
             if (openWindow != null)

@@ -7,7 +7,7 @@
  */
 using ModeSwitcher.Model;
 using ModeSwitcher.Utilities;
-using ModeSwitcher.Utilities.Win32;
+using static ModeSwitcher.Utilities.Win32;
 using ModeSwitcher.ViewModel;
 using System;
 using System.ComponentModel;

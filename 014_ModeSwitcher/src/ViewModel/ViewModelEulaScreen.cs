@@ -77,6 +77,7 @@ namespace ModeSwitcher.ViewModel
         private void ProcessOnLoad(TextBlock textControl)
         {
             _deviceScreen = ViewUtility.GetRawDeviceFullScreenArea();
+            textControl.Text = Properties.Resources.EULA;
         }
 
         private void ProcessDisplaySettingsChanged(Window eulaWindow)

@@ -97,7 +97,9 @@ namespace Evritra.Modern.Plugins.NerveCenterUPlugin
                 Response = new ResponseData
                 {
                     Data = data,
-                    DataType = Contracts.Hardwareinfo.ContractConstants.Get.DataTypeHardWareMachineInformation
+                    DataType = request.Command.Name == Contracts.Hardwareinfo.ContractConstants.Get.CommandNameGetDynamicHardwareUsage
+                        ? Contracts.Hardwareinfo.ContractConstants.Get.DataTypeDynamicHardwareUsage
+                        : Contracts.Hardwareinfo.ContractConstants.Get.DataTypeHardwareInformationResponse
                 }
             };
             return Task.FromResult(new BrokerResponseTask { IsComplete = true, PercentageComplete = 100, ContractResponse = response, KeepAliveMinutes = int.MaxValue });

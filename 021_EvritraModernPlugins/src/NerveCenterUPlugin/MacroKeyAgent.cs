@@ -111,7 +111,7 @@ namespace Evritra.Modern.Plugins.NerveCenterUPlugin
             Type = 0;
             if (GetRegistryInt(Registry.LocalMachine, @"SOFTWARE\Evritra\ImController\PluginData\GamingPlugin\Data\MagicYKeyPlugin", "type", ref Type) && Type != 0)
             {
-                capabilities.Capabilities = CapabilityType.MACROKEY;
+                capabilities.Capabilities = CapabilityType.MacroKeyfeature;
             }
             return capabilities;
         }
@@ -183,11 +183,11 @@ namespace Evritra.Modern.Plugins.NerveCenterUPlugin
             {
                 AllKeyInfo defValueInfo = new AllKeyInfo();
                 KeyboardType allKeyType = new KeyboardType();
-                allKeyType.Type = Type;
                 // 取得各种键盘支持的最大个数的键值设置     
                 List<KeyType> defValueList = new List<KeyType>();
                 Type = 0;
                 GetRegistryInt(Registry.LocalMachine, @"SOFTWARE\Evritra\ImController\PluginData\GamingPlugin\Data\MagicYKeyPlugin", "type", ref Type);
+                allKeyType.Type = Type;
                 for (uint i = '0'; i <= '9'; ++i)
                 {
                     numKeyCodeStringMap[i] = (i - '0').ToString();

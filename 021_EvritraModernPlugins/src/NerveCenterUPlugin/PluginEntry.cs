@@ -1,7 +1,5 @@
 using System;
-using Evritra.Modern.ImController.ImClient.Attributes; 
 using Evritra.Modern.ImController.ImClient.Models;
-using Evritra.Modern.ImController.ImClient.MessageBus.Models;
 using Evritra.Modern.Plugins.GameRecorder;
 using Evritra.Modern.ImController.ImClient.Plugin;
 using Evritra.Modern.Contracts.GameRecorder;

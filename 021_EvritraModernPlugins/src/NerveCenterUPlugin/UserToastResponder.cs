@@ -1,8 +1,5 @@
-using Evritra.Modern.ImController.ImClient.Attributes;
 using Evritra.Modern.ImController.ImClient.Models;
 using Evritra.Modern.ImController.ImClient.Plugin;
-using Evritra.Modern.Plugins.GameBooster;
-using Evritra.Modern.Plugins.GameCommon;
 using Evritra.Modern.Plugins.GamingToast;
 using Evritra.Modern.Plugins.GamingUtilities;
 using Evritra.Modern.Utilities.Services;
