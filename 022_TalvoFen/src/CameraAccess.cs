@@ -68,8 +68,8 @@ namespace TalvoFen
         {
             GetConfig();
 
-            FrontCameraName = CoreCamera.CameraDS.Instance.GetFrontInternalCameraName();
-            RearCameraName = CoreCamera.CameraDS.Instance.GetRearInternalCameraName();
+            FrontCameraName = CameraDS.Instance.GetFrontInternalCameraName();
+            RearCameraName = CameraDS.Instance.GetRearInternalCameraName();
             DeviceInstancePath = GetDeviceID(FrontCameraName);
 
             if (!isRun)
@@ -98,7 +98,7 @@ namespace TalvoFen
             try
             {
                 //get config from registry
-                RegistryKey rk = Registry.CurrentUser.OpenSubKey("Software\\Evritra\\Multimedia\\Quickshot");
+                RegistryKey rk = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Evritra\ImController\PluginData\TalvoFen\Quickshot");
                 if (rk != null)
                 {
                     int enable = (int)rk.GetValue("Enabled", -1);

@@ -7,7 +7,7 @@ using Evritra.Modern.Utilities.Services.Logging;
 using Evritra.Multimedia.CoreTypes;
 using Evritra.Multimedia.Core;
 using System.Threading;
-using static Evritra.Multimedia.Core.CoreCamera;
+using Evritra.Multimedia.Core.CoreCamera;
 using Microsoft.Win32;
 using Windows.Management.Deployment;
 using System.Configuration;
@@ -95,7 +95,7 @@ namespace TalvoFen
            return new Evritra.Modern.ImController.ImClient.Models.ContractResponse()
                 {
                     ContractVersion = "0.0.0.0",
-                    Response = new Evritra.Modern.ImController.ImClient.Models.ResponseData() { Data = CoreCommon.Instance.IsSystem() ? "SYSTEM " + CoreCamera.CameraDS.Instance.GetFrontInternalCameraName() : "NULL", DataType = "string" }
+                    Response = new Evritra.Modern.ImController.ImClient.Models.ResponseData() { Data = CoreCommon.Instance.IsSystem() ? "SYSTEM " + CameraDS.Instance.GetFrontInternalCameraName() : "NULL", DataType = "string" }
                 };
         }
 

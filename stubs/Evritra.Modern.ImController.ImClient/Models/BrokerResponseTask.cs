@@ -38,5 +38,11 @@ namespace Evritra.Modern.ImController.ImClient.Models
         public int ErrorCode { get; set; }
 
         public string Message { get; set; }
+
+        public string ResultCodeGroup { get; set; }
+
+        public int ResultCode { get; set; }
+
+        public string ResultDescription { get; set; }
     }
 }

@@ -20,5 +20,11 @@ namespace Evritra.Modern.ImController.ImClient.Models
     public class EventResponse
     {
         public string Data { get; set; }
+
+        public int KeepAliveMinutes { get; set; }
+
+        public string DataType { get; set; }
+
+        public string Parameter { get; set; }
     }
 }

@@ -13,10 +13,7 @@ using System.Management.Automation;
 using System.Diagnostics;
 using System.IO;
 using Microsoft.Win32;
-using Windows.Storage;
-using Evritra.Multimedia.Core.CameraPipeline.Basic;
 using Evritra.Multimedia.Contracts.Camera;
-using Evritra.Multimedia.Core.CameraManager.Basic;
 using Evritra.Multimedia.Core.CoreCamera;
 using Windows.Devices.Enumeration;
 using Evritra.Multimedia.Core.CoreSettings;
@@ -338,7 +335,7 @@ namespace Evritra.Multimedia.Core
         private string LaunchScannersAndCameras(string input)
         {
             // hidden used
-            ProcessExec.HiddenExecuteSync("control.exe", "sticpl.cpl");
+            ProcessExec.HiddenExecuteSync("control.exe", "sticpl.cpl", false);
             return "true";
         }
 
@@ -458,10 +455,9 @@ namespace Evritra.Multimedia.Core
                                 {
                                     string dwValue = FuncIndex[key](value);
 
-                                    ssResp.ControlItems.Add(new ControlItem());
-                                    ssResp.ControlItems[i].KeyValueControls.Add(new KeyValueControl());
-                                    ssResp.ControlItems[i].KeyValueControls[j].Key = key + ":" + value;
-                                    ssResp.ControlItems[i].KeyValueControls[j].Value = dwValue.ToString();
+                                    while (ssResp.ControlItems.Count <= i)
+                                        ssResp.ControlItems.Add(new ControlItem());
+                                    ssResp.ControlItems[i].KeyValueControls.Add(new KeyValueControl { Key = key + ":" + value, Value = dwValue.ToString() });
                                 }
                                 catch (Exception e)
                                 {

@@ -28,7 +28,7 @@ namespace Evritra.Multimedia.Core
                     CheckCharacters = false,
                     IgnoreWhitespace = true
                 };
-                reader = XmlReader.Create(CoreRuntimeDefs.AssemblyDir + @"\coreinfo.xml", settings);
+                reader = XmlReader.Create(System.IO.Path.Combine(CoreRuntimeDefs.AssemblyDir, "coreinfo.xml"), settings);
                 ci = (CoreInfo)serializer.Deserialize(reader);
             }
             catch (Exception e)

@@ -210,7 +210,7 @@ namespace Evritra.Multimedia.Core.CoreCamera
             {
                 var ci = CoreInfoSingleton.Instance.GetCoreInfo();
                 string s = "NULL";
-                for (int i = 0; i < ci.Items[0].Item.Count; i++)
+                for (int i = 0; ci != null && i < ci.Items[0].Item.Count; i++)
                 {
                     if (ci.Items[0].Item[i].Key.StartsWith("Front") && _nc.IsCamera(ci.Items[0].Item[i].Value))
                     {

@@ -7,7 +7,7 @@ using Windows.Devices.Enumeration;
 using Windows.Media.Capture;
 using Windows.Media.Devices;
 using Evritra.Multimedia.Core.Trace;
-using Evritra.Multimedia.Contracts.Camera.CameraTypes;
+using static Evritra.Multimedia.Contracts.Camera.CameraTypes;
 
 namespace Evritra.Multimedia.Core.CoreCamera
 {

@@ -1,0 +1,65 @@
+// Stand-in for the Windows Runtime package manager: the app packages installed for a user. Installed packages
+// are the subkeys (package full names, "<name>_<version>_<arch>_<resource>_<publisher id>") of the registry key
+// where Windows records them: HKCU\Software\Classes\Local Settings\Software\Microsoft\Windows\CurrentVersion\AppModel\Repository\Packages.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Microsoft.Win32;
+
+namespace Windows.Management.Deployment
+{
+    public class PackageManager
+    {
+        private const string PackagesKey = @"Software\Classes\Local Settings\Software\Microsoft\Windows\CurrentVersion\AppModel\Repository\Packages";
+
+        /// <summary>Every package installed for the user. The full name is the key's PackageID value, as the key
+        /// name loses its letter case in Mono's registry.</summary>
+        public IEnumerable<Windows.ApplicationModel.Package> FindPackagesForUser(string userSecurityId)
+        {
+            using (var key = Registry.CurrentUser.OpenSubKey(PackagesKey))
+            {
+                return key == null
+                    ? Enumerable.Empty<Windows.ApplicationModel.Package>()
+                    : key.GetSubKeyNames().Select(name =>
+                    {
+                        using (var package = key.OpenSubKey(name))
+                            return new Windows.ApplicationModel.Package(package?.GetValue("PackageID") as string ?? name);
+                    }).ToList();
+            }
+        }
+
+        /// <summary>The packages of this family (the name and the publisher id of "<name>_<publisher id>").</summary>
+        public IEnumerable<Windows.ApplicationModel.Package> FindPackagesForUser(string userSecurityId, string packageFamilyName)
+        {
+            if (string.IsNullOrEmpty(packageFamilyName))
+                return Enumerable.Empty<Windows.ApplicationModel.Package>();
+            return FindPackagesForUser(userSecurityId)
+                .Where(p => string.Equals(p.FamilyName, packageFamilyName, StringComparison.OrdinalIgnoreCase))
+                .ToList();
+        }
+    }
+}
+
+namespace Windows.ApplicationModel
+{
+    public class Package
+    {
+        public Package(string fullName)
+        {
+            FullName = fullName;
+            var parts = fullName.Split('_');
+            FamilyName = parts.Length == 5 ? parts[0] + "_" + parts[4] : fullName;
+        }
+
+        public string FullName { get; }
+
+        public string FamilyName { get; }
+
+        public PackageId Id => new PackageId { FamilyName = FamilyName };
+    }
+
+    public class PackageId
+    {
+        public string FamilyName { get; internal set; }
+    }
+}
