@@ -10,9 +10,11 @@
 #define _GNU_SOURCE
 #include <dlfcn.h>
 #include <limits.h>
+#include <pthread.h>
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
+#include <unistd.h>
 
 enum { SCSE_OK = 0, SCSE_DEVICE_NOT_FOUND = 1, SCSE_NOT_SUPPORTED = 2 };
 
@@ -30,6 +32,7 @@ static const int linked[][3] = { { 1, 7, 0x10000171 }, { 5, 9, 0x10000171 }, { 0
 
 static Entry entries[512];
 static int count;
+static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
 
 static void path(char *out)
 {
@@ -63,16 +66,19 @@ static void load(void)
     fclose(f);
 }
 
+/* Written aside and renamed, so that a reader in another process never sees half a file. */
 static void save(void)
 {
-    char file[PATH_MAX];
+    char file[PATH_MAX], temp[PATH_MAX + 8];
     path(file);
-    FILE *f = fopen(file, "w");
+    snprintf(temp, sizeof temp, "%s.%d", file, (int)getpid());
+    FILE *f = fopen(temp, "w");
     if (!f)
         return;
     for (int i = 0; i < count; i++)
         fprintf(f, "%d %#x %d%s\n", entries[i].group, (unsigned)entries[i].id, entries[i].value, entries[i].set ? " s" : "");
     fclose(f);
+    rename(temp, file);
 }
 
 static int get(int group, int id)
@@ -107,12 +113,21 @@ static const int *link_of(int feature)
     return NULL;
 }
 
-int IsSynapticsPointingDevice(void) { load(); return get(0, 0) == 1; }
-int IsElanPointingDevice(void) { load(); return get(0, 0) == 2; }
+static int vendor(void)
+{
+    pthread_mutex_lock(&lock);
+    load();
+    int value = get(0, 0);
+    pthread_mutex_unlock(&lock);
+    return value;
+}
+
+int IsSynapticsPointingDevice(void) { return vendor() == 1; }
+int IsElanPointingDevice(void) { return vendor() == 2; }
 
 /* cmd: 2 launch the advanced settings, 3/4 disable/enable feature, 5 reset, 7/8 touchpad get/set property,
    9/10 trackpoint get/set property, 11 five-button probe, 12 feature state. */
-int SynCplSettings(unsigned cmd, int *id, int *value, int persist)
+static int settings(unsigned cmd, int *id, int *value)
 {
     load();
     if (get(0, 0) == 0)
@@ -156,4 +171,12 @@ int SynCplSettings(unsigned cmd, int *id, int *value, int persist)
     }
     save();
     return SCSE_OK;
+}
+
+int SynCplSettings(unsigned cmd, int *id, int *value, int persist)
+{
+    pthread_mutex_lock(&lock);
+    int result = settings(cmd, id, value);
+    pthread_mutex_unlock(&lock);
+    return result;
 }
