@@ -19,8 +19,10 @@ using Evritra.Modern.CoreTypes.Contracts.Messaging.v2.Commands;
 using Evritra.Modern.CoreTypes.Contracts.SystemInformation;
 using Evritra.Modern.Utilities.Patterns.Ioc;
 using Evritra.Modern.Utilities.Services.Logging;
-using Evritra.Vantage.RpcClient;
+using Evritra.Vantage;
+using GenericMessagingPlugin.Shared;
 using Evritra.VantageService.Utilities;
+using SerializeUtil = Evritra.VantageService.Utilities.SerializeUtil;
 using Evritra.VantageService.Utilities.Contract;
 using Evritra.VantageService.Utilities.RegistryUtil;
 using SLRecs;
@@ -251,7 +253,7 @@ namespace GenericMessagingPlugin.Services
             {
                 if (SLRecsSettingsAgent.GetInstance().IsSLRecsMessage(msgId))
                 {
-                    new SLRecsNotificationResponder().ReceiveNotification("UIDisplayError", "uidisplayerror");
+                    new SLRecsNotificationResponder().ReceiveNotification(SLRecsConstants.ErrorChoice, "uidisplayerror");
                 }
             }
             catch (Exception ex)

@@ -391,7 +391,7 @@ namespace SLRecs
         }
 
         [DefaultValue(1)]
-        public uint CurrentPageNumber { get; set; }
+        public uint CurrentPageNumber { get; set; } = SLRecsConstants.DefaultPageNumber;
 
         public SlRecsSupportedUiTemplates SupportedUiTemplates { get; private set; }
 

@@ -13,7 +13,7 @@ namespace Evritra.Messaging.Desktop.Ui.Services
         private MachineInformation _cachedMachineInformation;
         public static MachineInformationAgent GetInstance()
         {
-            return _instance ?? (new MachineInformationAgent());
+            return _instance ?? (_instance = new MachineInformationAgent());
         }
 
         public async Task<MachineInformation> GetSystemInformationAsync()

@@ -72,6 +72,8 @@ namespace Evritra.Messaging.Desktop.Ui.ViewModel
             _slRecsRegistry = SLRecsRegistry.GetInstance();
             _pluginLifetimeManager = PluginLifetimeManager.GetInstance();
             _pluginLifetimeManager.systemTimeOutHandle += SendUITimeOutStatus;
+            if (_window != null)
+                _window.Closed += (sender, e) => _pluginLifetimeManager.systemTimeOutHandle -= SendUITimeOutStatus;
         }
 
        
@@ -584,7 +586,7 @@ namespace Evritra.Messaging.Desktop.Ui.ViewModel
                         {
                             if (index2 > 0)
                             {
-                                CheckBoxMiddleText = (s.Substring(index0 + 3, index2));
+                                CheckBoxMiddleText = (s.Substring(index0 + 3, index2 - (index0 + 3)));
                             }
 
                             else
@@ -646,7 +648,7 @@ namespace Evritra.Messaging.Desktop.Ui.ViewModel
                     }
 
                     PreviewImageURL = !string.IsNullOrEmpty(pageTwo?.HyperlinkDescriptionAddress) ? pageTwo?.HyperlinkDescriptionAddress : _defaultBingUri;
-                    ImageCaption = slRecsMsg.PageOne.HyperlinkDescriptionText;
+                    ImageCaption = slRecsMsg.PageOne?.HyperlinkDescriptionText;
 
                     var s = pageOne?.CheckBoxAccompanyingText;
                     if (!string.IsNullOrEmpty(s))
@@ -664,7 +666,7 @@ namespace Evritra.Messaging.Desktop.Ui.ViewModel
                         {
                             if (index2 > 0)
                             {
-                                CheckBoxMiddleText = (s.Substring(index0 + 3, index2));
+                                CheckBoxMiddleText = (s.Substring(index0 + 3, index2 - (index0 + 3)));
                             }
 
                             else

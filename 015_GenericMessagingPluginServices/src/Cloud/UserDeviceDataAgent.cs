@@ -1,7 +1,6 @@
 using Evritra.Modern.CoreTypes.Contracts.SystemInformation;
 using Evritra.Modern.Utilities.Services.Logging;
 using Evritra.Modern.Utilities.Services.Wrappers.Settings;
-using EvritraAppsApi.Models.Messaging;
 using EvritraAppsApi.Utilities;
 using System;
 using System.Linq;

@@ -6,7 +6,6 @@ namespace GenericMessagingPlugin.Services.Evaluation
     using System.Linq;
     using GenericMessagingPlugin.Model;
     using GenericMessagingPlugin.Services.Evaluation.DataSource;
-    using GenericMessagingPlugin.Services.MessageEvaluation;
     using GenericMessagingPlugin.Services.Repositories.Transaction;
     using Evritra.Modern.CoreTypes.Contracts.SystemInformation;
     using Evritra.Modern.Utilities.Services.Logging;

@@ -3,7 +3,6 @@
  */
 using System.Linq.Expressions;
 using GenericMessagingPlugin.Model;
-using ContractCriteria = Evritra.Modern.CoreTypes.Contracts.Messaging.v2.Criterias;
 
 namespace GenericMessagingPlugin.Services.Notify
 {

@@ -91,7 +91,7 @@ namespace GenericMessagingPlugin.Services.Notify
                         try
                         {
                             var notificationResponder = new global::SLRecs.SLRecsNotificationResponder();
-                            notificationResponder.ReceiveNotification("UIDisplayError", "uidisplayerror");
+                            notificationResponder.ReceiveNotification(SLRecsConstants.ErrorChoice, "uidisplayerror");
                         }
                         catch (Exception ex)
                         {

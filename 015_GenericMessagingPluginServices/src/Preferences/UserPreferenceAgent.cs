@@ -7,7 +7,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Evritra.Modern.CoreTypes.Contracts.Messaging.v2.Preferences;
-using GenericMessagingPlugin.Services.Contracts;
 using GenericMessagingPlugin.Services.Repositories.Preference;
 
 namespace GenericMessagingPlugin.Services.Preferences

@@ -23,6 +23,7 @@ namespace Evritra.Modern.CoreTypes.Events.SystemEvent
         public static SystemEventConstants Get { get; } = new SystemEventConstants();
         public string SystemEventMonitorName => "SystemEventMonitor";
         public string UserLoginTriggerName => "UserLogin";
+        public string DailyTriggerName => "Daily";
     }
 }
 

@@ -14,6 +14,17 @@ namespace Evritra.Modern.ImController.ImClient.Models
 
         [XmlElement("Parameter")]
         public string Parameter { get; set; }
+
+        /// <summary>The monitor's and trigger's names under the short names some plug-ins read.</summary>
+        [XmlIgnore]
+        public string Monitor { get => MonitorName; set => MonitorName = value; }
+
+        [XmlIgnore]
+        public string Trigger { get => TriggerName; set => TriggerName = value; }
+
+        /// <summary>The type of the parameter, where the host gives one.</summary>
+        [XmlAttribute("dataType")]
+        public string DataType { get; set; }
     }
 
     [XmlRoot("EventResponse")]

@@ -66,7 +66,8 @@ namespace Evritra.Modern.ImController.ImClient.Services
         /// <summary>Sends a request to the plug-in that serves its contract and returns the final response.</summary>
         public static BrokerResponseTask Request(ContractRequest request, Func<BrokerResponseTask, bool> intermediateResponse, CancellationToken cancellationToken)
         {
-            var assembly = FindAssembly(request.Name);
+            // A request naming its plug-in goes to that plug-in where the manifest lists the name ("<plug-in name> <assembly file>").
+            var assembly = (string.IsNullOrEmpty(request.PluginName) ? null : FindAssembly(request.PluginName)) ?? FindAssembly(request.Name);
             if (assembly == null)
             {
                 var message = "No plug-in serves contract " + request.Name;

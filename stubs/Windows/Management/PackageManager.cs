@@ -37,6 +37,9 @@ namespace Windows.Management.Deployment
                 .Where(p => string.Equals(p.FamilyName, packageFamilyName, StringComparison.OrdinalIgnoreCase))
                 .ToList();
         }
+
+        /// <summary>The packages of this family installed here (for this machine's one user).</summary>
+        public IEnumerable<Windows.ApplicationModel.Package> FindPackages(string packageFamilyName) => FindPackagesForUser(string.Empty, packageFamilyName);
     }
 }
 
@@ -55,11 +58,25 @@ namespace Windows.ApplicationModel
 
         public string FamilyName { get; }
 
-        public PackageId Id => new PackageId { FamilyName = FamilyName };
+        public PackageId Id => new PackageId { FamilyName = FamilyName, Version = PackageVersion.Parse(FullName.Split('_').Length == 5 ? FullName.Split('_')[1] : string.Empty) };
     }
 
     public class PackageId
     {
         public string FamilyName { get; internal set; }
+
+        public PackageVersion Version { get; internal set; }
+    }
+
+    /// <summary>A package's version "major.minor.build.revision" (0.0.0.0 when the full name has none).</summary>
+    public struct PackageVersion
+    {
+        public ushort Major, Minor, Build, Revision;
+
+        internal static PackageVersion Parse(string text)
+        {
+            var parts = text.Split('.').Select(p => ushort.TryParse(p, out var v) ? v : (ushort)0).Concat(new ushort[4]).ToArray();
+            return new PackageVersion { Major = parts[0], Minor = parts[1], Build = parts[2], Revision = parts[3] };
+        }
     }
 }

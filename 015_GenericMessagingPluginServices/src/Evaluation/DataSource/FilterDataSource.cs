@@ -69,7 +69,7 @@ namespace GenericMessagingPlugin.Services.Evaluation.DataSource
         
         private string GetConfigFilePath()
         {
-            return Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\Evritra\Vantage\SystemData\SelfSelect\selfselect.config";
+            return System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Evritra", "Vantage", "SystemData", "SelfSelect", "selfselect.config");
         }
     }
     /// <summary>

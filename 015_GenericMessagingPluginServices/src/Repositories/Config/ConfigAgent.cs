@@ -9,7 +9,6 @@ using GenericMessagingPlugin.Shared;
 using Evritra.Modern.ImController.ImClient;
 using Evritra.Modern.Utilities.Services;
 using Evritra.Modern.Utilities.Services.Logging;
-using Evritra.Modern.Utilities.Services.Serialization;
 using Evritra.Modern.Utilities.Services.Wrappers.Settings;
 using System;
 using System.IO;

@@ -28,7 +28,7 @@ namespace GenericMessagingPlugin.Services.Repositories.Config
 
         private const string ETAG = "ConfigEtag";
         private const string LogMessageTag = "ConfigurationUpdater";
-        private const string ConfigUri = "https://downloads.example/enm/sift/msgs/config-3.2.xml";
+        private static string ConfigUri => Environment.GetEnvironmentVariable("MESSAGING_CONFIG_URL") ?? "https://downloads.example/enm/sift/msgs/config-3.2.xml";
         private const string ConfigFileName = "config.xml";
         private static ConfigurationUpdater _instance;
         private readonly IMessageRespository _localMessageRepository;

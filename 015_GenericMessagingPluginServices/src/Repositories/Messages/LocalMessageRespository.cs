@@ -16,7 +16,6 @@ using GenericMessagingPlugin.Shared;
 using Evritra.Messaging.Desktop.Agent;
 using Evritra.Modern.ImController.ImClient;
 using Evritra.Modern.Utilities.Services.Logging;
-using Evritra.Modern.Utilities.Services.Serialization;
 using Evritra.Modern.Utilities.Services.Wrappers.Network;
 using EvritraAppsApi.Utilities;
 using Evritra.VantageService.Utilities.SerializeUtil;
@@ -318,7 +317,7 @@ namespace GenericMessagingPlugin.Services.Repositories.Messages
                 {
                     // The signature is checked again on every read, so a file changed after
                     // download no longer contributes messages.
-                    var response = File.ReadAllText(GetPathToDigestFiles() + "\\" + digestName);
+                    var response = File.ReadAllText(Path.Combine(GetPathToDigestFiles(), digestName));
                     var cmsMessageDigest = response.FromJson<CmsMessageDigest>();
                     
                     if (JwtHelper.IsJsonSigned(cmsMessageDigest.Payload.Metadata.Token, cmsMessageDigest.Payload.Issuer, cmsMessageDigest.Payload.Audience, config.CloudConfiguration.MessagePublicKey))
@@ -400,14 +399,14 @@ namespace GenericMessagingPlugin.Services.Repositories.Messages
         {
             // Per-user folder under local application data; the Digest and config paths are built
             // from it.
-            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), @"Evritra\ImController\PluginData\", "GenericMessagingPlugin", "Msgs");
+            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Evritra", "ImController", "PluginData", "GenericMessagingPlugin", "Msgs");
         }
 
         private static string GetPathToTemp()
         {
             // %temp% is expanded from the current process environment, so the folder follows the
             // running user.
-            return Path.Combine(Environment.ExpandEnvironmentVariables(@"%temp%\MessagingPlugin\"), "temp");
+            return Path.Combine(Path.GetTempPath(), "MessagingPlugin", "temp");
         }
 
         public static string GetPathToTempDigestFiles()

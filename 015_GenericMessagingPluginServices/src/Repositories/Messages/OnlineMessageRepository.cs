@@ -4,9 +4,7 @@
  */
 using GenericMessagingPlugin.Model;
 using GenericMessagingPlugin.Services.Repositories.Messages;
-using GenericMessagingPlugin.Services.Repositories.MessageStatus;
 using Evritra.Modern.ImController.ImClient;
-using Evritra.Modern.Utilities.Services.Wrappers.Device;
 
 namespace GenericMessagingPlugin.Services.Repositories.Messages
 {

@@ -20,7 +20,6 @@ using GenericMessagingPlugin.Services.Repositories.Config;
 using GenericMessagingPlugin.Shared;
 using Evritra.Messaging.Desktop.Agent;
 using Evritra.Modern.ImController.ImClient;
-using Evritra.Modern.Notifications.Utility;
 using Evritra.Modern.Utilities.Patterns.Ioc;
 using Evritra.Modern.Utilities.Services.Logging;
 using Evritra.Modern.Utilities.Services.Wrappers.Network;

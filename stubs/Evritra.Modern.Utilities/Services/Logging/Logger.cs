@@ -75,6 +75,12 @@ namespace Evritra.Modern.Utilities.Services.Logging
             Write(LogSeverity.Error, message + Environment.NewLine + exception);
         }
 
+        /// <summary>The form that callers use with the named argument logMessage.</summary>
+        public static void Log(Exception exception, string logMessage, LogSeverity severity = LogSeverity.Error)
+        {
+            Write(severity, logMessage + Environment.NewLine + exception);
+        }
+
         public static void Log(Exception exception, string format, params object[] args)
         {
             Write(LogSeverity.Error, Format(format, args) + Environment.NewLine + exception);

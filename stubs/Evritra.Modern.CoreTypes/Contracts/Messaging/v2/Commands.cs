@@ -1,4 +1,6 @@
 // Stand-in for the maker's core types: the command parameters and results of the messaging contract (Messaging.v2).
+using System.Collections.Generic;
+
 namespace Evritra.Modern.CoreTypes.Contracts.Messaging.v2.Commands
 {
     public enum Result
@@ -6,7 +8,8 @@ namespace Evritra.Modern.CoreTypes.Contracts.Messaging.v2.Commands
         Success,
         Failed,
         Fail = Failed,
-        UnexpectedInput
+        UnexpectedInput,
+        Exception
     }
 
     public class MessageRequestResult
@@ -21,6 +24,24 @@ namespace Evritra.Modern.CoreTypes.Contracts.Messaging.v2.Commands
         public string Id { get; set; }
         public string AssociatedApp { get; set; }
         public string RequestingComponent { get; set; }
+
+        /// <summary>A message file to queue in place of a stored message.</summary>
+        public string FileLocation { get; set; }
+
+        /// <summary>Substitutions for the message's text (key, value).</summary>
+        public List<MessageResource> Resources { get; set; }
+    }
+
+    public class MessageResource
+    {
+        public string Key { get; set; }
+        public string Value { get; set; }
+    }
+
+    /// <summary>What the OS hands back when a toast or one of its buttons is clicked: its launch arguments (a query string).</summary>
+    public class NotificationInvokedDetailsRequest
+    {
+        public string arguments { get; set; }
     }
 
     /// <summary>A click on a notification: its id, the plug-in it is meant for and the button's arguments.</summary>

@@ -15,5 +15,19 @@ namespace Evritra.Modern.CoreTypes.Contracts.Messaging.v2
         public string CommandNameReceiveMessageAction => "Receive-MessageAction";
 
         public string DataTypeMessageRequestResult => "MessageRequestResult";
+
+        /// <summary>An app's messaging preferences per category (parameter: MessagingPreferenceGetRequest).</summary>
+        public string CommandNameGetMessagingPreference => "Get-MessagingPreference";
+
+        public string DataTypeMessagingPreferenceGetResponse => "MessagingPreferenceGetResponse";
+
+        /// <summary>Sets an app's messaging preferences per category (parameter: MessagingPreferenceSetRequest).</summary>
+        public string CommandNameSetMessagingPreference => "Set-MessagingPreference";
+
+        /// <summary>A toast or pop-up of the messaging plug-in was clicked (parameter: NotificationInvokedDetailsRequest).</summary>
+        public string CommandNameNotificationInvoked => "Notification-Invoked";
+
+        /// <summary>The recommendations pop-up reports its status (parameter: "param?choice=...&amp;userchoice=...").</summary>
+        public string CommandNameSLRecsUIStatus => "Set-SLRecsUIStatus";
     }
 }
