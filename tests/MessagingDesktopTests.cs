@@ -124,6 +124,25 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void Job2_TheUsersCloseOfAnOfferReachesSLRecsWithItsPage()
+        {
+            Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(@"Software\Evritra\ImController\PluginData\GenericMessagingPlugin\SLRecs", false);
+            OpenWindowsWith(() => Manager.SLRecsSetResult(Manager.GetSLRecsNextMessage().Id, new DesktopResult { DesktopDisplayResult = DesktopDisplayResult.Closed, EventPlugin = "ElbeDex", EventParamForPlugin = "OfferDeclined.2" }));
+            try
+            {
+                var message = new Message { Id = Guid.NewGuid(), Title = "Vantage.SLRecs", MessageType = "SLRecsMessage", TemplateData = "{\"FriendlyName\":\"Vantage.SLRecs\"}" };
+
+                Assert.Equal(DisplayResult.DisplayedAndDismissed, DesktopPopupAgent.GetInstance().DisplayMessageAsync(message, CancellationToken.None).Result);
+                Assert.Equal("OfferDeclined", SLRecs.SLSApiAgent.Read("UIResult"));
+                Assert.Equal("2", SLRecs.SLSApiAgent.Read("UIResultPage"));
+            }
+            finally
+            {
+                Manager.WindowOpener = null;
+            }
+        }
+
+        [Fact]
         public void Job3_TheUiReadsTheSharedMachineInformationOnceForAllWindows()
         {
             var path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"Evritra\ImController\shared", "MachineInformation.xml");

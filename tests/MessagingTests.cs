@@ -134,7 +134,8 @@ namespace Backend.Tests
             Assert.True(Recorded(SLRecsNoVantage, TransactionType.Closed));
             var slRecs = Assert.IsType<SLRecsMessage>(handed.Single());
             Assert.Equal("Vantage.SLRecs.OnePageNoVantage", slRecs.FriendlyName);
-            Assert.Equal("OfferAccepted.1", slRecs.PageOneOptionList.First().EventParamForPlugin);
+            Assert.Equal("Recommended for you", slRecs.PageTwo.Header);
+            Assert.Equal("OfferAccepted.1", slRecs.PageTwoOptionList.First().EventParamForPlugin);
             MessageManager.GetInstance().WindowOpener = null;
         }
 

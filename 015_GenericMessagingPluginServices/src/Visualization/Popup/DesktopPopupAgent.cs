@@ -7,12 +7,14 @@ using GenericMessagingPlugin.Shared;
 using Evritra.Messaging.Desktop.Agent.Model;
 using Evritra.Messaging.Desktop.Agent.Services;
 using Evritra.Modern.Utilities.Services.Logging;
+using SLRecs;
 
 namespace GenericMessagingPlugin.Visualization.Popup
 {
     /// <summary>
     /// Shows desktop and recommendations (SLRecs) messages in the desktop UI through the desktop agent's
-    /// MessageManager, waits for the UI's result, and tells the plug-in a used button names.
+    /// MessageManager, waits for the UI's result, and tells the plug-in a used button names; the user's close or
+    /// button of an SLRecs offer also goes to 019 (its "close" choice, with the result's parameter).
     /// </summary>
     public class DesktopPopupAgent : INotificationDisplayAgent
     {
@@ -41,6 +43,8 @@ namespace GenericMessagingPlugin.Visualization.Popup
                 Logger.Log(Logger.LogSeverity.Info, $"DesktopPopupAgent: message {message.Id} ended as {result.DesktopDisplayResult}");
                 if (result.DesktopDisplayResult == DesktopDisplayResult.TimedOut)
                     lifetime.RaiseSystemTimeOut();
+                if (isSLRecs && (result.DesktopDisplayResult == DesktopDisplayResult.Closed || result.DesktopDisplayResult == DesktopDisplayResult.Clicked))
+                    new SLRecsNotificationResponder().ReceiveNotification(SLRecsConstants.CloseChoice, result.EventParamForPlugin);
                 await MessageTemplate.NotifyPluginAsync(result.EventPlugin, message.Id.ToString(), result.EventParamForPlugin).ConfigureAwait(false);
                 switch (result.DesktopDisplayResult)
                 {
