@@ -220,3 +220,48 @@ DWORD PowerRestoreIndividualDefaultPowerScheme(const GUID *guid)
     scheme->count = 0;
     return save();
 }
+
+/* Suspend and resume notifications (caller: the gaming plug-ins' start path): a registration is a handle the
+   caller gives back to unregister; this machine is not suspended under the host, so the callback is never called. */
+typedef struct { void *callback, *context; } SubscribeParameters;
+
+DWORD PowerRegisterSuspendResumeNotification(DWORD flags, SubscribeParameters *recipient, void **registration)
+{
+    const DWORD DEVICE_NOTIFY_CALLBACK = 2;
+    if (flags != DEVICE_NOTIFY_CALLBACK || !recipient || !recipient->callback || !registration)
+        return INVALID_PARAMETER;
+    *registration = malloc(sizeof(SubscribeParameters));
+    memcpy(*registration, recipient, sizeof(SubscribeParameters));
+    return OK;
+}
+
+DWORD PowerUnregisterSuspendResumeNotification(void *registration)
+{
+    free(registration);
+    return registration ? OK : INVALID_PARAMETER;
+}
+
+/* What the machine's power management can do (SYSTEM_POWER_CAPABILITIES): sleep states from /sys/power/state
+   (S3 "mem", S4 "disk") and modern standby (AoAc) from /sys/power/mem_sleep offering "s2idle" only. */
+uint8_t GetPwrCapabilities(uint8_t *capabilities)
+{
+    char states[128] = { 0 }, sleep[128] = { 0 };
+    FILE *file = fopen("/sys/power/state", "r");
+    if (file) {
+        if (!fgets(states, sizeof states, file))
+            states[0] = 0;
+        fclose(file);
+    }
+    file = fopen("/sys/power/mem_sleep", "r");
+    if (file) {
+        if (!fgets(sleep, sizeof sleep, file))
+            sleep[0] = 0;
+        fclose(file);
+    }
+    memset(capabilities, 0, 76);
+    capabilities[0] = 1;                              /* PowerButtonPresent */
+    capabilities[5] = strstr(states, "mem") != NULL;  /* SystemS3 */
+    capabilities[6] = strstr(states, "disk") != NULL; /* SystemS4 */
+    capabilities[18] = strstr(sleep, "s2idle") != NULL && strstr(sleep, "deep") == NULL; /* AoAc */
+    return 1;
+}

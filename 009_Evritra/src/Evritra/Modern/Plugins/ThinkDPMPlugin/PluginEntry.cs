@@ -4,7 +4,6 @@ using Evritra.Modern.Contracts.PowerProfile;
 using Evritra.Modern.CoreTypes.Events.Registry;
 using Evritra.Modern.CoreTypes.Events.WindowMessage;
 using Evritra.Modern.ImController.ImClient.Plugin;
-using Evritra.Modern.Utilities.Extension;
 using Evritra.Modern.Utilities.Services.Logging;
 using System.Threading;
 

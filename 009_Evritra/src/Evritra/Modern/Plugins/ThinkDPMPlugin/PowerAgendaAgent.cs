@@ -121,12 +121,53 @@ namespace Evritra.Modern.Plugins.ThinkDPMPlugin
 			return PowerAgendaAgent._instance;
 		}
 
+		/// <summary>
+		/// Runs the agenda whose value (its ID) changed under HKLM\SOFTWARE\Evritra\DPMPlugin\Scheduler, unless it is
+		/// disabled or a program of the exception list runs. "End" restores what the agenda's start replaced; any other
+		/// value starts it: it keeps the state to restore (value "ID_Restore") and applies its Param.
+		/// </summary>
+		public void ExecuteAgenda(string valueName)
+		{
+			PowerAgenda agenda;
+			if (valueName == null || !PowerAgendaTaskSerializer.GetAgendaDict().TryGetValue(valueName, out agenda))
+			{
+				return;
+			}
+			if (agenda.Enabled == PowerAgendaStatusType.Disabled || !agenda.AgendaAction.HasValue || this.IsExceptionExist())
+			{
+				Logger.Log(Logger.LogSeverity.Informational, string.Concat("Power agenda ", valueName, " is not run"));
+				return;
+			}
+			PowerAgendaActionType action = agenda.AgendaAction.Value;
+			string param = agenda.Param;
+			if (this.GetRegistryData(valueName) == "End")
+			{
+				param = this.GetRegistryData(string.Concat(valueName, "_Restore"));
+			}
+			else
+			{
+				this.SetRegistryData(string.Concat(valueName, "_Restore"), this.GetPowerAgendaTaskRestoreParam(action));
+			}
+			if (string.IsNullOrEmpty(param))
+			{
+				return;
+			}
+			if (action == PowerAgendaActionType.SwitchToPowerPlan)
+			{
+				PowerPlanAgent.getInstance().SetActivePowerPlan(param);
+			}
+			else if (action == PowerAgendaActionType.SetToBrightnessLevel)
+			{
+				PowerPlanAgent.getInstance().SetBrightness(Convert.ToInt32(param));
+			}
+		}
+
 		public List<PowerAgenda> GetAgendaList()
 		{
 			PowerAgendaActionType? agendaAction;
 			PowerAgendaTaskList powerAgendaTaskList = PowerAgendaTaskSerializer.DeSerializer();
 			List<PowerAgenda> powerAgendas = new List<PowerAgenda>();
-			PowerAgenda[] taskList = powerAgendaTaskList.TaskList;
+			PowerAgenda[] taskList = powerAgendaTaskList?.TaskList ?? new PowerAgenda[0];
 			for (int i = 0; i < (int)taskList.Length; i++)
 			{
 				PowerAgenda powerAgenda = taskList[i];

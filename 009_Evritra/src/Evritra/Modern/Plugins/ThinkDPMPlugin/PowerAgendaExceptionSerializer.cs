@@ -12,13 +12,12 @@ namespace Evritra.Modern.Plugins.ThinkDPMPlugin
 		{
 			try
 			{
-				string directory = String.Format(@"{0}\{1}\", @"C:\ProgramData\Evritra\ImController\SystemPluginData\ThinkDPMPlugin", "PowerAgenda");
+				string file = PowerAgendaTaskSerializer.AgendaFile("DPMPlugIn_Exceptions.xml");
+				string directory = Path.GetDirectoryName(file);
 				if (!Directory.Exists(directory))
 				{
 					Directory.CreateDirectory(directory);
 				}
-				string file = String.Format(@"{0}\{1}\{2}", @"C:\ProgramData\Evritra\ImController\SystemPluginData\ThinkDPMPlugin", "PowerAgenda",
-					"DPMPlugIn_Exceptions.xml");
 				
 				if (File.Exists(file))
 					File.Delete(file);//Delete this file first,else old data is still exist
@@ -39,8 +38,7 @@ namespace Evritra.Modern.Plugins.ThinkDPMPlugin
 			Evritra.Modern.Contracts.PowerProfile.PowerAgendaException list = new Evritra.Modern.Contracts.PowerProfile.PowerAgendaException();
 			try
 			{
-				string path = String.Format(@"{0}\{1}\{2}", @"C:\ProgramData\Evritra\ImController\SystemPluginData\ThinkDPMPlugin", "PowerAgenda",
-					"DPMPlugIn_Exceptions.xml");
+				string path = PowerAgendaTaskSerializer.AgendaFile("DPMPlugIn_Exceptions.xml");
 				FileStream reader = new FileStream(path, FileMode.Open, FileAccess.Read);
 				XmlSerializer xs = new XmlSerializer(typeof(Evritra.Modern.Contracts.PowerProfile.PowerAgendaException));
 				var buf = xs.Deserialize(reader) as Evritra.Modern.Contracts.PowerProfile.PowerAgendaException;

@@ -10,18 +10,22 @@ namespace Evritra.Modern.Plugins.ThinkDPMPlugin
 {
 	public class PowerAgendaTaskSerializer
 	{
+		/// <summary>A file of the plug-in's PowerAgenda folder under CommonApplicationData (C:\ProgramData on Windows).</summary>
+		internal static string AgendaFile(string name)
+		{
+			return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Evritra", "ImController", "SystemPluginData", "ThinkDPMPlugin", "PowerAgenda", name);
+		}
 		
 		public static void Serializer(Evritra.Modern.Contracts.PowerProfile.PowerAgendaTaskList agendas)
 		{
 			try
 			{
-				string directory = String.Format(@"{0}\{1}\", @"C:\ProgramData\Evritra\ImController\SystemPluginData\ThinkDPMPlugin", "PowerAgenda");
+				string file = AgendaFile("DPMPlugIn_PowerAgendas.xml");
+				string directory = Path.GetDirectoryName(file);
 				if (!Directory.Exists(directory))
 				{
 					Directory.CreateDirectory(directory);
 				}
-				string file = String.Format(@"{0}\{1}\{2}", @"C:\ProgramData\Evritra\ImController\SystemPluginData\ThinkDPMPlugin", "PowerAgenda",
-					"DPMPlugIn_PowerAgendas.xml");
 				if (File.Exists(file))
 					File.Delete(file);//Delete this file first,else old data is still exist
 				FileStream writer = new FileStream(file, FileMode.OpenOrCreate, FileAccess.ReadWrite);
@@ -40,8 +44,7 @@ namespace Evritra.Modern.Plugins.ThinkDPMPlugin
 			Evritra.Modern.Contracts.PowerProfile.PowerAgendaTaskList list;
 			try
 			{
-				string path = String.Format(@"{0}\{1}\{2}", @"C:\ProgramData\Evritra\ImController\SystemPluginData\ThinkDPMPlugin", "PowerAgenda",
-					"DPMPlugIn_PowerAgendas.xml");
+				string path = AgendaFile("DPMPlugIn_PowerAgendas.xml");
 				FileStream reader = new FileStream(path, FileMode.Open, FileAccess.Read);
 				XmlSerializer xs = new XmlSerializer(typeof(Evritra.Modern.Contracts.PowerProfile.PowerAgendaTaskList));
 				var buf = xs.Deserialize(reader) as Evritra.Modern.Contracts.PowerProfile.PowerAgendaTaskList;

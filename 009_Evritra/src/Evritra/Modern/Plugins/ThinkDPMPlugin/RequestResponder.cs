@@ -130,7 +130,7 @@ namespace Evritra.Modern.Plugins.ThinkDPMPlugin
 
             Evritra.Modern.Contracts.PowerProfile.YesNoType yno = (_powerAgent.GetScreenLockBrightnessChangeSetting())
                 ? Evritra.Modern.Contracts.PowerProfile.YesNoType.Yes : Evritra.Modern.Contracts.PowerProfile.YesNoType.No;
-            resp.DBConLockEvent = yno;
+            resp.DbcOnLockEvent = yno;
 
             Evritra.Modern.Contracts.PowerProfile.PowerButtonActionType pwactionType = default(Evritra.Modern.Contracts.PowerProfile.PowerButtonActionType);
             Evritra.Modern.Contracts.PowerProfile.YesNoType standbyType = default(Evritra.Modern.Contracts.PowerProfile.YesNoType);
@@ -564,7 +564,7 @@ namespace Evritra.Modern.Plugins.ThinkDPMPlugin
                     gHddTimeout = (UInt32)Convert.ToInt32(strHddTimeout);
 
                     rKey.Close();
-                    Logger.Log(Logger.LogSeverity.Informational, "SessionChangeToLock, read the brightness:" + gBrightness.ToString() + ", HDD timeout:" + gHddTimeout.ToString() + "s.");
+                    Logger.Log(Logger.LogSeverity.Informational, "SessionChangeToUnlock, read the brightness:" + gBrightness.ToString() + ", HDD timeout:" + gHddTimeout.ToString() + "s.");
                 }
             }
             catch (Exception excp) 
@@ -578,7 +578,7 @@ namespace Evritra.Modern.Plugins.ThinkDPMPlugin
             // Restore HDD timeout
             _powerAgent.SetHddTimeout(gHddTimeout);
 
-            Logger.Log(Logger.LogSeverity.Informational, "SessionChangeToLock, restore the brightness:" + gBrightness.ToString() + ", HDD timeout:" + gHddTimeout.ToString() + "s.");
+            Logger.Log(Logger.LogSeverity.Informational, "SessionChangeToUnlock, restore the brightness:" + gBrightness.ToString() + ", HDD timeout:" + gHddTimeout.ToString() + "s.");
 
             return valRet;
         }

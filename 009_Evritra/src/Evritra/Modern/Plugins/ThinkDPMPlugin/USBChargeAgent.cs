@@ -10,7 +10,7 @@ namespace Evritra.Modern.Plugins.ThinkDPMPlugin
 
 		private static USBChargeAgent _instance;
 
-		private unsafe HINSTANCE__* hDLL;
+		private IntPtr hDLL;
 
 		private bool bUSBCharge;
 
