@@ -64,3 +64,54 @@ void *AddDllDirectory(const uint16_t *path) { return path ? (void *)1 : NULL; }
    closing a handle that the stand-ins gave out keeps nothing to free. */
 void *GetCurrentProcess(void) { return (void *)(intptr_t)-1; }
 int CloseHandle(void *handle) { return handle != NULL; }
+
+/* Power status (caller: 018's thermal controls): the AC line is online when a mains supply of this machine reports
+   online (/sys/class/power_supply/<name>/online with type "Mains"); a machine that reports no supply runs on AC. */
+#include <dirent.h>
+#include <stdio.h>
+
+typedef struct { uint8_t acLineStatus, batteryFlag, batteryLifePercent, systemStatusFlag; uint32_t lifeTime, fullLifeTime; } SystemPowerStatus;
+
+int GetSystemPowerStatus(SystemPowerStatus *status)
+{
+    DIR *supplies = opendir("/sys/class/power_supply");
+    struct dirent *entry;
+    int mains = 0, online = 0;
+    while (supplies && (entry = readdir(supplies))) {
+        char path[512], text[32] = { 0 };
+        snprintf(path, sizeof path, "/sys/class/power_supply/%s/type", entry->d_name);
+        FILE *file = fopen(path, "r");
+        int isMains = file && fgets(text, sizeof text, file) && !strncmp(text, "Mains", 5);
+        if (file)
+            fclose(file);
+        if (!isMains)
+            continue;
+        mains = 1;
+        snprintf(path, sizeof path, "/sys/class/power_supply/%s/online", entry->d_name);
+        file = fopen(path, "r");
+        online |= file && fgets(text, sizeof text, file) && text[0] == '1';
+        if (file)
+            fclose(file);
+    }
+    if (supplies)
+        closedir(supplies);
+    memset(status, 0, sizeof *status);
+    status->acLineStatus = !mains || online ? 1 : 0;
+    status->batteryFlag = 128; /* no battery known */
+    status->batteryLifePercent = 255;
+    status->lifeTime = status->fullLifeTime = 0xFFFFFFFFu;
+    return 1;
+}
+
+/* Module names (caller: 018's hotkey launcher; CharSet.Auto, so UTF-8 here): a module is loaded when the runtime
+   has loaded a library of that name; a short path is the path itself (Linux paths have no 8.3 form). */
+void *GetModuleHandle(const char *name) { return name ? dlopen(name, RTLD_NOW | RTLD_NOLOAD) : dlopen(NULL, RTLD_NOW); }
+
+uint32_t GetShortPathName(const char *path, char *shortPath, uint32_t size)
+{
+    uint32_t length = (uint32_t)strlen(path);
+    if (!shortPath || size <= length)
+        return length + 1;
+    memcpy(shortPath, path, length + 1);
+    return length;
+}

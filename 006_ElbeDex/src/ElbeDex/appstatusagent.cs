@@ -27,7 +27,7 @@ namespace ElbeDex
 
         public static string AppLocalData
         {
-            get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), @"Packages\windows.immersivecontrolpanel_cw5n1h2txyewy\LocalState\Indexed\Settings"); }
+            get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Packages", "windows.immersivecontrolpanel_cw5n1h2txyewy", "LocalState", "Indexed", "Settings"); }
         }
 
         public async Task ReactToAppStatusChangeAsync(AppStatus newStatus)

@@ -60,6 +60,7 @@ namespace ElbeDex.SecurityCenter.Services
                 }
                 McAfeeSdkNative.UnInitializeService();
             });
+            McAfeeThread.IsBackground = true;
             McAfeeThread.Start();
         }
 
@@ -109,7 +110,7 @@ namespace ElbeDex.SecurityCenter.Services
                     else
                     {
                         errorMessage = hr != HRESULT.S_OK ? $"CapabilityCheck failed with {hr}" : "CapabilityCheck false";
-                        Logger.Log(LogSeverity.Warning, $"Won't call ${requestType} API for {errorMessage}.");
+                        Logger.Log(LogSeverity.Warning, $"Won't call {requestType} API for {errorMessage}.");
                     }
                     break;
 
@@ -121,7 +122,7 @@ namespace ElbeDex.SecurityCenter.Services
                     else
                     {
                         errorMessage = hr != HRESULT.S_OK ? $"CapabilityCheck failed with {hr}" : "CapabilityCheck false";
-                        Logger.Log(LogSeverity.Warning, $"Won't call ${requestType} API for {errorMessage}.");
+                        Logger.Log(LogSeverity.Warning, $"Won't call {requestType} API for {errorMessage}.");
                     }
                     break;
 

@@ -206,7 +206,7 @@ namespace ElbeDex.SecurityCenter.Services.SecurityCenterProducts
 
             //Get dll file path
             string path = Assembly.GetExecutingAssembly().Location;
-            string dllPath = Path.GetDirectoryName(path) + "\\" + McAfeeSdkName;
+            string dllPath = Path.Combine(Path.GetDirectoryName(path), McAfeeSdkName);
             bool trusted = CVHelper.CheckIfTrusted(dllPath);
 
             sdkTrusted = trusted;
@@ -222,7 +222,7 @@ namespace ElbeDex.SecurityCenter.Services.SecurityCenterProducts
 
             DateTime start = DateTime.Now;
             string path = Assembly.GetExecutingAssembly().Location;
-            string dllPath = Path.GetDirectoryName(path) + "\\" + McAfeeSdkName;
+            string dllPath = Path.Combine(Path.GetDirectoryName(path), McAfeeSdkName);
             string shaStr = HashCalculator.GetSha256OfFile(dllPath);
             string expectSha = Environment.Is64BitOperatingSystem ? SdkX64FileHash256 : SdkX86FileHash256;
 

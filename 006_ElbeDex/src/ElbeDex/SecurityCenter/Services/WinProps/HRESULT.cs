@@ -1,13 +1,14 @@
 using System;
 using System.Runtime.InteropServices;
 
-namespace ElbeDex.SecurityCenter.Services.WinProps
+namespace ElbeDex.SecurityCenter.Utilities
 {
     [StructLayout(LayoutKind.Sequential)]
-    internal struct HRESULT
+    public struct HRESULT
     {
         public static HRESULT S_OK = new HRESULT(0);
         public static HRESULT S_FALSE = new HRESULT(1);
+        public static HRESULT E_FAIL = new HRESULT(0x80004005);
 
         public uint hr;
 
@@ -76,6 +77,10 @@ namespace ElbeDex.SecurityCenter.Services.WinProps
 
             return str;
         }
+
+        public static bool operator ==(HRESULT left, HRESULT right) => left.hr == right.hr;
+
+        public static bool operator !=(HRESULT left, HRESULT right) => left.hr != right.hr;
 
         #region Conversion Operators
 

@@ -33,12 +33,12 @@ namespace ElbeDex.SupportDocs.Services.ManualAgents
                     {
                         // Legacy think user guides use up to two letters exh es-mx,zh-hk, etc.
                         var thinkLanguageCode = GetThinkBrandLanguageCode(languageCode);
-                        var index = Path.Combine(Constants.UserManualDirectories.LegacyThinkLocation, "menu\\" + thinkLanguageCode + "\\EvritraUserGuide.xml");
-                        if (!File.Exists(index) && thinkLanguageCode.ToLower().Equals("pt-br"))
+                        var index = Path.Combine(Constants.UserManualDirectories.LegacyThinkLocation, "menu", thinkLanguageCode, "EvritraUserGuide.xml");
+                        if (!System.IO.File.Exists(index) && thinkLanguageCode.ToLower().Equals("pt-br"))
                         {
-                            index = Path.Combine(Constants.UserManualDirectories.LegacyThinkLocation, "menu\\pt\\EvritraUserGuide.xml");
+                            index = Path.Combine(Constants.UserManualDirectories.LegacyThinkLocation, "menu", "pt", "EvritraUserGuide.xml");
                         }
-                        var manualIndex = File.ReadAllText(index);
+                        var manualIndex = System.IO.File.ReadAllText(index);
 
                         if (!string.IsNullOrWhiteSpace(manualIndex))
                         {

@@ -5,6 +5,7 @@ using System.Net;
 using System.Threading.Tasks;
 using Evritra.Modern.Utilities.Services.Logging;
 using ElbeDex.AutoLaunch.Service;
+using UsageReminder.Services;
 using Newtonsoft.Json;
 
 namespace ElbeDex.SupportDocs.Services.ManualAgents
@@ -16,12 +17,15 @@ namespace ElbeDex.SupportDocs.Services.ManualAgents
         private const string ChinaHandbookLink = "https://support.vendor.example/wsi/htmls/handbooklist.aspx";
         private const string ClientIdName = "ClientID";
         private const string ClientIdValue = "YOUR_CLIENT_ID";
-        private const string ContentBaseUrl = "https://supportapi.vendor.example/v2.5/Content?";
+        private const string DefaultContentBaseUrl = "https://supportapi.vendor.example/v2.5/Content?";
+        private const string ContentBaseUrlSetting = "ElbeDex.SupportContentUrl";
         private const string UserGuideCatagory = "Installation and User Guide";
         private const string HtmlFileType = "HTML";
         private const string LanguageName = "Language";
 
         #endregion
+
+        private static string ContentBaseUrl => new NotificationSettingsAgent().GetSettings(ContentBaseUrlSetting) ?? DefaultContentBaseUrl;
 
         #region Method(s)
 

@@ -45,7 +45,7 @@ namespace ElbeDex.SupportDocs.Services.WarrantyAgents
                             if (documents == null)
                             {
                                 // Search known locations for the Warranty.xml file
-                                var warrantyFile = string.Format("{0}\\{1}", code, Constants.WarrantyLocations.WarrantyFileName);
+                                var warrantyFile = Path.Combine(code, Constants.WarrantyLocations.WarrantyFileName);
                                 foreach (var path in Constants.WarrantyLocations.AllWarrantyDirectories)
                                 {
                                     if (documents == null)

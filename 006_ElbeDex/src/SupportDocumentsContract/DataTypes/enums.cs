@@ -1,0 +1,15 @@
+namespace SupportDocumentsContract.DataTypes
+{
+    public enum RequestType
+    {
+        Help,
+        Warranty
+    }
+
+    public enum Result
+    {
+        Success,
+        Fail,
+        Warning
+    }
+}

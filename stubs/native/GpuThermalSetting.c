@@ -1,0 +1,32 @@
+/* Stand-in for GpuThermalSetting.dll, the graphics card's thermal setting (caller: 018's thermal controls), a device:
+   it keeps the thermal mode handed to it last (HandleRequest), in a file shared by every process
+   (GPUTHERMAL_STORE, else gputhermal.store beside this library). */
+#define _GNU_SOURCE
+#include <dlfcn.h>
+#include <stdio.h>
+#include <stdlib.h>
+#include <string.h>
+
+static const char *store_path(void)
+{
+    static char path[4096];
+    const char *fromEnvironment = getenv("GPUTHERMAL_STORE");
+    Dl_info info;
+    if (fromEnvironment)
+        return fromEnvironment;
+    dladdr((void *)store_path, &info);
+    snprintf(path, sizeof path - 20, "%s", info.dli_fname);
+    char *slash = strrchr(path, '/');
+    strcpy(slash ? slash + 1 : path, "gputhermal.store");
+    return path;
+}
+
+int HandleRequest(int mode)
+{
+    FILE *file = fopen(store_path(), "w");
+    if (!file)
+        return 0;
+    fprintf(file, "%d\n", mode);
+    fclose(file);
+    return 1;
+}

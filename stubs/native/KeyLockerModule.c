@@ -1,0 +1,87 @@
+/* Stand-in for KeyLockerModule.dll, the touchpad and Windows-key lock driver library (caller: 018's LockerAgent), a
+   device. Its state is kept in a file shared by every process (KEYLOCKER_STORE, else keylocker.store beside this
+   library): the locks the machine has (bit 0 touchpad, bit 1 Windows key), the locks on and the auto-lock switch.
+   SetLockStatus(1) locks every lock the machine has, SetLockStatus(0) unlocks them; as the driver does, each lock's
+   state is written to the registry (TouchpadStatusEvent, WinKeyStatusEvent). EventHandle takes the plug-in's events
+   (mouse change, resume, lock changes): with no device to re-arm here, it leaves the state as it is. */
+#define _GNU_SOURCE
+#include <pthread.h>
+#include <stdio.h>
+#include <stdlib.h>
+#include <string.h>
+#include "monoregistry.h"
+
+#define LOCKER_EVENTS "HKEY_LOCAL_MACHINE\\SOFTWARE\\Evritra\\ImController\\PluginData\\GamingPlugin\\Event\\KeyLockerPlugin\\"
+
+static struct { int supported, locked, autoStatus; } store;
+static pthread_mutex_t guard = PTHREAD_MUTEX_INITIALIZER; /* one load-change-save at a time */
+
+static const char *store_path(void)
+{
+    static char path[4096];
+    const char *fromEnvironment = getenv("KEYLOCKER_STORE");
+    Dl_info info;
+    if (fromEnvironment)
+        return fromEnvironment;
+    dladdr((void *)store_path, &info);
+    snprintf(path, sizeof path - 20, "%s", info.dli_fname);
+    char *slash = strrchr(path, '/');
+    strcpy(slash ? slash + 1 : path, "keylocker.store");
+    return path;
+}
+
+/* A new store: touchpad and Windows-key locks, both off. */
+static void load(void)
+{
+    FILE *file = fopen(store_path(), "rb");
+    int loaded = file && fread(&store, sizeof store, 1, file) == 1;
+    if (file)
+        fclose(file);
+    if (!loaded) {
+        memset(&store, 0, sizeof store);
+        store.supported = 3;
+    }
+}
+
+static int save(void)
+{
+    FILE *file = fopen(store_path(), "wb");
+    if (!file)
+        return 0;
+    fwrite(&store, sizeof store, 1, file);
+    fclose(file);
+    return 1;
+}
+
+int LoadRequest(void) { load(); return 1; }
+int UnloadRequest(void) { return 1; }
+void EventHandle(int event) { (void)event; }
+int IsSupportKeyLock(void) { load(); return store.supported; }
+int GetLockStatus(void) { load(); return store.locked; }
+int GetAutoStatus(void) { load(); return store.autoStatus; }
+
+int SetLockStatus(int status)
+{
+    pthread_mutex_lock(&guard);
+    load();
+    store.locked = status ? store.supported : 0;
+    int saved = save();
+    pthread_mutex_unlock(&guard);
+    if (!saved)
+        return 0;
+    if (store.supported & 1)
+        registry_set_dword(LOCKER_EVENTS "TouchpadStatusEvent", "TouchpadStatus", store.locked & 1);
+    if (store.supported & 2)
+        registry_set_dword(LOCKER_EVENTS "WinKeyStatusEvent", "WinKeyStatus", (store.locked >> 1) & 1);
+    return 1;
+}
+
+int SetAutoStatus(int status)
+{
+    pthread_mutex_lock(&guard);
+    load();
+    store.autoStatus = status ? 1 : 0;
+    int saved = save();
+    pthread_mutex_unlock(&guard);
+    return saved;
+}
