@@ -8,10 +8,7 @@ using System.Windows.Forms;
 using System.Threading.Tasks;
 using System.Collections.Generic;
 using Evritra.Modern.Utilities.Services.Logging;
-using Evritra.Modern.Contracts.Plugins;
-using Evritra.Modern.Contracts.SettingsManager;
 using Evritra.Modern.Contracts.GameDetect;
-using HardwareInfoFromWMI;
 using Evritra.Modern.Plugins.GamingUtilities;
 
 namespace Evritra.Modern.Plugins.NerveCenterSPlugin
@@ -72,7 +69,7 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
 
                 var assmbly = Assembly.GetExecutingAssembly();
                 var appVersion = assmbly.GetName().Version.ToString();
-                if (HardwareInfoFromWMI.HardwareInfoFromWMI.IsLiteGaming() == true)
+                if (HardwareInfoFromWMI.IsLiteGaming() == true)
                 {
                     GamingUtilities.RegistryHelper.GetInstance().SetRegistryData(Registry.LocalMachine,
                         @"SOFTWARE\WOW6432Node\Evritra\ImController\Applicability\Tags", "System.Profile.LiteGaming", appVersion);

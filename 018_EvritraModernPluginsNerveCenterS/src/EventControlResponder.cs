@@ -241,7 +241,7 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
             _controlManageInstance.HandleEvent(PluginControl.EventType.VangtageUninstall);
             BrokerResponseTask task = new BrokerResponseTask();
             task.IsComplete = true;
-            task.PercentageComplete = 100.0;
+            task.PercentageComplete = 100;
             task.KeepAliveMinutes = int.MaxValue;
             return Task.FromResult(task);
         }
@@ -260,7 +260,7 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
             _controlManageInstance.HandleEvent(PluginControl.EventType.VangtageInstall);
             BrokerResponseTask task = new BrokerResponseTask();
             task.IsComplete = true;
-            task.PercentageComplete = 100.0;
+            task.PercentageComplete = 100;
             task.KeepAliveMinutes = int.MaxValue;
             return Task.FromResult(task);
         }

@@ -1,9 +1,6 @@
 using System;
 using Evritra.Modern.Contracts;
-using Evritra.Modern.Contracts.FbnetFilter;
-using Evritra.Modern.Utilities.Extensions;
 using Evritra.Modern.Utilities.Services.Logging;
-using Modern.Common.Winapi;
 using Evritra.Modern.Plugins.GamingUtilities;
 using Evritra.Modern.Contracts.GameCommon;
 using Evritra.Modern.Contracts.GSync;
@@ -42,7 +39,7 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
             CapabilityType capability = CapabilityType.None;
             if (hardinfoWMI.IsSupportGSync())
             {
-                capability |= CapabilityType.GSync;
+                capability |= CapabilityType.GSyncfeature;
             }
             capabilityResponse.Capabilities = capability;
             return capabilityResponse;

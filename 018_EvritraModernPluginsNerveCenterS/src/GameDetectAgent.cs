@@ -3,7 +3,6 @@ using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using Evritra.Modern.Plugins.GamingUtilities;
-using Evritra.Modern.Utilities.Extensions;
 using Evritra.Modern.Utilities.Services.Logging;
 
 namespace Evritra.Modern.Plugins.NerveCenterSPlugin

@@ -5,8 +5,6 @@ using Evritra.Modern.Contracts;
 using Evritra.Modern.ImController.ImClient.Models;
 using Evritra.Modern.Utilities.Services;
 using Evritra.Modern.Utilities.Services.Logging;
-using Evritra.Modern.Utilities.Extensions;
-using Modern.Common.Winapi;
 using Microsoft.Win32.SafeHandles;
 
 namespace Evritra.Modern.Plugins.NerveCenterSPlugin

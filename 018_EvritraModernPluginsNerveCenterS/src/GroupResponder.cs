@@ -4,13 +4,11 @@ using System.Threading;
 using System.Threading.Tasks;
 using Evritra.Modern.Contracts;
 using Evritra.Modern.Contracts.GameCommon;
-using Evritra.Modern.Contracts.Install;
 using Evritra.Modern.ImController.ImClient.Models;
 using Evritra.Modern.Utilities.Services;
 
 using Evritra.Modern.Utilities.Services.Logging;
 using Evritra.Modern.Plugins.GamingUtilities;
-using Evritra.Modern.Utilities.Extensions;
 
 namespace Evritra.Modern.Plugins.NerveCenterSPlugin
 {
@@ -107,7 +105,7 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
             capabilityResponse.capabilityList = capabilityResponse.capabilityList.Union(capabilityResponseOverClock.capabilityList).ToList();
             if (capabilityResponseOverClock.Capabilities != CapabilityType.None || capabilityResponseOverClock.capabilityList.Count != 0)
             {
-                Evritra.Modern.Contracts.Install.GameCommonInfoResponse getstatus = _OverClock.GetXtuStatus();
+                Evritra.Modern.Contracts.OverClock.DriverStatus getstatus = _OverClock.GetXtuStatus();
 
                 foreach (var data in getstatus.GamingCommonListItem)
                 {
@@ -131,7 +129,7 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
             var capabilityLedSettings = _LedSettings.GetCapability();
             if ((capabilityLedSettings.StatusList != null) && (capabilityLedSettings.StatusList.Count() > 0))
             {
-                capabilityResponse.Capabilities |= CapabilityType.LightStrip;
+                capabilityResponse.Capabilities |= CapabilityType.LedSetfeature;
 
                 foreach (var data in capabilityLedSettings.StatusList)
                 {
@@ -163,7 +161,7 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
             if ((int)capabilityNetworkSettings.Capabilities == 65536)
             {
                 capabilityResponse.Capabilities |= capabilityNetworkSettings.Capabilities;
-                Evritra.Modern.Contracts.Install.GameCommonInfoResponse getstatus = _NetworkSettings.GetDriverStatus();
+                Evritra.Modern.Contracts.OverClock.DriverStatus getstatus = _NetworkSettings.GetDriverStatus();
 
                 foreach (var data in getstatus.GamingCommonListItem)
                 {
@@ -185,12 +183,12 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
             HardwareInfoFromWMI instanceForKeyBoardHotkey = new HardwareInfoFromWMI();
             if (instanceForKeyBoardHotkey.IsSupportLedSwitchButton())
             {
-                capabilityResponse.Capabilities |= CapabilityType.KeyboardHotkeyBinding;
+                capabilityResponse.Capabilities |= CapabilityType.LedSwithButtonfeature;
             }
 
             if (instanceForKeyBoardHotkey.IsSupportGameRecordButton())
             {
-                capabilityResponse.Capabilities |= CapabilityType.KeyBoardHotkeyStartRecording;
+                capabilityResponse.Capabilities |= CapabilityType.GameRecordButtonfeature;
             }
 
             var isSupportGsyncCap = _GSyncPlugin.IsSupportGSync();

@@ -274,7 +274,7 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
             {
                 foreach (ManagementObject mo in HardwareInfoFromWMI.GetWMIObj("SELECT * FROM EVRITRA_GAMEZONE_DATA"))
                 {
-                    SetObjectValue(mo, "SetGSyncStatus", "scancode", "Data", (int)status);
+                    SetObjectValue(mo, "SetGSyncStatus", "", "Data", (int)status);
                     return true;
                 }
             }
@@ -337,7 +337,7 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
             {
                 foreach (ManagementObject mo in HardwareInfoFromWMI.GetWMIObj("SELECT * FROM EVRITRA_GAMEZONE_DATA"))
                 {
-                    SetObjectValue(mo, "SetODStatus", "scancode", "Data", status ? 1 : 0); //int 0:disable 1:enable
+                    SetObjectValue(mo, "SetODStatus", "", "Data", status ? 1 : 0); //int 0:disable 1:enable
                     return true;
                 }
             }

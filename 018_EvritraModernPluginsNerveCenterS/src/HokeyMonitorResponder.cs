@@ -63,8 +63,8 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
 
             //for Add plug-ins to Deploy folder.
             string fileName = Assembly.GetExecutingAssembly().Location;
-            string appFolder1 = fileName.Substring(0, fileName.LastIndexOf('\\'));
-            string hokeyMonitorName = appFolder1 + "\\HotkeyMonitor.dll";
+            string appFolder1 = fileName.Substring(0, fileName.LastIndexOf(System.IO.Path.DirectorySeparatorChar));
+            string hokeyMonitorName = appFolder1 + System.IO.Path.DirectorySeparatorChar + "HotkeyMonitor.dll";
             string shortFileName = GetShortPath(hokeyMonitorName);
 
             string app = "\"c:\\windows\\system32\\rundll32.exe\"";

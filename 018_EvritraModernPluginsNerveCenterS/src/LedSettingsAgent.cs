@@ -1,9 +1,7 @@
 using Evritra.Modern.Contracts.GameCommon;
 using Evritra.Modern.Contracts.LedSet;
-using Evritra.Modern.Contracts.SoftwareMetadata;
 using Evritra.Modern.Plugins.GamingUtilities;
 using Evritra.Modern.Utilities.Services;
-using Evritra.Modern.Utilities.Services.IO;
 using Evritra.Modern.Utilities.Services.Logging;
 using Microsoft.Win32;
 using System;
@@ -199,8 +197,8 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
 
         public readonly EventResponseList m_LedProfileChangeEvent = new EventResponseList(
             "LedProfileChangeEvent",
-            ContractConstants.Get.DataTypeLedGetProfileIDResponse,
-            ContractConstants.Get.ContractVersion
+            Contracts.LedSet.ContractConstants.Get.DataTypeLedGetProfileIDResponse,
+            Contracts.LedSet.ContractConstants.Get.ContractVersion
             );
 
         public void TriggerLEDProfileChangeEvent()

@@ -2,7 +2,6 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using Evritra.Modern.ImController.ImClient.Models;
-using Evritra.Modern.ImController.ImClient.Models.Interfaces;
 using Evritra.Modern.Contracts.LedSet;
 using Evritra.Modern.Utilities.Services;
 using Evritra.Modern.Utilities.Services.Logging;

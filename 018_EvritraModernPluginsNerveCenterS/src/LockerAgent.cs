@@ -1,9 +1,7 @@
 using Evritra.Modern.CoreTypes;
 using Evritra.Modern.Plugins.GamingUtilities;
 using Evritra.Modern.ImController.ImClient.Models;
-using Evritra.Modern.ImController.ImClient.Models.Interfaces;
 using Evritra.Modern.Contracts.GameCommon;
-using Evritra.Modern.Contracts.Gaming;
 using Evritra.Modern.Utilities.Services;
 using Evritra.Modern.Utilities.Services.Logging;
 using System;
@@ -80,11 +78,11 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
                 CapabilityType capabilityType = (CapabilityType)0;
                 if ((m_IsSupportLock & 0x01) == 0x01)
                 {
-                    capabilityType |= CapabilityType.AntiMisoperationTouchpad;
+                    capabilityType |= CapabilityType.Touchpadlockfeature;
                 }
                 if ((m_IsSupportLock & 0x02) == 0x02)
                 {
-                    capabilityType |= CapabilityType.WindowKeyLockSwitch;
+                    capabilityType |= CapabilityType.WinKeyLockfeature;
                 }
 
                 // Set the capability registry  
@@ -112,10 +110,10 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
         }
 
 
-        public AutoStatusInformation GetAutoButtonStatus()
+        public CommonAutoStatusInformation GetAutoButtonStatus()
         {
             int nStatus = GetAutoStatus();
-            return new AutoStatusInformation()
+            return new CommonAutoStatusInformation()
             {
                 IsStart = nStatus == 1 ? "On" : "Off"
             };

@@ -32,7 +32,7 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
         {
             ContractResponse contractResponse = null;
             int value = 0x00;
-            var AutoStatusInformation = Serializer.Deserialize<Evritra.Modern.Contracts.Locker.AutoStatusInformation>(request.Command.Parameter);
+            var AutoStatusInformation = Serializer.Deserialize<CommonAutoStatusInformation>(request.Command.Parameter);
             if (String.Equals(AutoStatusInformation.IsStart, "On", StringComparison.CurrentCultureIgnoreCase))
             {
                 value = 0x01;

@@ -129,17 +129,17 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
                 CapabilityResponse capabilityResponse = new CapabilityResponse();
                 if (GetCapabilityMethod() == 1)
                 {
-                    capabilityResponse.Capabilities = CapabilityType.GamingNetworkBoost;
+                    capabilityResponse.Capabilities = CapabilityType.NetworkEnhancefeature;
                 }
                 return capabilityResponse;
             }
         }
 
-        public Contracts.NetworkBoost.DriverStatus GetDriverStatus()
+        public Contracts.OverClock.DriverStatus GetDriverStatus()
         {
             lock (g_functionlockObj)
             {
-                Contracts.NetworkBoost.DriverStatus driverStatus = new Contracts.NetworkBoost.DriverStatus();
+                Contracts.OverClock.DriverStatus driverStatus = new Contracts.OverClock.DriverStatus();
                 int ret = GetDrvierStatusMethod();
 
                 List<GamingCommonListItem> gamingCommonListItemList = new List<GamingCommonListItem>();

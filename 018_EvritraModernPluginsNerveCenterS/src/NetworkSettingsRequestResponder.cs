@@ -38,7 +38,7 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
             ContractResponse response = null;
 
             CapabilityResponse ret = _NetworkSettings.GetCapability();
-            if ((int)ret.Capabilities == (int)Capabilities.NetworkBoostInstalled)
+            if (ret.Capabilities == CapabilityType.NetworkEnhancefeature)
             {
                 _NetworkSettings.InitDriver();
             }
@@ -84,7 +84,7 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
         {
             ContractResponse response = null;
 
-            DriverStatus ret = _NetworkSettings.GetDriverStatus();
+            Contracts.OverClock.DriverStatus ret = _NetworkSettings.GetDriverStatus();
 
             string data = Serializer.Serialize(ret);
 

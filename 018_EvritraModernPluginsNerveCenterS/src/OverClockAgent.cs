@@ -1,5 +1,4 @@
 using Evritra.Modern.Contracts.GameCommon;
-using Evritra.Modern.Contracts.LegionMachineSetting;
 using Evritra.Modern.Contracts.OverClock;
 using Evritra.Modern.ImController.ImClient.Models;
 using Evritra.Modern.Plugins.GamingUtilities;
@@ -82,7 +81,7 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
                 return cap;
             }
             cap = (Evritra.Modern.Contracts.GameCommon.CapabilityResponse)(m_methodCapability.Invoke(m_Helperobj, new object[] { info }));
-            m_isSupportMemOC = (((LmsCapabilityFlags)cap.Capabilities&LmsCapabilityFlags.MemoryOC) == LmsCapabilityFlags.MemoryOC);
+            m_isSupportMemOC = ((cap.Capabilities & CapabilityType.MemOCfeature) == CapabilityType.MemOCfeature);
             return cap;
         }
 

@@ -7,11 +7,9 @@
  * either the GameCommon or the OverClock constants, matching the payload type. Turning auto mode
  * on also switches overclocking off when a registry value shows it active.
  */
-using Evritra.Modern.Contracts.Gaming;
 using Evritra.Modern.ImController.EventLogging;
 using Evritra.Modern.ImController.ImClient;
 using Evritra.Modern.ImController.ImClient.Models;
-using Evritra.Modern.ImController.BrokerPluginHost;
 using Evritra.Modern.Utilities.Services;
 using System;
 using System.Management;
@@ -25,7 +23,6 @@ using Microsoft.Win32;
 using Evritra.Modern.Plugins.GamingUtilities;
 using Evritra.Modern.Utilities.Services.Logging;
 using Evritra.Modern.Contracts.GameCommon;
-using Evritra.Modern.Contracts.LCC;
 using System.Net.Sockets;
 
 namespace Evritra.Modern.Plugins.NerveCenterSPlugin

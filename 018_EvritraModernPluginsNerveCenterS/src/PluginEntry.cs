@@ -5,24 +5,18 @@ using System.Threading;
 using Evritra.Modern.ImController.ImClient.Plugin;
 using Evritra.Modern.CoreTypes.Events.AppMonitor;
 using Evritra.Modern.CoreTypes.Events.SystemEvent;
-using Evritra.Modern.Contracts.ACPIEvent;
 using Evritra.Modern.CoreTypes.Events.WindowMessage;
-using Evritra.Modern.Contracts.CPUFanProtect;
 using Evritra.Modern.Contracts.GameDetect;
 using Evritra.Modern.Contracts.GSync;
 using Evritra.Modern.Contracts.OverDrive;
 using Evritra.Modern.Contracts.FanCooling;
-using Evritra.Modern.Contracts.HeatMap;
 using Evritra.Modern.Contracts.Locker;
 using Evritra.Modern.Contracts.OverClock;
-using Evritra.Modern.Contracts.UserAnalytics;
 using Evritra.Modern.Utilities.Services.Logging;
 using Evritra.Modern.Plugins.GamingUtilities;
 using System.ServiceProcess;
-using Evritra.Modern.Contracts.VisibilityCenter;
 using Evritra.Modern.Contracts.LedSet;
 using Microsoft.Win32;
-using Evritra.Modern.CoreTypes.Hotkeys;
 using Evritra.ImController.EventLogging.EventManager;
 using Evritra.Modern.CoreTypes.Contracts.Messaging.v2;
 using Evritra.Modern.Contracts;
@@ -80,6 +74,8 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
                                                          _overclockrequestResponder.OverClockRegisterOCStatusChangeEventAsync);
             _commandMapper.RegisterRequestCommandHandler(Evritra.Modern.Contracts.OverClock.ContractConstants.Get.ContractName, Evritra.Modern.Contracts.OverClock.ContractConstants.Get.CommandNameSetMemOCStatus,
                                                          _overclockrequestResponder.OverClockSetMemOCStatusAsync);
+            _commandMapper.RegisterRequestCommandHandler(Evritra.Modern.Contracts.OverClock.ContractConstants.Get.ContractName, Evritra.Modern.Contracts.OverClock.ContractConstants.Get.CommandNameGetMemOCStatus,
+                                                         _overclockrequestResponder.OverClockGetMemOCStatusAsync);
             _commandMapper.RegisterRequestCommandHandler(Evritra.Modern.Contracts.OverClock.ContractConstants.Get.ContractName, Evritra.Modern.Contracts.OverClock.ContractConstants.Get.CommandNameGetAutoStatus,
                                                          _overclockrequestResponder.GetAutoStatusAsync);
             _commandMapper.RegisterRequestCommandHandler(Evritra.Modern.Contracts.OverClock.ContractConstants.Get.ContractName, Evritra.Modern.Contracts.OverClock.ContractConstants.Get.CommandNameSetAutoStatus,
@@ -125,6 +121,16 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
                                                          _lockerrequestResponder.SetAutoStatusAsync);
             _commandMapper.RegisterRequestCommandHandler(Evritra.Modern.Contracts.Locker.ContractConstants.Get.ContractName, Evritra.Modern.Contracts.Locker.ContractConstants.Get.CommandNameRegLockerChangeEvent,
                                                          _lockerrequestResponder.RegisterLockerStatusChangeEventAsync);
+            _commandMapper.RegisterRequestCommandHandler(Evritra.Modern.Contracts.Locker.ContractConstants.Get.ContractName, Evritra.Modern.Contracts.Locker.ContractConstants.Get.CommandNameLockAllKey,
+                                                         _lockerrequestResponder.LockAllKeyAsync);
+            _commandMapper.RegisterRequestCommandHandler(Evritra.Modern.Contracts.Locker.ContractConstants.Get.ContractName, Evritra.Modern.Contracts.Locker.ContractConstants.Get.CommandNameUnLockAllKey,
+                                                         _lockerrequestResponder.UnLockAllKeyAsync);
+            _commandMapper.RegisterRequestCommandHandler(Evritra.Modern.Contracts.GameDetect.ContractConstants.Get.ContractName, Evritra.Modern.Contracts.GameDetect.ContractConstants.Get.CommandNameGetCapability,
+                                                         _gamedetectrequestResponder.GameDetectGetCapabilityAsync);
+            _commandMapper.RegisterRequestCommandHandler(Evritra.Modern.Contracts.GameDetect.ContractConstants.Get.ContractName, Evritra.Modern.Contracts.GameDetect.ContractConstants.Get.CommandNameGetRunningGamelist,
+                                                         _gamedetectrequestResponder.GameDetectGetRunningGamelistAsync);
+            _commandMapper.RegisterRequestCommandHandler(Evritra.Modern.Contracts.GameDetect.ContractConstants.Get.ContractName, Evritra.Modern.Contracts.GameDetect.ContractConstants.Get.CommandNameSetGameDetectState,
+                                                         _gamedetectrequestResponder.GameDetectSetGameDetectStateAsync);
             _commandMapper.RegisterRequestCommandHandler(Evritra.Modern.Contracts.LedSet.ContractConstants.Get.ContractName, Evritra.Modern.Contracts.LedSet.ContractConstants.Get.CommandNameGetCapability,
                                                      _ledrequestResponder.LedSettingsGetCapabilityAsync);
             _commandMapper.RegisterRequestCommandHandler(Evritra.Modern.Contracts.LedSet.ContractConstants.Get.ContractName, Evritra.Modern.Contracts.LedSet.ContractConstants.Get.CommandNameGetCapabilityByWMI,
@@ -166,6 +172,12 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
             _commandMapper.RegisterEventHandler(WindowMessageEventConstants.Get.WindowMessageEventMonitorName,
                                                 WindowMessageEventConstants.Get.WindowMessagePowerTriggerName,
                                                 _eventcontrolResponder.OnPowerChangeEvent);
+            _commandMapper.RegisterEventHandler(WindowMessageEventConstants.Get.WindowMessageEventMonitorName,
+                                                WindowMessageEventConstants.Get.WindowMessageDeviceTriggerName,
+                                                _eventcontrolResponder.OnDeviceChanged);
+            _commandMapper.RegisterEventHandler(WindowMessageEventConstants.Get.WindowMessageEventMonitorName,
+                                                WindowMessageEventConstants.Get.WindowMessageSessionTriggerName,
+                                                _eventcontrolResponder.OnSessionChanged);
 
             _commandMapper.RegisterRequestCommandHandler(Evritra.Modern.Contracts.GSync.ContractConstants.Get.ContractName, Evritra.Modern.Contracts.GSync.ContractConstants.Get.CommandNameGetGSyncStatus,
                                                         _gsyncrequestResponder.GSyncGetStatusAsync);
@@ -303,7 +315,7 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
                 mReg.SetRegistryIfNotExist(Microsoft.Win32.Registry.LocalMachine, @"SOFTWARE\Evritra\ImController\PluginData\GamingPlugin\Data\MagicYKeyPlugin", @"type", 0);
                 mReg.SetRegistryIfNotExist(Microsoft.Win32.Registry.CurrentUser, @"SOFTWARE\Evritra\ImController\PluginData\GamingPlugin\Setting", @"MacroApplyStatus", "on");
                 mReg.SetRegistryIfNotExist(Microsoft.Win32.Registry.CurrentUser, @"SOFTWARE\Evritra\ImController\PluginData\GamingPlugin\Setting", @"DataCollection", 1);
-                mReg.SetRegistryIfNotExist(Microsoft.Win32.Registry.LocalMachine, @"SOFTWARE\Evritra\ImController\PluginData\GamingPlugin\Event\Common\ACDCModeChangeEvent", @"ACDCMode", Evritra.Modern.Contracts.GameDetect.ACDC_STATE.AC_MODE);
+                mReg.SetRegistryIfNotExist(Microsoft.Win32.Registry.LocalMachine, @"SOFTWARE\Evritra\ImController\PluginData\GamingPlugin\Event\Common\ACDCModeChangeEvent", @"ACDCMode", (int)Evritra.Modern.Contracts.GameDetect.ACDC_STATE.AC_MODE);
                 mReg.SetRegistryIfNotExist(Microsoft.Win32.Registry.CurrentUser, @"SOFTWARE\Evritra\ImController\PluginData\GamingPlugin\Setting", @"OptimizerStatus", "off");
                 mReg.SetRegistryIfNotExist(Microsoft.Win32.Registry.CurrentUser, @"SOFTWARE\Evritra\ImController\PluginData\GamingPlugin\Setting", @"NetworkBoostStatus", "off");
 

@@ -7,9 +7,7 @@ using Evritra.Modern.Utilities.Services.Logging;
 using Evritra.Modern.CoreTypes.Contracts.Messaging.v2;
 using Evritra.Modern.CoreTypes.Contracts.Messaging.v2.Commands;
 using Evritra.Modern.Plugins.GamingToast;
-using Evritra.Modern.Utilities.Services.System;
 using Microsoft.Win32;
-using Evritra.Modern.Plugins.GamingToast.ToastManager;
 using Evritra.Modern.Contracts.QuickSetting;
 
 namespace Evritra.Modern.Plugins.NerveCenterSPlugin

@@ -12,6 +12,8 @@ namespace System.Management
 
     public class EventArrivedEventArgs : EventArgs
     {
+        /// <summary>The event's instance (its properties), for events of a class (see WmiEvents).</summary>
+        public ManagementBaseObject NewEvent { get; internal set; }
     }
 
     public class WqlEventQuery
@@ -36,16 +38,25 @@ namespace System.Management
             _query = query;
         }
 
+        public ManagementEventWatcher(ManagementScope scope, WqlEventQuery query) : this(query)
+        {
+        }
+
+        internal void Deliver(EventArrivedEventArgs e) => EventArrived?.Invoke(this, e);
+
         public event EventArrivedEventHandler EventArrived;
 
         public void Start()
         {
+            if (WmiEvents.Subscribe(this, _query.QueryString))
+                return;
             _lastValue = ReadValue();
             _timer = new Timer(_ => Poll(), null, PollMilliseconds, PollMilliseconds);
         }
 
         public void Stop()
         {
+            WmiEvents.Unsubscribe(this);
             _timer?.Dispose();
             _timer = null;
         }

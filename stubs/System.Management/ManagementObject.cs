@@ -32,6 +32,11 @@ namespace System.Management
         internal ManagementObject(string className, IDictionary<string, object> values) : base(className, values)
         {
         }
+
+        /// <summary>An empty set of in-parameters for a method of the class (see WmiMethods).</summary>
+        public ManagementBaseObject GetMethodParameters(string methodName) => new ManagementBaseObject("__PARAMETERS", new Dictionary<string, object>());
+
+        public ManagementBaseObject InvokeMethod(string methodName, ManagementBaseObject inParameters, InvokeMethodOptions options) => WmiMethods.Invoke(ClassName, methodName, inParameters);
     }
 
     public class PropertyData

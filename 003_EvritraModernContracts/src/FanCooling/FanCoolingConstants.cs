@@ -6,7 +6,14 @@ namespace Evritra.Modern.Contracts.FanCooling
         Quiet = 1,
         Balance = 2,
         Intelligence = 2,
-        Performance = 3
+        Performance = 3,
+
+        // The names the system plug-in (thermal mode 3 and 4) uses for the same values: NA is "no mode"
+        // (a power plan that maps to none), Smart the quiet mode, GAMING the intelligent mode.
+        Notfound = Unknown,
+        NA = Unknown,
+        Smart = Quiet,
+        GAMING = Intelligence
     }
 
     public enum IntelligenceStatus
@@ -23,6 +30,14 @@ namespace Evritra.Modern.Contracts.FanCooling
         FnQTrigger = 2,
         GameTrigger = 3,
         PowerPlanTrigger = 4,
+
+        // The names the system plug-in uses for the same callers: the plug-in itself, the app (its UI),
+        // a forced change on game start and a power plan change.
+        PLUGIN = Unknown,
+        APP = UserTrigger,
+        SetByUI = UserTrigger,
+        FORCE = GameTrigger,
+        POWERCHANGE = PowerPlanTrigger,
     }
 
     public static class FanString

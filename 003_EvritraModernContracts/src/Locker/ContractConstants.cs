@@ -20,6 +20,8 @@ namespace Evritra.Modern.Contracts.Locker
 						CommandNameGetAutoStatus = @"Get-AutoStatus",
 						CommandNameSetAutoStatus = @"Set-AutoStatus",
 						CommandNameRegLockerChangeEvent = @"Reg-LockerChangeEvent",
+						CommandNameLockAllKey = @"Set-LockAllKey",
+						CommandNameUnLockAllKey = @"Set-UnLockAllKey",
 						DataTypeKeyLockInformation = @"KeyLockInformation",
 						DataTypeAutoStatusInformation = @"CommonAutoStatusInformation"
 					};
@@ -35,6 +37,8 @@ namespace Evritra.Modern.Contracts.Locker
 		public string CommandNameGetAutoStatus { get; private set; }
 		public string CommandNameSetAutoStatus { get; private set; }
 		public string CommandNameRegLockerChangeEvent { get; private set; }
+		public string CommandNameLockAllKey { get; private set; }
+		public string CommandNameUnLockAllKey { get; private set; }
 		public string DataTypeKeyLockInformation { get; private set; }
 		public string DataTypeAutoStatusInformation { get; private set; }
 	}

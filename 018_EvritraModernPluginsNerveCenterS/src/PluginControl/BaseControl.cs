@@ -6,6 +6,7 @@ using Evritra.Modern.Utilities.Services;
 using Evritra.Modern.ImController.ImClient.Models;
 using System.Collections.Generic;
 using Evritra.Modern.Contracts.GameCommon;
+using Evritra.Modern.Plugins.GamingUtilities;
 using ContractConstants = Evritra.Modern.Contracts.GameCommon.ContractConstants;
 using Result = Evritra.Modern.CoreTypes.Contracts.Messaging.v2.Commands.Result;
 
@@ -97,7 +98,7 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin.PluginControl
             {
                 Id = notificationId,
                 AssociatedApp = ContractConstants.Get.AssociatedApp,
-                RequestingComponent = ContractConstants.Get.PelsaVex
+                RequestingComponent = ContractConstants.Get.EvritraGamingSystemPlugin
             };
 
             var requestTask = AsyncCall.callPluginFuncAsync(

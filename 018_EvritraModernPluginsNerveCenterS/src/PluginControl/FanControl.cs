@@ -9,7 +9,6 @@ using System.Management;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using Evritra.Modern.ImController.ImClient.Models;
-using Result = Evritra.Modern.Contracts.GameCommon.Result;
 
 namespace Evritra.Modern.Plugins.NerveCenterSPlugin.PluginControl
 {

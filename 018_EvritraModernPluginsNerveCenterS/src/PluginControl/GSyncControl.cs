@@ -20,7 +20,7 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin.PluginControl
             try
             {
                 var request = GSyncAgent.GetInstance().IsSupportGSync();
-                bool isSupport = ((request.Capabilities & Contracts.GameCommon.Capability.GSync) == Contracts.GameCommon.Capability.GSync) ? true : false;
+                bool isSupport = ((request.Capabilities & Contracts.GameCommon.CapabilityType.GSyncfeature) == Contracts.GameCommon.CapabilityType.GSyncfeature) ? true : false;
 
                 System.Threading.Tasks.Task.Run(
                     () =>

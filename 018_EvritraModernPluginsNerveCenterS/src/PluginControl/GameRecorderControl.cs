@@ -3,6 +3,7 @@ using Evritra.Modern.Utilities.Services.Logging;
 using System;
 using Evritra.Modern.Contracts.GameRecorder;
 using Evritra.Modern.Contracts.GameCommon;
+using Evritra.Modern.Plugins.GamingUtilities;
 using ContractConstants = Evritra.Modern.Contracts.GameRecorder.ContractConstants;
 
 namespace Evritra.Modern.Plugins.NerveCenterSPlugin.PluginControl

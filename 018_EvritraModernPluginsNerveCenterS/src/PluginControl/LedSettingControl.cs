@@ -130,7 +130,7 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin.PluginControl
                     int laVal = 0;
                     if (RegistryHelper.GetInstance().GetRegistryInt(Registry.LocalMachine,
                         @"SOFTWARE\Evritra\ImController\PluginData\GamingPlugin\Data" +
-                        @"\LedSettingsPlugin\Brightness", "LedBrightnessLevel", out laVal))
+                        @"\LedSettingsPlugin\Brightness", "LedBrightnessLevel", ref laVal))
                     {
                         Log(LogSeverity.Info, "led SystemResume brightness {0}", laVal);
                         LedBrightnessRequestCS ledbrightnessrequest = new LedBrightnessRequestCS
@@ -270,7 +270,7 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin.PluginControl
             int lpID = 0;
             RegistryHelper.GetInstance().GetRegistryInt(Registry.LocalMachine,
                 @"SOFTWARE\Evritra\ImController\PluginData\GamingPlugin\Data" +
-                @"\LedSettingsPlugin\Profile", "LedProfileID", out lpID);
+                @"\LedSettingsPlugin\Profile", "LedProfileID", ref lpID);
             if (3 == lpID)
             {
                 msg = string.Format(@"""name"":""Lighting""" + @", ""value"":""off"""); 

@@ -1,19 +1,11 @@
 namespace Evritra.Modern.Plugins.NerveCenterSPlugin.PluginControl
 {
-    using Hotkey;
     using System;
     using System.Collections.Generic;
     using System.Management;
-    using System.Composition;
     using Microsoft.Win32;
-    using Contracts.Gaming.Hotkey;
     using Utilities.Services;
-    using System.ComponentModel.Composition.Hosting;
-    using System.ComponentModel.Composition;
-    using Utilities.PluginLoader;
     using Evritra.Modern.Plugins.GamingUtilities;
-    using GamingUtilities.Approval;
-    using Newtonsoft.Json;
 
     using static Utilities.Services.Logging.Logger;
 
@@ -36,8 +28,8 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin.PluginControl
         {
             try
             {
-                LockerCapabilityResponse response = LockerAgent.GetInstance().GetCapability();
-                if ((response.Capabilities & LockerCapability.f_Lock_Supported) == LockerCapability.f_Lock_Supported)
+                Contracts.GameCommon.CapabilityResponse response = LockerAgent.GetInstance().GetCapability();
+                if ((response.Capabilities & (Contracts.GameCommon.CapabilityType.Touchpadlockfeature | Contracts.GameCommon.CapabilityType.WinKeyLockfeature)) != 0)
                 {
                     return true;
                 }
@@ -108,7 +100,7 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin.PluginControl
             RegistryHelper regKey = RegistryHelper.GetInstance();
             regKey.GetRegistryInt(Registry.CurrentUser,
                          @"SOFTWARE\Evritra\ImController\PluginData\GamingPlugin\Data" +
-                         @"\AutoEnableSettings\AutoEnableKeyLock", "AutoEnableKeyLock", out isEnabledByDefault);
+                         @"\AutoEnableSettings\AutoEnableKeyLock", "AutoEnableKeyLock", ref isEnabledByDefault);
             if (isEnabledByDefault == 1)
             {
                 return "on";
@@ -127,7 +119,7 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin.PluginControl
 
                 int isEnabledByDefault = 0;
                 regKey.GetRegistryInt(Registry.CurrentUser, @"SOFTWARE\Evritra\ImController\PluginData\GamingPlugin\Data" +
-                    @"\AutoEnableSettings\AutoEnableKeyLock", "AutoEnableKeyLock", out isEnabledByDefault);
+                    @"\AutoEnableSettings\AutoEnableKeyLock", "AutoEnableKeyLock", ref isEnabledByDefault);
 
                 //bug#687 lock/unlock key with delay,so only check whether Touchpad lock is enabled.
                 if ((1 == isEnabledByDefault) || (OP_TYPE.Close == optype))

@@ -1,21 +1,15 @@
 namespace Evritra.Modern.Plugins.NerveCenterSPlugin.PluginControl
 {
-    using Hotkey;
     using System;
     using System.Management;
-    using System.Composition;
     using Microsoft.Win32;
-    using Contracts.Gaming.Hotkey;
     using Utilities.Services;
-    using System.ComponentModel.Composition.Hosting;
-    using System.ComponentModel.Composition;
-    using Utilities.PluginLoader;
     using GamingUtilities;
     using static Utilities.Services.Logging.Logger;
-    using ImClient.Models;
     using Contracts.MagicYKey;
     using System.Threading.Tasks;
     using System.Threading;
+    using ImController.ImClient.Models;
 
     class MagicYKeyControl : BaseControl
     {
@@ -40,7 +34,7 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin.PluginControl
 
                 Log(LogSeverity.Info, "MagicYKey keyboardtype={0}", keyType);
 
-                if (HardwareInfoFromWMI.MacroKeyType.none != keyType)
+                if (HardwareInfoFromWMI.MacroKeyType.unsupport != keyType)
                 {
                     regKey.SetRegistryData(Registry.LocalMachine,
                         @"SOFTWARE\Evritra\ImController\PluginData\GamingPlugin\Data" +
@@ -116,7 +110,7 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin.PluginControl
                 RequestType = string.Empty
             };
             Log(LogSeverity.Info, "MagicYKeyControl UserLogon call userplugin");
-            Utilities.AsyncCall.callPluginFuncAsync(contractRequest, Utilities.CallUserPluginType.KeyProcess).Wait();
+            AsyncCall.callPluginFuncAsync(contractRequest, CallUserPluginType.KeyProcess).Wait();
         }
         public static void CallDeleteMacroKeyFile()  //call uwp to delete Macrokey file 
         {
@@ -139,7 +133,7 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin.PluginControl
                 }
             };
 
-            Utilities.AsyncCall.callPluginFuncAsync(contractRequest, Utilities.CallUserPluginType.KeyProcess).Wait();
+            AsyncCall.callPluginFuncAsync(contractRequest, CallUserPluginType.KeyProcess).Wait();
         }
         public override bool HandleEvent(EventType evtype)
         {
@@ -181,7 +175,7 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin.PluginControl
                         RequestType = string.Empty
                     }
                 };
-                Utilities.AsyncCall.callPluginFuncAsync(contractRequest, Utilities.CallUserPluginType.KeyProcess).Wait();
+                AsyncCall.callPluginFuncAsync(contractRequest, CallUserPluginType.KeyProcess).Wait();
             }
 
             return true;

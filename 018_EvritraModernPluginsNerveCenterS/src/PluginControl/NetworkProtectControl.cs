@@ -122,13 +122,13 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin.PluginControl
         {
             try
             {
-                QuickSettingStatusResponse networkBoosstStatusResponse = QuickSettingAgent.GetInstance().GetStatus(new QuickSettingStatusRequest { FeatureName = "NetworkBoost" });
+                QuickSettingStatus networkBoosstStatusResponse = QuickSettingAgent.GetInstance().GetStatus(new QuickSettingStatusRequest { FeatureName = "NetworkBoost" });
                 if (networkBoosstStatusResponse.Status == 1)
                 {
                     // Feature on, don't show  
                     return false;
                 }
-                return ToastCondition.GameNotifyToast("SOFTWARE\\Evritra\\ImController\\PluginData\\GamingPlugin\\Toast\\NetworkBst", "OffAlarm", SendToastRequest, ContractConstants.Get.NotificationIDNetworkBoostOffAlarm);
+                return ToastCondition.GameNotifyToast("SOFTWARE\\Evritra\\ImController\\PluginData\\GamingPlugin\\Toast\\NetworkBst", "OffAlarm", SendToastRequest, Contracts.GameCommon.ContractConstants.Get.NotificationIDNetworkBoostOffAlarm);
             }
             catch (Exception e)
             {
@@ -140,12 +140,12 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin.PluginControl
         {
             try
             { 
-               QuickSettingStatusResponse networkBoosstStatusResponse = QuickSettingAgent.GetInstance().GetStatus(new QuickSettingStatusRequest { FeatureName = "NetworkBoost" });
+               QuickSettingStatus networkBoosstStatusResponse = QuickSettingAgent.GetInstance().GetStatus(new QuickSettingStatusRequest { FeatureName = "NetworkBoost" });
                 if (networkBoosstStatusResponse.Status != 1)
                 {
                     return false;
                 }
-                return ToastCondition.GameNotifyToast("SOFTWARE\\Evritra\\ImController\\PluginData\\GamingPlugin\\Toast\\NetworkBst", "FeatureTips", SendToastRequest, ContractConstants.Get.NotificationIDNetworkBoostTips);
+                return ToastCondition.GameNotifyToast("SOFTWARE\\Evritra\\ImController\\PluginData\\GamingPlugin\\Toast\\NetworkBst", "FeatureTips", SendToastRequest, Contracts.GameCommon.ContractConstants.Get.NotificationIDNetworkBoostTips);
             }
             catch (Exception e)
             {

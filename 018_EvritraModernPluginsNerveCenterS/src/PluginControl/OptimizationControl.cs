@@ -191,7 +191,7 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin.PluginControl
         {
             try
             {
-                QuickSettingStatusResponse optimazationStatusResponse = QuickSettingAgent.GetInstance().GetStatus(new QuickSettingStatusRequest { FeatureName = "AutoClose" });
+                QuickSettingStatus optimazationStatusResponse = QuickSettingAgent.GetInstance().GetStatus(new QuickSettingStatusRequest { FeatureName = "AutoClose" });
                 if (optimazationStatusResponse.Status == 1)
                 {
                     // Feature on, don't show  
@@ -209,7 +209,7 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin.PluginControl
         {
             try
             {
-                QuickSettingStatusResponse optimazationStatusResponse = QuickSettingAgent.GetInstance().GetStatus(new QuickSettingStatusRequest { FeatureName = "AutoClose" });
+                QuickSettingStatus optimazationStatusResponse = QuickSettingAgent.GetInstance().GetStatus(new QuickSettingStatusRequest { FeatureName = "AutoClose" });
                 if (optimazationStatusResponse.Status != 1)
                 {
                     return false;

@@ -85,6 +85,11 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin.PluginControl
             return "OverClockControl";
         }
 
+        public override OP_TYPE getStatus()
+        {
+            return OP_TYPE.None;
+        }
+
         public override void GetDataCollectionString(ref List<string> statusList)
         {
             String value = "";
@@ -211,7 +216,7 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin.PluginControl
                 OverClockAgent oca = OverClockAgent.GetInstance();
                 OverClockSetRequest request = new OverClockSetRequest { OCMode = (optype == OP_TYPE.Open ? true : false), Reason = "GameTrigger" };
 
-                OverClockSetResponse response = oca.SetOCStatus(request);
+                GamingZoneCommonResponse response = oca.SetOCStatus(request);
                 Boolean ret = response.Didsuccess == "Success";
 
                 return ret;

@@ -1,7 +1,6 @@
 using Evritra.Modern.Contracts.QuickSetting;
 using Evritra.Modern.Plugins.GamingUtilities;
 using Evritra.Modern.Utilities.Services.Logging;
-using Evritra.Modern.Utilities.Services.System;
 using Microsoft.Win32;
 using System;
 

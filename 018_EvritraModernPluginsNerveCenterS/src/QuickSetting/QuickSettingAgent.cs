@@ -1,6 +1,5 @@
 using Evritra.Modern.Contracts.GameCommon;
 using Evritra.Modern.Contracts.QuickSetting;
-using Evritra.Modern.Plugins.GamingToast.ToastManager;
 using Evritra.Modern.Plugins.GamingUtilities;
 using Evritra.Modern.Utilities.Services;
 using Evritra.Modern.Utilities.Services.Logging;

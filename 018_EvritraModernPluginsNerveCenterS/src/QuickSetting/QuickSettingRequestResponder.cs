@@ -5,7 +5,6 @@ using Evritra.Modern.ImController.ImClient.Models;
 using Evritra.Modern.Utilities.Services;
 using Evritra.Modern.Utilities.Services.Logging;
 using Evritra.Modern.CoreTypes.Contracts.Messaging.v2.Commands;
-using Evritra.Modern.Utilities.Services.System;
 using Evritra.Modern.CoreTypes.Contracts.Messaging.v2;
 using Evritra.Modern.Contracts.QuickSetting;
 

@@ -42,7 +42,7 @@ namespace Evritra.Modern.Plugins.GamingUtilities
             try
             {
                 UriBuilder uri = new UriBuilder(Assembly.GetExecutingAssembly().CodeBase);
-                return Path.GetDirectoryName(Uri.UnescapeDataString(uri.Path)) + "\\";
+                return Path.GetDirectoryName(Uri.UnescapeDataString(uri.Path)) + Path.DirectorySeparatorChar;
             }
             catch (Exception ex1)
             {
