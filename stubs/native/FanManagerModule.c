@@ -10,6 +10,7 @@
 #include <string.h>
 #include <wchar.h>
 #include "monoregistry.h"
+#include "store.h"
 
 #define PLUGIN_EVENTS "HKEY_LOCAL_MACHINE\\SOFTWARE\\Evritra\\ImController\\PluginData\\GamingPlugin\\Event\\FanManagerPlugin\\"
 #define GAMES 32
@@ -18,19 +19,7 @@ typedef struct { char path[260]; int submode; } Game;
 static struct { int version, modes, mode, submode, games; Game game[GAMES]; } store;
 static pthread_mutex_t guard = PTHREAD_MUTEX_INITIALIZER; /* one load-change-save at a time */
 
-static const char *store_path(void)
-{
-    static char path[4096];
-    const char *fromEnvironment = getenv("FANMANAGER_STORE");
-    Dl_info info;
-    if (fromEnvironment)
-        return fromEnvironment;
-    dladdr((void *)store_path, &info);
-    snprintf(path, sizeof path - 20, "%s", info.dli_fname);
-    char *slash = strrchr(path, '/');
-    strcpy(slash ? slash + 1 : path, "fanmanager.store");
-    return path;
-}
+static const char *store_path(void) { return store_file("FANMANAGER_STORE", "fanmanager.store"); }
 
 /* A new store: thermal mode version 2 with quiet, balance and performance (bits 1-3), in balance mode. */
 static void load(void)

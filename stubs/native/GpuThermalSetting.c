@@ -6,20 +6,9 @@
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
+#include "store.h"
 
-static const char *store_path(void)
-{
-    static char path[4096];
-    const char *fromEnvironment = getenv("GPUTHERMAL_STORE");
-    Dl_info info;
-    if (fromEnvironment)
-        return fromEnvironment;
-    dladdr((void *)store_path, &info);
-    snprintf(path, sizeof path - 20, "%s", info.dli_fname);
-    char *slash = strrchr(path, '/');
-    strcpy(slash ? slash + 1 : path, "gputhermal.store");
-    return path;
-}
+static const char *store_path(void) { return store_file("GPUTHERMAL_STORE", "gputhermal.store"); }
 
 int HandleRequest(int mode)
 {

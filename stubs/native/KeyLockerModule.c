@@ -10,25 +10,14 @@
 #include <stdlib.h>
 #include <string.h>
 #include "monoregistry.h"
+#include "store.h"
 
 #define LOCKER_EVENTS "HKEY_LOCAL_MACHINE\\SOFTWARE\\Evritra\\ImController\\PluginData\\GamingPlugin\\Event\\KeyLockerPlugin\\"
 
 static struct { int supported, locked, autoStatus; } store;
 static pthread_mutex_t guard = PTHREAD_MUTEX_INITIALIZER; /* one load-change-save at a time */
 
-static const char *store_path(void)
-{
-    static char path[4096];
-    const char *fromEnvironment = getenv("KEYLOCKER_STORE");
-    Dl_info info;
-    if (fromEnvironment)
-        return fromEnvironment;
-    dladdr((void *)store_path, &info);
-    snprintf(path, sizeof path - 20, "%s", info.dli_fname);
-    char *slash = strrchr(path, '/');
-    strcpy(slash ? slash + 1 : path, "keylocker.store");
-    return path;
-}
+static const char *store_path(void) { return store_file("KEYLOCKER_STORE", "keylocker.store"); }
 
 /* A new store: touchpad and Windows-key locks, both off. */
 static void load(void)

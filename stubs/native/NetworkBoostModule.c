@@ -12,6 +12,7 @@
 #include <string.h>
 #include <strings.h>
 #include <unistd.h>
+#include "store.h"
 
 #define PATHS 64
 #define NAME 260
@@ -21,19 +22,7 @@ typedef struct { uint16_t description[NAME]; uint16_t icon[ICON]; uint16_t path[
 typedef struct { uint16_t path[NAME]; } GamePath;
 static struct { int driver, count, boosted; char list[PATHS][NAME]; char games[PATHS][NAME]; } store;
 
-static const char *store_path(void)
-{
-    static char path[4096];
-    const char *fromEnvironment = getenv("NETWORKBOOST_STORE");
-    Dl_info info;
-    if (fromEnvironment)
-        return fromEnvironment;
-    dladdr((void *)store_path, &info);
-    snprintf(path, sizeof path - 20, "%s", info.dli_fname);
-    char *slash = strrchr(path, '/');
-    strcpy(slash ? slash + 1 : path, "networkboost.store");
-    return path;
-}
+static const char *store_path(void) { return store_file("NETWORKBOOST_STORE", "networkboost.store"); }
 
 static void load(void)
 {

@@ -9,20 +9,9 @@
 #include <stdio.h>
 #include <string.h>
 #include <stdlib.h>
+#include "store.h"
 
-static const char *store_path(void)
-{
-    static char path[4096];
-    const char *fromEnvironment = getenv("USBCHARGE_STORE");
-    Dl_info info;
-    if (fromEnvironment)
-        return fromEnvironment;
-    dladdr((void *)store_path, &info);
-    snprintf(path, sizeof path - 20, "%s", info.dli_fname);
-    char *slash = strrchr(path, '/');
-    strcpy(slash ? slash + 1 : path, "usbcharge.store");
-    return path;
-}
+static const char *store_path(void) { return store_file("USBCHARGE_STORE", "usbcharge.store"); }
 
 uint32_t GetUSBChargeMode(uint32_t *mode)
 {

@@ -9,6 +9,7 @@
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
+#include "store.h"
 
 typedef uint32_t DWORD;
 typedef struct { uint32_t d1; uint16_t d2, d3; uint8_t d4[8]; } GUID;
@@ -18,19 +19,7 @@ static struct { int count; GUID active; Scheme schemes[16]; } store;
 
 enum { OK = 0, NOT_FOUND = 2, ACCESS_DENIED = 5, NO_MEMORY = 8, INVALID_PARAMETER = 87, MORE_DATA = 234, NO_MORE_ITEMS = 259 };
 
-static const char *store_path(void)
-{
-    static char path[4096];
-    const char *fromEnvironment = getenv("POWRPROF_STORE");
-    Dl_info info;
-    if (fromEnvironment)
-        return fromEnvironment;
-    dladdr((void *)store_path, &info);
-    snprintf(path, sizeof path - 20, "%s", info.dli_fname);
-    char *slash = strrchr(path, '/');
-    strcpy(slash ? slash + 1 : path, "powrprof.store");
-    return path;
-}
+static const char *store_path(void) { return store_file("POWRPROF_STORE", "powrprof.store"); }
 
 static void add_scheme(const char *guid, const char *name)
 {
