@@ -39,7 +39,8 @@ namespace SLRecs
             if (!string.IsNullOrEmpty(choice))
                 new SLRecsNotificationResponder().ReceiveNotification(choice, values[SLRecsConstants.UserChoice]);
 
-            var displayed = UIDispayedHandle?.GetInvocationList().Cast<UIDisplayedHandler>().Select(h => h()).FirstOrDefault(d => d == true) ?? (UIDispayedHandle == null ? (bool?)null : false);
+            var handlers = UIDispayedHandle;
+            var displayed = handlers == null ? (bool?)null : handlers.GetInvocationList().Cast<UIDisplayedHandler>().Any(h => h() == true);
             return "uiDisplayed=" + (displayed?.ToString().ToLowerInvariant() ?? "unknown")
                 + "&shownPage=" + SLSApiAgent.Read("UIShownPage")
                 + "&result=" + SLSApiAgent.Read("UIResult")

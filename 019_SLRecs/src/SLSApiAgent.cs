@@ -2,6 +2,7 @@ namespace SLRecs
 {
     using System.Globalization;
     using Evritra.Modern.Utilities.Services.Logging;
+    using GenericMessagingPlugin.Utilities;
     using Microsoft.Win32;
     using SLSLib.Defines;
 
@@ -12,8 +13,6 @@ namespace SLRecs
     /// </summary>
     public static class SLSApiAgent
     {
-        private static string KeyPath => SLRecsConstants.PageNumberRegPath.Substring(SLRecsConstants.PageNumberRegPath.IndexOf('\\') + 1);
-
         public static void SetUIShown(uint page)
         {
             Write(key =>
@@ -41,13 +40,13 @@ namespace SLRecs
         /// <summary>A status value; null when none was reported.</summary>
         public static string Read(string name)
         {
-            using (var key = Registry.CurrentUser.OpenSubKey(KeyPath))
+            using (var key = RegistryWrapper.LocateKey(SLRecsConstants.PageNumberRegPath, false, false))
                 return key?.GetValue(name) as string;
         }
 
         private static void Write(System.Action<RegistryKey> write)
         {
-            using (var key = Registry.CurrentUser.CreateSubKey(KeyPath))
+            using (var key = RegistryWrapper.LocateKey(SLRecsConstants.PageNumberRegPath, true, true))
                 write(key);
             Logger.Log(Logger.LogSeverity.Info, "SLSApiAgent: offer status " + Read("UIShownPage") + "/" + Read("UIResult") + "/" + Read("Closed"));
         }

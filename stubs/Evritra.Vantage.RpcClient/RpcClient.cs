@@ -13,24 +13,18 @@ namespace Evritra.Vantage
     {
         public RpcClient(string endpointId)
         {
-            EndpointId = endpointId;
         }
-
-        public string EndpointId { get; }
 
         public string MakeRequest(string request, Func<string, bool> intermediateResponse, WaitHandle cancelEvent)
         {
             var envelope = Request.FromJson(request);
-            using (var cancellation = new CancellationTokenSource())
+            var answer = PluginBroker.Request(new ContractRequest(envelope.Contract, envelope.Command, envelope.Payload), null, CancellationToken.None);
+            return new Response
             {
-                var answer = PluginBroker.Request(new ContractRequest(envelope.Contract, envelope.Command, envelope.Payload), null, cancellation.Token);
-                return new Response
-                {
-                    ErrorCode = answer.Error?.ErrorCode ?? 0,
-                    ErrorDesc = answer.Error?.Message,
-                    Payload = answer.ContractResponse?.Response?.Data
-                }.ToJson();
-            }
+                ErrorCode = answer.Error?.ErrorCode ?? 0,
+                ErrorDesc = answer.Error?.Message,
+                Payload = answer.ContractResponse?.Response?.Data
+            }.ToJson();
         }
     }
 }

@@ -28,12 +28,12 @@ namespace GenericMessagingPlugin.Services.Repositories
 
         public bool RemoveFromSchedule(Guid messageId)
         {
-            return _store.Update(items => items.RemoveAll(i => i.MessageId == messageId) > 0);
+            return _store.Remove(i => i.MessageId == messageId);
         }
 
         public bool RemoveFromSchedule(int key)
         {
-            return _store.Update(items => items.RemoveAll(i => i.Key == key) > 0);
+            return _store.Remove(i => i.Key == key);
         }
 
         public IEnumerable<ScheduledItem> GetAllScheduled()

@@ -43,5 +43,22 @@ namespace GenericMessagingPlugin.Services.Repositories
                 return result;
             }
         }
+
+        /// <summary>Puts the item in the place of the items it replaces; true.</summary>
+        public bool Put(T item, Predicate<T> replaces)
+        {
+            return Update(items =>
+            {
+                items.RemoveAll(replaces);
+                items.Add(item);
+                return true;
+            });
+        }
+
+        /// <summary>Removes the matching items; true when there were any.</summary>
+        public bool Remove(Predicate<T> match)
+        {
+            return Update(items => items.RemoveAll(match) > 0);
+        }
     }
 }

@@ -7,8 +7,8 @@ using GenericMessagingPlugin.Services.Repositories;
 using GenericMessagingPlugin.Services.Repositories.Config;
 using GenericMessagingPlugin.Services.Repositories.Messages;
 using GenericMessagingPlugin.Services.Repositories.Transaction;
+using GenericMessagingPlugin.Utilities;
 using Evritra.Modern.Utilities.Patterns.Ioc;
-using Microsoft.Win32;
 
 namespace GenericMessagingPlugin.Shared
 {
@@ -41,7 +41,7 @@ namespace GenericMessagingPlugin.Shared
             {
                 if (_configured)
                     return;
-                Registry.CurrentUser.CreateSubKey(Constants.MessagingRegistryKey.Substring(Constants.MessagingRegistryKey.IndexOf('\\') + 1))?.Close();
+                RegistryWrapper.LocateKey(Constants.MessagingRegistryKey, true, true)?.Close();
                 var container = InstanceContainer.GetInstance();
                 container.Register<IConfigAgent>(() => ConfigAgent.GetInstance());
                 container.Register<IMessageRespository>(() => LocalMessageRespository.GetInstance());

@@ -25,8 +25,6 @@ namespace GenericMessagingPlugin.Shared
             return _instance;
         }
 
-        public int ManualCount => _manualCount;
-
         public void IncrementManual()
         {
             Interlocked.Increment(ref _manualCount);

@@ -21,17 +21,12 @@ namespace GenericMessagingPlugin.Services.Repositories.Messages
 
         public bool AddToInformation(MessageInformationItem item)
         {
-            return _store.Update(items =>
-            {
-                items.RemoveAll(i => i.MessageId == item.MessageId && i.Association == item.Association);
-                items.Add(item);
-                return true;
-            });
+            return _store.Put(item, i => i.MessageId == item.MessageId && i.Association == item.Association);
         }
 
         public bool RemoveInformation(Guid messageId, string association)
         {
-            return _store.Update(items => items.RemoveAll(i => i.MessageId == messageId && i.Association == association) > 0);
+            return _store.Remove(i => i.MessageId == messageId && i.Association == association);
         }
 
         public IEnumerable<MessageInformationItem> GetMessageInformation(Guid messageId, string association)

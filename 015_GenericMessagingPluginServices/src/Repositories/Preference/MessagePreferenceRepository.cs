@@ -20,12 +20,7 @@ namespace GenericMessagingPlugin.Services.Repositories.Preference
 
         public bool AddToPreference(PreferenceItem item)
         {
-            return _store.Update(items =>
-            {
-                items.RemoveAll(i => Same(i.AppID, item.AppID) && Same(i.Type, item.Type));
-                items.Add(item);
-                return true;
-            });
+            return _store.Put(item, i => Same(i.AppID, item.AppID) && Same(i.Type, item.Type));
         }
 
         public IEnumerable<PreferenceItem> GetAllPreferences() => _store.Read();
@@ -34,9 +29,9 @@ namespace GenericMessagingPlugin.Services.Repositories.Preference
 
         public IEnumerable<PreferenceItem> GetPreferencesByType(string type) => _store.Read().Where(i => Same(i.Type, type));
 
-        public bool RemoveFromPreferenceByApp(string appID) => _store.Update(items => items.RemoveAll(i => Same(i.AppID, appID)) > 0);
+        public bool RemoveFromPreferenceByApp(string appID) => _store.Remove(i => Same(i.AppID, appID));
 
-        public bool RemoveFromPreferenceByType(string type) => _store.Update(items => items.RemoveAll(i => Same(i.Type, type)) > 0);
+        public bool RemoveFromPreferenceByType(string type) => _store.Remove(i => Same(i.Type, type));
 
         private static bool Same(string left, string right) => string.Equals(left, right, StringComparison.OrdinalIgnoreCase);
     }

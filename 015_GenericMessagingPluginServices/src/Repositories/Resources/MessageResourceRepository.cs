@@ -19,12 +19,8 @@ namespace GenericMessagingPlugin.Services.Repositories.Resources
 
         public bool AddToResource(Guid messageId, ResourceType type, string key, string value)
         {
-            return _store.Update(items =>
-            {
-                items.RemoveAll(i => i.MessageId == messageId && i.Type == type && i.Key == key);
-                items.Add(new ResourceItem { MessageId = messageId, Type = type, Key = key, Value = value });
-                return true;
-            });
+            return _store.Put(new ResourceItem { MessageId = messageId, Type = type, Key = key, Value = value },
+                i => i.MessageId == messageId && i.Type == type && i.Key == key);
         }
 
         public IEnumerable<ResourceItem> GetResource(Guid messageId)

@@ -1,11 +1,10 @@
-using Microsoft.Win32;
+using GenericMessagingPlugin.Utilities;
 
 namespace GenericMessagingPlugin.Shared.SLRecs
 {
     /// <summary>The recommendations pop-up's page to open, kept in the registry (SLRecsConstants.PageNumberRegPath).</summary>
     public class SLRecsRegistry
     {
-        private static readonly string KeyPath = global::SLRecs.SLRecsConstants.PageNumberRegPath.Substring(global::SLRecs.SLRecsConstants.PageNumberRegPath.IndexOf('\\') + 1);
         private static readonly string ValueName = global::SLRecs.SLRecsConstants.PageNumberRegValueName;
         private static readonly SLRecsRegistry _instance = new SLRecsRegistry();
 
@@ -16,13 +15,13 @@ namespace GenericMessagingPlugin.Shared.SLRecs
 
         public string GetPageToLoad()
         {
-            using (var key = Registry.CurrentUser.OpenSubKey(KeyPath))
+            using (var key = RegistryWrapper.LocateKey(global::SLRecs.SLRecsConstants.PageNumberRegPath, false, false))
                 return key?.GetValue(ValueName) as string;
         }
 
         public void SetPageToLoad(string page)
         {
-            using (var key = Registry.CurrentUser.CreateSubKey(KeyPath))
+            using (var key = RegistryWrapper.LocateKey(global::SLRecs.SLRecsConstants.PageNumberRegPath, true, true))
                 key.SetValue(ValueName, page ?? string.Empty);
         }
     }
