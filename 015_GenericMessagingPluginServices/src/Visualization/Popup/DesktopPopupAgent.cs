@@ -37,6 +37,8 @@ namespace GenericMessagingPlugin.Visualization.Popup
 
             var lifetime = PluginLifetimeManager.GetInstance();
             lifetime.IncrementManual();
+            if (isSLRecs)
+                PluginLifetimeManager.HasSLRecsPopupInQueue = true;
             try
             {
                 var result = await MessageManager.GetInstance().DisplayAsync(desktopMessage, cancelToken).ConfigureAwait(false);
@@ -57,11 +59,18 @@ namespace GenericMessagingPlugin.Visualization.Popup
             }
             finally
             {
-                if (isSLRecs)
-                    PluginLifetimeManager.HasSLRecsPopupInQueue = false;
-                else
+                // 019 releases an offer's count itself (and clears the flag) when it is told how the offer ended
+                // (closed, timed out, failed); the count is released here only where it was not.
+                if (!isSLRecs)
+                {
                     PluginLifetimeManager.HasDesktopPopupInQueue = false;
-                lifetime.DecrementManual();
+                    lifetime.DecrementManual();
+                }
+                else if (PluginLifetimeManager.HasSLRecsPopupInQueue)
+                {
+                    PluginLifetimeManager.HasSLRecsPopupInQueue = false;
+                    lifetime.DecrementManual();
+                }
             }
         }
     }
