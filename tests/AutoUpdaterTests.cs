@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Threading;
 using AutoUpdaterDotNET;
 using AutoUpdaterExample;
 using Xunit;
@@ -41,10 +40,9 @@ namespace Backend.Tests
         {
             Upgrade("1.0.0.0").UpgradeAsync().Wait();
 
-            // The installer starts the extractor and returns: wait for the package's file in the installation path.
             var installed = Path.Combine(Installation, UpdateServer.PackedFile);
             var expected = File.ReadAllText(Path.Combine(work, UpdateServer.PackedFile));
-            for (var i = 0; i < 300 && !(File.Exists(installed) && File.ReadAllText(installed) == expected); i++) { Thread.Sleep(100); }
+            Program.WaitUntilUnpacked(installed, expected);
             Assert.Equal(expected, File.ReadAllText(installed));
         }
 

@@ -48,16 +48,25 @@ namespace AutoUpdaterExample
                 }
                 upgrade.UpgradeAsync().Wait();
             }
-            // The installer starts the extractor and returns: wait for the package's file in the installation path.
             var expected = File.ReadAllText(Path.Combine(work, UpdateServer.PackedFile));
-            for (var i = 0; i < 300 && !(File.Exists(installed) && File.ReadAllText(installed) == expected); i++) { Thread.Sleep(100); }
-            if (!File.Exists(installed) || File.ReadAllText(installed) != expected)
+            if (!WaitUntilUnpacked(installed, expected))
             {
                 Console.Error.WriteLine($"Not installed: {installed} was not unpacked.");
                 return 1;
             }
             Console.WriteLine($"Installed: {installed}: {expected}");
             return 0;
+        }
+
+        /// <summary>The installer starts the extractor and returns: waits (30 s at most) for the package's file in the installation path.</summary>
+        public static bool WaitUntilUnpacked(string installed, string expected)
+        {
+            for (var i = 0; i < 300; i++)
+            {
+                if (File.Exists(installed) && File.ReadAllText(installed) == expected) { return true; }
+                Thread.Sleep(100);
+            }
+            return false;
         }
     }
 

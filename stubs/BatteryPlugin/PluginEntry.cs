@@ -1,35 +1,17 @@
 // Stand-in for the host's battery information plug-in (a device). It serves the battery contract's Get command
-// with a BatteryInformationResponse read from its data: the XML file that BATTERY_DATA names, else batteries.xml
+// with its data, a BatteryInformationResponse: the XML file that BATTERY_DATA names, else batteries.xml
 // beside this assembly (no file: no battery).
 using System;
 using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
-using System.Xml.Serialization;
+using System.Xml.Linq;
 using Evritra.Modern.CoreTypes.Contracts.SystemInformation.BatteryInformation;
 using Evritra.Modern.ImController.ImClient.Models;
 using Evritra.Modern.ImController.ImClient.Plugin;
-using Evritra.Modern.Utilities.Services;
 
 namespace BatteryPlugin
 {
-    public class BatteryInformation
-    {
-        public string BatterySlotNumber { get; set; }
-        public string CycleCount { get; set; }
-        public string FullChargeCapacity { get; set; }
-        public string DesignCapacity { get; set; }
-        public string FirstUsedDate { get; set; }
-        public string ManufactureDate { get; set; }
-    }
-
-    public class BatteryInformationResponse
-    {
-        [XmlArray("BatteryList")]
-        [XmlArrayItem("BatteryInformation")]
-        public BatteryInformation[] BatteryInformationList { get; set; } = new BatteryInformation[0];
-    }
-
     public class PluginEntry : IPlugin
     {
         private readonly PluginEntryWrapper _wrapper;
@@ -56,14 +38,14 @@ namespace BatteryPlugin
             var path = Environment.GetEnvironmentVariable("BATTERY_DATA");
             if (string.IsNullOrEmpty(path))
                 path = Path.Combine(Path.GetDirectoryName(typeof(PluginEntry).Assembly.Location), "batteries.xml");
-            var batteries = File.Exists(path) ? Serializer.Deserialize<BatteryInformationResponse>(File.ReadAllText(path)) : new BatteryInformationResponse();
+            var batteries = File.Exists(path) ? XDocument.Load(path).Root.ToString(SaveOptions.DisableFormatting) : "<BatteryInformationResponse><BatteryList /></BatteryInformationResponse>";
             return Task.FromResult(new BrokerResponseTask
             {
                 IsComplete = true,
                 PercentageComplete = 100,
                 ContractResponse = new ContractResponse
                 {
-                    Response = new ResponseData { DataType = nameof(BatteryInformationResponse), Data = Serializer.Serialize(batteries) }
+                    Response = new ResponseData { DataType = "BatteryInformationResponse", Data = batteries }
                 }
             });
         }

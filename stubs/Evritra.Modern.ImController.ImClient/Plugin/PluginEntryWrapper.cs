@@ -92,13 +92,19 @@ namespace Evritra.Modern.ImController.ImClient.Plugin
 
         private static string Error(string message)
         {
-            return Serializer.Serialize(new BrokerResponseTask
+            return Serializer.Serialize(Failure(message));
+        }
+
+        /// <summary>The complete answer to a request that failed with this message (also the broker's).</summary>
+        internal static BrokerResponseTask Failure(string message)
+        {
+            return new BrokerResponseTask
             {
                 IsComplete = true,
                 PercentageComplete = 100,
                 StatusComment = message,
                 Error = new FailureData { ErrorCode = -1, Message = message }
-            });
+            };
         }
     }
 }

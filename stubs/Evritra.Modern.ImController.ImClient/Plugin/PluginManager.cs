@@ -18,18 +18,13 @@ namespace Evritra.Modern.ImController.ImClient.Plugin
             return _instance;
         }
 
-        public string PluginName { get; private set; }
-
-        public PluginEventPreference EventPreference { get; private set; }
-
+        // The host stand-in keeps each plug-in it loads for the whole run: it needs neither the name nor the preference.
         public void Setup(string pluginName)
         {
-            PluginName = pluginName;
         }
 
         public void SetEventPreference(PluginEventPreference preference)
         {
-            EventPreference = preference;
         }
     }
 }

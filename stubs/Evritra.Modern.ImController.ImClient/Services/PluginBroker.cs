@@ -1,6 +1,6 @@
 // Stand-in for the plug-in host: the broker that routes a contract request to the plug-in serving it.
 // The contract-to-assembly table is the manifest "plugins.manifest" (lines "<contract> <assembly file>"),
-// found through the PLUGIN_MANIFEST variable or beside the program; assemblies are loaded from its folder.
+// found beside the program (else beside this assembly); assemblies are loaded from its folder.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -18,13 +18,10 @@ namespace Evritra.Modern.ImController.ImClient.Services
         private static readonly Dictionary<string, IPlugin> _plugins = new Dictionary<string, IPlugin>(StringComparer.OrdinalIgnoreCase);
         private static readonly object _lock = new object();
 
-        public static string ManifestPath
+        private static string ManifestPath
         {
             get
             {
-                var fromEnvironment = Environment.GetEnvironmentVariable("PLUGIN_MANIFEST");
-                if (!string.IsNullOrEmpty(fromEnvironment))
-                    return fromEnvironment;
                 var beside = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "plugins.manifest");
                 return File.Exists(beside) ? beside : Path.Combine(Path.GetDirectoryName(typeof(PluginBroker).Assembly.Location), "plugins.manifest");
             }
@@ -69,10 +66,7 @@ namespace Evritra.Modern.ImController.ImClient.Services
             // A request naming its plug-in goes to that plug-in where the manifest lists the name ("<plug-in name> <assembly file>").
             var assembly = (string.IsNullOrEmpty(request.PluginName) ? null : FindAssembly(request.PluginName)) ?? FindAssembly(request.Name);
             if (assembly == null)
-            {
-                var message = "No plug-in serves contract " + request.Name;
-                return new BrokerResponseTask { IsComplete = true, PercentageComplete = 100, StatusComment = message, Error = new FailureData { ErrorCode = -1, Message = message } };
-            }
+                return PluginEntryWrapper.Failure("No plug-in serves contract " + request.Name);
             using (var cancel = new ManualResetEvent(false))
             using (cancellationToken.Register(() => cancel.Set()))
             {

@@ -21,12 +21,6 @@ namespace Evritra.Modern.Utilities.Patterns.Ioc
                 _registrations[typeof(T)] = new Lazy<object>(() => factory());
         }
 
-        public bool IsRegistered<T>()
-        {
-            lock (_registrations)
-                return _registrations.ContainsKey(typeof(T));
-        }
-
         public T Resolve<T>()
         {
             Lazy<object> registration;

@@ -60,22 +60,12 @@ namespace Evritra.Modern.Utilities.Services.Logging
             Setup(new Configuration { LogIdentifier = logIdentifier });
         }
 
-        public static void Log(LogSeverity severity, string message)
-        {
-            Write(severity, message);
-        }
-
         public static void Log(LogSeverity severity, string format, params object[] args)
         {
             Write(severity, Format(format, args));
         }
 
-        public static void Log(Exception exception, string message)
-        {
-            Write(LogSeverity.Error, message + Environment.NewLine + exception);
-        }
-
-        /// <summary>The form that callers use with the named argument logMessage.</summary>
+        /// <summary>Also the form that callers use with the named argument logMessage.</summary>
         public static void Log(Exception exception, string logMessage, LogSeverity severity = LogSeverity.Error)
         {
             Write(severity, logMessage + Environment.NewLine + exception);
