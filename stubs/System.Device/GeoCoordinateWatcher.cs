@@ -20,13 +20,10 @@ namespace System.Device.Location
 
     public class GeoPosition<T>
     {
-        public GeoPosition(DateTimeOffset timestamp, T position)
+        public GeoPosition(T position)
         {
-            Timestamp = timestamp;
             Location = position;
         }
-
-        public DateTimeOffset Timestamp { get; }
 
         public T Location { get; }
     }
@@ -54,7 +51,7 @@ namespace System.Device.Location
                 && double.TryParse(fields[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var longitude))
             {
                 PositionChanged?.Invoke(this, new GeoPositionChangedEventArgs<GeoCoordinate>(
-                    new GeoPosition<GeoCoordinate>(DateTimeOffset.Now, new GeoCoordinate(latitude, longitude))));
+                    new GeoPosition<GeoCoordinate>(new GeoCoordinate(latitude, longitude))));
             }
         }
 

@@ -17,33 +17,16 @@ namespace TaskScheduler
 
     public enum _TASK_LOGON_TYPE
     {
-        TASK_LOGON_NONE = 0,
-        TASK_LOGON_PASSWORD = 1,
-        TASK_LOGON_S4U = 2,
-        TASK_LOGON_INTERACTIVE_TOKEN = 3,
-        TASK_LOGON_GROUP = 4,
         TASK_LOGON_SERVICE_ACCOUNT = 5,
-    }
-
-    public interface IRegisteredTask
-    {
-        string Path { get; }
-        string Xml { get; }
     }
 
     public interface ITaskFolder
     {
-        IRegisteredTask RegisterTask(string Path, string XmlText, int flags, object UserId, object password, _TASK_LOGON_TYPE LogonType, object sddl);
+        void RegisterTask(string Path, string XmlText, int flags, object UserId, object password, _TASK_LOGON_TYPE LogonType, object sddl);
         void DeleteTask(string Name, int flags);
     }
 
-    public interface ITaskService
-    {
-        void Connect(object serverName, object user, object domain, object password);
-        ITaskFolder GetFolder(string Path);
-    }
-
-    public class TaskSchedulerClass : ITaskService
+    public class TaskSchedulerClass
     {
         private bool _connected;
 
@@ -79,7 +62,7 @@ namespace TaskScheduler
                 return System.IO.Path.Combine(root, relative);
             }
 
-            public IRegisteredTask RegisterTask(string Path, string XmlText, int flags, object UserId, object password, _TASK_LOGON_TYPE LogonType, object sddl)
+            public void RegisterTask(string Path, string XmlText, int flags, object UserId, object password, _TASK_LOGON_TYPE LogonType, object sddl)
             {
                 XDocument.Parse(XmlText);
                 var file = FullPath(Path);
@@ -93,7 +76,6 @@ namespace TaskScheduler
                     Directory.CreateDirectory(System.IO.Path.GetDirectoryName(file));
                     File.WriteAllText(file, XmlText);
                 }
-                return new RegisteredTask { Path = Path, Xml = XmlText };
             }
 
             public void DeleteTask(string Name, int flags)
@@ -103,12 +85,6 @@ namespace TaskScheduler
                     throw new FileNotFoundException("No such task", Name);
                 File.Delete(file);
             }
-        }
-
-        private class RegisteredTask : IRegisteredTask
-        {
-            public string Path { get; set; }
-            public string Xml { get; set; }
         }
     }
 }

@@ -1,20 +1,20 @@
 /* Stand-in for the touchpad vendor's driver API that 005's SynapticsAPI calls (SynCplSettings and the
    vendor probes): a plain device keeping the feature and property values set through SynCplSettings.
-   State lives in "SynCpl.state" beside this library, read on each call, so that every process sees it;
-   one line per value, "<group> <id> <value>" with the group named by its get command:
+   State lives in a file (SYNCPL_STORE, else SynCpl.state beside this library), read on each call, so that
+   every process sees it; one line per value, "<group> <id> <value>" with the group named by its get command:
      7 touchpad property, 9 trackpoint property, 12 feature (1 on, 0 off), 11 five-button probe (id 0),
      0 vendor (id 0: 1 Synaptics, 2 Elan, 0 no device).
    Lines written by hand describe the machine (layout, BIOS state, driver version); lines the driver writes
    end in " s" and are dropped by reset (cmd 5). Absent values come from the defaults below, else 0.
    Every set is kept, whether or not the caller asks to persist it. */
 #define _GNU_SOURCE
-#include <dlfcn.h>
 #include <limits.h>
 #include <pthread.h>
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
 #include <unistd.h>
+#include "store.h"
 
 enum { SCSE_OK = 0, SCSE_DEVICE_NOT_FOUND = 1, SCSE_NOT_SUPPORTED = 2 };
 
@@ -34,21 +34,13 @@ static Entry entries[512];
 static int count;
 static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
 
-static void path(char *out)
-{
-    Dl_info info;
-    dladdr((void *)path, &info);
-    strcpy(out, info.dli_fname);
-    char *slash = strrchr(out, '/');
-    strcpy(slash ? slash + 1 : out, "SynCpl.state");
-}
+static const char *store_path(void) { return store_file("SYNCPL_STORE", "SynCpl.state"); }
 
 static void load(void)
 {
-    char file[PATH_MAX], line[128], flag[8];
-    path(file);
+    char line[128], flag[8];
     count = 0;
-    FILE *f = fopen(file, "r");
+    FILE *f = fopen(store_path(), "r");
     if (!f)
         return;
     while (count < 512 && fgets(line, sizeof line, f))
@@ -69,8 +61,8 @@ static void load(void)
 /* Written aside and renamed, so that a reader in another process never sees half a file. */
 static void save(void)
 {
-    char file[PATH_MAX], temp[PATH_MAX + 8];
-    path(file);
+    const char *file = store_path();
+    char temp[PATH_MAX + 8];
     snprintf(temp, sizeof temp, "%s.%d", file, (int)getpid());
     FILE *f = fopen(temp, "w");
     if (!f)

@@ -1,37 +1,27 @@
 /* Stand-in for the Windows entry points of advapi32.dll that the parts' start and job paths call. */
 #include <stdint.h>
-#include <stdlib.h>
 
-/* Registry notification (caller: 004's start path). A key handle keeps the hive and the event that
-   RegNotifyChangeKeyValue asks to signal; the registry itself is Mono's managed store, which this library
-   does not see, so no change is ever signalled. */
+/* Registry notification (caller: 004's start path). A key handle is its hive; the registry itself is Mono's
+   managed store, which this library does not see, so no change is ever signalled. */
 
 #define HKEY_CURRENT_USER 0x80000001u
 #define HKEY_LOCAL_MACHINE 0x80000002u
 
-typedef struct { uint32_t hive; void *event; } Key;
-
-int RegOpenKeyEx(uint32_t hKey, const uint16_t *subKey, int options, int samDesired, Key **result)
+int RegOpenKeyEx(uint32_t hKey, const uint16_t *subKey, int options, int samDesired, void **result)
 {
     if (hKey != HKEY_CURRENT_USER && hKey != HKEY_LOCAL_MACHINE)
         return 6; /* ERROR_INVALID_HANDLE */
-    Key *key = calloc(1, sizeof(Key));
-    key->hive = hKey;
-    *result = key;
+    *result = (void *)(uintptr_t)hKey;
     return 0;
 }
 
-int RegNotifyChangeKeyValue(Key *key, int watchSubtree, int notifyFilter, void *event, int asynchronous)
+int RegNotifyChangeKeyValue(void *key, int watchSubtree, int notifyFilter, void *event, int asynchronous)
 {
-    if (!key)
-        return 6;
-    key->event = event;
-    return 0;
+    return key ? 0 : 6;
 }
 
-int RegCloseKey(Key *key)
+int RegCloseKey(void *key)
 {
-    free(key);
     return 0;
 }
 

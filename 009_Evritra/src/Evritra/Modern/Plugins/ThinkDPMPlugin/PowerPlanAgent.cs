@@ -219,7 +219,7 @@ namespace Evritra.Modern.Plugins.ThinkDPMPlugin
 		/// <summary>Estimates a plan's performance, heat and power use from its processor speed and brightness (0-100 each).</summary>
 		public PowerUsageStruct ComputePowerPerformance(int cpuSpeed, int brightness)
 		{
-			int cpu = (int)CpuPercent[Math.Max(0, Math.Min(cpuSpeed, CpuPercent.Length - 1))];
+			int cpu = (int)CpuPercentOf(cpuSpeed);
 			brightness = Math.Max(0, Math.Min(brightness, 100));
 			PowerUsageStruct usage = new PowerUsageStruct();
 			usage.iPerformance = cpu;
@@ -354,10 +354,15 @@ namespace Evritra.Modern.Plugins.ThinkDPMPlugin
 
 		private static bool WritePlan(Guid scheme, NewPowerPlanSettings settings)
 		{
-			int speed = (int)settings.cpuSpeed;
 			return WriteTimeouts(scheme, settings.powerSettings)
-				&& WriteAC(scheme, SUB_PROCESSOR, PROCESSOR_MAXIMUM, CpuPercent[Math.Max(0, Math.Min(speed, CpuPercent.Length - 1))])
+				&& WriteAC(scheme, SUB_PROCESSOR, PROCESSOR_MAXIMUM, CpuPercentOf((int)settings.cpuSpeed))
 				&& WriteAC(scheme, SUB_VIDEO, VIDEO_BRIGHTNESS, Math.Min(settings.iBrightness, 100));
+		}
+
+		/// <summary>The processor maximum (percent) of a CpuSpeedType; a speed out of range counts as the nearest one.</summary>
+		private static uint CpuPercentOf(int cpuSpeed)
+		{
+			return CpuPercent[Math.Max(0, Math.Min(cpuSpeed, CpuPercent.Length - 1))];
 		}
 
 		private static NewPowerPlanSettings ReadPlan(Guid scheme)

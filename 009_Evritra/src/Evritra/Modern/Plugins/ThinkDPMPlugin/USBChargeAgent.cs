@@ -10,8 +10,6 @@ namespace Evritra.Modern.Plugins.ThinkDPMPlugin
 
 		private static USBChargeAgent _instance;
 
-		private IntPtr hDLL;
-
 		private bool bUSBCharge;
 
 		private bool bRapidCharge;
