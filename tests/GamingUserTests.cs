@@ -3,10 +3,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Management;
-using Evritra.Modern.ImController.ImClient.Models;
 using Evritra.Modern.Plugins.GamingToast;
 using Evritra.Modern.Plugins.GamingUtilities;
-using Evritra.Modern.Utilities.Services;
 using Microsoft.Win32;
 using Xunit;
 
@@ -29,12 +27,7 @@ namespace Backend.Tests
         }
 
         /// <summary>The Data of the final response of a request to the user plug-in.</summary>
-        private static string Request(string contract, string command, string payload = "")
-        {
-            var output = Host.Run("request", contract, command, payload, "--plugin", "ObdaZo.dll");
-            var final = output.Substring(output.LastIndexOf("response: ", StringComparison.Ordinal) + "response: ".Length);
-            return Serializer.Deserialize<BrokerResponseTask>(final).ContractResponse?.Response.Data;
-        }
+        private static string Request(string contract, string command, string payload = "") => GamingSystemTests.Request(contract, command, payload, "ObdaZo.dll");
 
         private static void SetMacroKeyType(int type)
         {

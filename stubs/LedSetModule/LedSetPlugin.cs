@@ -18,7 +18,6 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
         private static readonly string[] ZoneNames = { "Keyboard", "Logo" };
         private const int Profiles = 3;
         private const int MaxBrightness = 3;
-        private static int _frequencySets;
 
         private static GamingZoneCommonResponse Result(bool success) => new GamingZoneCommonResponse { Didsuccess = success ? "Success" : "Failed" };
 
@@ -63,7 +62,7 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
             return Result(true);
         }
 
-        /// <summary>Re-sends the lighting's refresh rate to the keyboard after a resume; the count is all it keeps.</summary>
-        public void SetLedFrequency() => _frequencySets++;
+        /// <summary>Re-sends the lighting's refresh rate to the keyboard after a resume: there is no keyboard to send it to here.</summary>
+        public void SetLedFrequency() { }
     }
 }

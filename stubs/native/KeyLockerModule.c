@@ -22,27 +22,15 @@ static const char *store_path(void) { return store_file("KEYLOCKER_STORE", "keyl
 /* A new store: touchpad and Windows-key locks, both off. */
 static void load(void)
 {
-    FILE *file = fopen(store_path(), "rb");
-    int loaded = file && fread(&store, sizeof store, 1, file) == 1;
-    if (file)
-        fclose(file);
-    if (!loaded) {
+    if (!store_load(store_path(), &store, sizeof store)) {
         memset(&store, 0, sizeof store);
         store.supported = 3;
     }
 }
 
-static int save(void)
-{
-    FILE *file = fopen(store_path(), "wb");
-    if (!file)
-        return 0;
-    fwrite(&store, sizeof store, 1, file);
-    fclose(file);
-    return 1;
-}
+static int save(void) { return store_save(store_path(), &store, sizeof store); }
 
-int LoadRequest(void) { load(); return 1; }
+int LoadRequest(void) { return 1; }
 int UnloadRequest(void) { return 1; }
 void EventHandle(int event) { (void)event; }
 int IsSupportKeyLock(void) { load(); return store.supported; }

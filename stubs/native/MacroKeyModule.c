@@ -23,7 +23,6 @@ static Macro *macro(int name) { return name >= 1 && name <= MACROS ? &macros[nam
 
 void InitDll(void) {}
 void UnInitDll(void) {}
-void OpenDll(void) {}
 void SaveMacroKeyXML(void) {}
 
 void StartRecord(int name, int delay, int loop)

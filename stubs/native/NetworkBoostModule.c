@@ -26,23 +26,11 @@ static const char *store_path(void) { return store_file("NETWORKBOOST_STORE", "n
 
 static void load(void)
 {
-    FILE *file = fopen(store_path(), "rb");
-    int loaded = file && fread(&store, sizeof store, 1, file) == 1;
-    if (file)
-        fclose(file);
-    if (!loaded)
+    if (!store_load(store_path(), &store, sizeof store))
         memset(&store, 0, sizeof store);
 }
 
-static int save(void)
-{
-    FILE *file = fopen(store_path(), "wb");
-    if (!file)
-        return 0;
-    fwrite(&store, sizeof store, 1, file);
-    fclose(file);
-    return 1;
-}
+static int save(void) { return store_save(store_path(), &store, sizeof store); }
 
 static void narrow(const uint16_t *wide, char *out)
 {
@@ -68,7 +56,7 @@ static void describe(const char *path, ProcessInfo *info)
     widen(path, info->path, NAME);
 }
 
-void InitDll(void) { load(); }
+void InitDll(void) {}
 int GetCapability(void) { return 1; }
 int GetDrvierStatus(void) { load(); return store.driver ? 0 : 1; }
 

@@ -33,11 +33,7 @@ static void add_scheme(const char *guid, const char *name)
 
 static void load(void)
 {
-    FILE *file = fopen(store_path(), "rb");
-    int loaded = file && fread(&store, sizeof store, 1, file) == 1;
-    if (file)
-        fclose(file);
-    if (loaded)
+    if (store_load(store_path(), &store, sizeof store))
         return;
     memset(&store, 0, sizeof store);
     add_scheme("381b4222-f694-41f0-9685-ff5bb260df2e", "Balanced");
@@ -46,15 +42,7 @@ static void load(void)
     store.active = store.schemes[0].guid;
 }
 
-static DWORD save(void)
-{
-    FILE *file = fopen(store_path(), "wb");
-    if (!file)
-        return ACCESS_DENIED;
-    fwrite(&store, sizeof store, 1, file);
-    fclose(file);
-    return OK;
-}
+static DWORD save(void) { return store_save(store_path(), &store, sizeof store) ? OK : ACCESS_DENIED; }
 
 static Scheme *find(const GUID *guid)
 {

@@ -1,5 +1,5 @@
-/* Shared by the device stand-ins here: the file that keeps a stand-in's state between processes. It is the file
-   that the environment variable names, else a file of the given name beside the stand-in's library. */
+/* Shared by the device stand-ins here: the file that keeps a stand-in's state between processes (the file that the
+   environment variable names, else a file of the given name beside the stand-in's library), and its load and save. */
 #ifndef STORE_H
 #define STORE_H
 #define _GNU_SOURCE
@@ -20,5 +20,26 @@ static const char *store_file(const char *variable, const char *name)
     char *slash = strrchr(path, '/');
     strcpy(slash ? slash + 1 : path, name);
     return path;
+}
+
+/* Reads the state (size bytes) from the file; 0 when there is none (no file, or a shorter one). */
+static int store_load(const char *path, void *state, size_t size)
+{
+    FILE *file = fopen(path, "rb");
+    int loaded = file && fread(state, size, 1, file) == 1;
+    if (file)
+        fclose(file);
+    return loaded;
+}
+
+/* Writes the state (size bytes) to the file; 0 when it cannot be opened. */
+static int store_save(const char *path, const void *state, size_t size)
+{
+    FILE *file = fopen(path, "wb");
+    if (!file)
+        return 0;
+    fwrite(state, size, 1, file);
+    fclose(file);
+    return 1;
 }
 #endif

@@ -106,13 +106,12 @@ namespace Evritra.Modern.Plugins.NerveCenterUPlugin
                 cpuUsage = cpu == null ? (int?)null : (int)Number(cpu, "LoadPercentage"),
                 memoryused = os == null ? null : Math.Round((double)(total - free) * 1024 / GB, 1) + "GB",
                 memoryUsage = total == 0 ? (int?)null : (int)((total - free) * 100 / total),
-                disklist = Disks().ToArray()
+                disklist = Disks(Text(os, "SystemDrive")).ToArray()
             };
         }
 
-        private IEnumerable<DiskInfo> Disks()
+        private IEnumerable<DiskInfo> Disks(string systemDrive)
         {
-            string systemDrive = Text(Query("Win32_OperatingSystem").FirstOrDefault(), "SystemDrive");
             foreach (var disk in Query("Win32_LogicalDisk"))
             {
                 ulong size = Number(disk, "Size"), used = size - Number(disk, "FreeSpace");
