@@ -4,20 +4,16 @@ namespace Evritra.Multimedia.Native.Dispatch
 {
     public class NativeCore
     {
-        /// <summary>The Quickshot hardware: -1 absent, 0 present and off, 1 present and on.</summary>
-        public static int QuickshotState = 0;
-
         public string TestClrStr() => typeof(NativeCore).Assembly.FullName;
 
         public int SendDataToRainbowCamera(string payload) => -1;
 
         public int SendDataToRainbowAudio(string name, string payload) => -1;
 
+        /// <summary>The Quickshot hardware (-1 absent, 0 present and off, 1 present and on): present and off, as nothing here turns it on.</summary>
         public int GetQuickshotState(ref int state)
         {
-            if (QuickshotState < 0)
-                return -1;
-            state = QuickshotState;
+            state = 0;
             return 0;
         }
     }

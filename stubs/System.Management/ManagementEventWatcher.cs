@@ -1,6 +1,6 @@
 // Stand-in for System.Management (WMI): event watching for RegistryValueChangeEvent queries.
 // Start polls the registry value that the query names (Hive, KeyPath, ValueName) and raises
-// EventArrived each time its value changes, until Stop.
+// EventArrived each time its value changes, until Stop. No event of another class arrives here.
 using System;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -12,8 +12,8 @@ namespace System.Management
 
     public class EventArrivedEventArgs : EventArgs
     {
-        /// <summary>The event's instance (its properties), for events of a class (see WmiEvents).</summary>
-        public ManagementBaseObject NewEvent { get; internal set; }
+        /// <summary>The event's instance (its properties): none for a registry value change.</summary>
+        public ManagementBaseObject NewEvent { get; }
     }
 
     public class WqlEventQuery
@@ -42,13 +42,11 @@ namespace System.Management
         {
         }
 
-        internal void Deliver(EventArrivedEventArgs e) => EventArrived?.Invoke(this, e);
-
         public event EventArrivedEventHandler EventArrived;
 
         public void Start()
         {
-            if (WmiEvents.Subscribe(this, _query.QueryString))
+            if (!Regex.IsMatch(_query.QueryString, @"\bfrom\s+RegistryValueChangeEvent\b", RegexOptions.IgnoreCase))
                 return;
             _lastValue = ReadValue();
             _timer = new Timer(_ => Poll(), null, PollMilliseconds, PollMilliseconds);
@@ -56,7 +54,6 @@ namespace System.Management
 
         public void Stop()
         {
-            WmiEvents.Unsubscribe(this);
             _timer?.Dispose();
             _timer = null;
         }

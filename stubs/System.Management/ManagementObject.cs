@@ -61,8 +61,6 @@ namespace System.Management
             _owner = owner;
         }
 
-        public int Count => _owner.Values.Count;
-
         public PropertyData this[string propertyName] => new PropertyData(propertyName, _owner[propertyName]);
 
         public IEnumerator<PropertyData> GetEnumerator() => _owner.Values.Select(p => new PropertyData(p.Key, p.Value)).GetEnumerator();
@@ -70,7 +68,7 @@ namespace System.Management
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
-    public class ManagementObjectCollection : IEnumerable, IDisposable
+    public class ManagementObjectCollection : IEnumerable
     {
         private readonly List<ManagementObject> _objects;
 
@@ -79,12 +77,6 @@ namespace System.Management
             _objects = objects;
         }
 
-        public int Count => _objects.Count;
-
         public IEnumerator GetEnumerator() => _objects.GetEnumerator();
-
-        public void Dispose()
-        {
-        }
     }
 }

@@ -26,11 +26,9 @@ namespace System.Management
             lock (_classes)
             {
                 if (!_classes.TryGetValue(className, out wmiClass))
-                {
-                    var type = typeof(WmiMethods).Assembly.GetTypes().FirstOrDefault(t => t.IsSubclassOf(typeof(WmiMethodClass)) && !t.IsAbstract
-                        && string.Equals(((WmiClass)Activator.CreateInstance(t, true)).Name, className, StringComparison.OrdinalIgnoreCase));
-                    _classes[className] = wmiClass = type == null ? null : (WmiMethodClass)Activator.CreateInstance(type, true);
-                }
+                    _classes[className] = wmiClass = typeof(WmiMethods).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(WmiMethodClass)) && !t.IsAbstract)
+                        .Select(t => (WmiMethodClass)Activator.CreateInstance(t, true))
+                        .FirstOrDefault(c => string.Equals(c.Name, className, StringComparison.OrdinalIgnoreCase));
             }
             var result = wmiClass?.Invoke(methodName, inParameters?.Values ?? new Dictionary<string, object>())
                 ?? throw new ManagementException("Invalid method " + methodName);

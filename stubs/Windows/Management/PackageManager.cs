@@ -34,7 +34,7 @@ namespace Windows.Management.Deployment
             if (string.IsNullOrEmpty(packageFamilyName))
                 return Enumerable.Empty<Windows.ApplicationModel.Package>();
             return FindPackagesForUser(userSecurityId)
-                .Where(p => string.Equals(p.FamilyName, packageFamilyName, StringComparison.OrdinalIgnoreCase))
+                .Where(p => string.Equals(p.Id.FamilyName, packageFamilyName, StringComparison.OrdinalIgnoreCase))
                 .ToList();
         }
 
@@ -49,16 +49,13 @@ namespace Windows.ApplicationModel
     {
         public Package(string fullName)
         {
-            FullName = fullName;
             var parts = fullName.Split('_');
-            FamilyName = parts.Length == 5 ? parts[0] + "_" + parts[4] : fullName;
+            Id = parts.Length == 5
+                ? new PackageId { FamilyName = parts[0] + "_" + parts[4], Version = PackageVersion.Parse(parts[1]) }
+                : new PackageId { FamilyName = fullName };
         }
 
-        public string FullName { get; }
-
-        public string FamilyName { get; }
-
-        public PackageId Id => new PackageId { FamilyName = FamilyName, Version = PackageVersion.Parse(FullName.Split('_').Length == 5 ? FullName.Split('_')[1] : string.Empty) };
+        public PackageId Id { get; }
     }
 
     public class PackageId

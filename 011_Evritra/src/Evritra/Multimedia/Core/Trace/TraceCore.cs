@@ -90,24 +90,11 @@ namespace Evritra.Multimedia.Core.Trace
         internal EventProviderVersionTwo(Guid id) : base(id) { }
 
         /// <summary>
-        /// Writes an event whose payload is four strings (module, file, function, value), each
-        /// passed as one EventData entry pointing at the string with its terminating null.
+        /// Writes an event whose payload is four strings (module, file, function, value).
         /// </summary>
-        internal unsafe bool TemplateTemplateNetSingle(ref EventDescriptor eventDescriptor, string Module, string File, string Function, string Value)
+        internal bool TemplateTemplateNetSingle(ref EventDescriptor eventDescriptor, string Module, string File, string Function, string Value)
         {
-            const int argumentCount = 4;
-            EventData* userData = stackalloc EventData[argumentCount];
-            string[] values = { Module ?? string.Empty, File ?? string.Empty, Function ?? string.Empty, Value ?? string.Empty };
-            fixed (char* a0 = values[0], a1 = values[1], a2 = values[2], a3 = values[3])
-            {
-                char*[] pointers = { a0, a1, a2, a3 };
-                for (int i = 0; i < argumentCount; i++)
-                {
-                    userData[i].DataPointer = (UInt64)pointers[i];
-                    userData[i].Size = (UInt32)((values[i].Length + 1) * sizeof(char));
-                }
-                return WriteEvent(ref eventDescriptor, argumentCount, (IntPtr)userData);
-            }
+            return WriteEvent(ref eventDescriptor, Module, File, Function, Value);
         }
     }
 
