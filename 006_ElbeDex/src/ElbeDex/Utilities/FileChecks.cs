@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Security.Cryptography;
-using Evritra.CertificateValidation;
 using Evritra.Modern.Utilities.Services.Logging;
 
 namespace ElbeDex.Utilities
@@ -36,15 +35,7 @@ namespace ElbeDex.Utilities
         /// </summary>
         public static bool CheckIfTrusted(string path)
         {
-            try
-            {
-                return FileValidator.GetTrustStatus(path) == TrustStatus.Trusted;
-            }
-            catch (Exception ex)
-            {
-                Logger.Log(Logger.LogSeverity.Warning, "CVHelper: cannot check " + path, ex);
-                return false;
-            }
+            return ExternalSignatureVerifierWrapper.ValidateBinary(new FileInfo(path));
         }
     }
 }

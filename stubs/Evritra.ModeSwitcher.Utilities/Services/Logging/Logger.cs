@@ -27,7 +27,7 @@ namespace Evritra.ModeSwitcher.Utilities.Services.Logging
         private static readonly object _lock = new object();
         private static Configuration _configuration = new Configuration();
 
-        public static string LogFilePath
+        private static string LogFilePath
         {
             get
             {
