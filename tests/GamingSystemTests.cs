@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -15,7 +16,7 @@ namespace Backend.Tests
 {
     /// <summary>Starts the gaming system plug-in (018) in the host once, with an X display for its message window and
     /// its devices' stores in a folder of the run, and waits for its feature controls (they start 5 s after it).</summary>
-    public sealed class GamingSystemHost : IDisposable
+    public sealed class GamingSystemHost
     {
         public static readonly string Folder = Path.Combine(Path.GetTempPath(), "gaming-system-tests-" + Process.GetCurrentProcess().Id);
 
@@ -31,15 +32,6 @@ namespace Backend.Tests
             Registry.SetValue(@"HKEY_LOCAL_MACHINE\" + GamingSystemTests.GamingReg + @"\Event\GameDetectHelperPlugin\GameStartEvent", "GameRunningState", 0);
             GamingSystemTests.Request("Gaming.GameSystemCommon", "Get-GetAllCapability");
             Thread.Sleep(7000);
-        }
-
-        /// <summary>Ends the plug-in's message pump, so that no X request is pending when the X server stops.</summary>
-        public void Dispose()
-        {
-            const System.Reflection.BindingFlags Any = System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Instance;
-            var responder = Type.GetType("Evritra.Modern.Plugins.NerveCenterSPlugin.EventControlResponder, PelsaVex").GetProperty("Instance", Any).GetValue(null);
-            var watcher = responder.GetType().GetField("msgWatcher", Any).GetValue(responder);
-            watcher.GetType().GetMethod("StopMessagePump").Invoke(watcher, null);
         }
     }
 
@@ -93,6 +85,15 @@ namespace Backend.Tests
         }
 
         private static void AppInstalled() => Request("AppEvents", "Handle-AppInstall");
+
+        /// <summary>The companion app's storage key under the user's hive that VersionCheck looks for (the first string of its check).</summary>
+        private static string CompanionStorageKey()
+        {
+            var check = Type.GetType("Evritra.Modern.Plugins.NerveCenterSPlugin.VersionCheck, PelsaVex").GetMethod("IsVantageExist");
+            var il = check.GetMethodBody().GetILAsByteArray();
+            var ldstr = Enumerable.Range(0, il.Length - 4).First(i => il[i] == 0x72 && il[i + 4] == 0x70);
+            return Sid + @"\" + check.Module.ResolveString(BitConverter.ToInt32(il, ldstr + 1));
+        }
 
         [Fact]
         public void OverclockingIsSetReadAndItsChangeAnnounced()
@@ -274,29 +275,44 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void GameStartForcesPerformanceAndGameExitRestoresTheChosenMode()
+        public void GameStartForcesPerformanceAndLocksTheKeysAndGameExitRestoresThem()
         {
+            // The lock at a game's start (and its release) needs the companion app: its storage key.
+            var storage = CompanionStorageKey();
+            Registry.Users.CreateSubKey(storage).Dispose();
             var name = "racer-" + Process.GetCurrentProcess().Id;
             var program = Path.Combine(GamingSystemHost.Folder, name);
             File.Copy("/bin/sleep", program, true);
             File.WriteAllText(Environment.GetEnvironmentVariable("GAME_LIST"), name + "\n");
-            Switch("Gaming.FanCooling", "Set-ThermalModeAutoSwitch", "ThermalModeAutoSwitch", "on");
-            Request("Gaming.FanCooling", "Set-SmartFanMode", FanMode(2));
-            // A toast was shown within the day: the game's exit queues none (the messaging plug-in stays out of this run).
-            Registry.SetValue(@"HKEY_USERS\" + Sid + @"\" + GamingReg + @"\Toast", "Times", DateTime.Now.ToString("yyyy-MM-dd HH:mm"));
-            var game = Process.Start(program, "60");
             try
             {
-                Assert.True(Eventually(() => Request("Gaming.FanCooling", "Get-SmartFanMode").Contains("<Value>3</Value>")));
-                Assert.Contains("AppName=\"" + name + "\"", Request("Gaming.GameDetect", "Get-RunningGamelist"));
-                Assert.Equal(2, MachineValue(@"Event\FanManagerPlugin\SmartFanModeEvent", "SmartFanMode"));
+                Request("Gaming.Locker", "Set-UnLockAllKey");
+                Registry.SetValue(@"HKEY_USERS\" + Sid + @"\" + GamingReg + @"\Data\AutoEnableSettings\AutoEnableKeyLock", "AutoEnableKeyLock", 0);
+                Request("Gaming.Locker", "Set-AutoStatus", "<CommonAutoStatusInformation><SettingList><Setting key=\"IsStart\">On</Setting></SettingList></CommonAutoStatusInformation>");
+                Switch("Gaming.FanCooling", "Set-ThermalModeAutoSwitch", "ThermalModeAutoSwitch", "on");
+                Request("Gaming.FanCooling", "Set-SmartFanMode", FanMode(2));
+                // A toast was shown within the day: the game's exit queues none (the messaging plug-in stays out of this run).
+                Registry.SetValue(@"HKEY_USERS\" + Sid + @"\" + GamingReg + @"\Toast", "Times", DateTime.Now.ToString("yyyy-MM-dd HH:mm"));
+                var game = Process.Start(program, "60");
+                try
+                {
+                    Assert.True(Eventually(() => Request("Gaming.FanCooling", "Get-SmartFanMode").Contains("<Value>3</Value>")));
+                    Assert.Contains("AppName=\"" + name + "\"", Request("Gaming.GameDetect", "Get-RunningGamelist"));
+                    Assert.Equal(2, MachineValue(@"Event\FanManagerPlugin\SmartFanModeEvent", "SmartFanMode"));
+                    Assert.True(Eventually(() => Request("Gaming.Locker", "Get-LockStatus").Contains("<TPstatus>On</TPstatus>")));
+                }
+                finally
+                {
+                    game.Kill();
+                }
+                Assert.True(Eventually(() => Request("Gaming.FanCooling", "Get-SmartFanMode").Contains("<Value>2</Value>")));
+                Assert.True(Eventually(() => Request("Gaming.Locker", "Get-LockStatus").Contains("<TPstatus>Off</TPstatus>")));
             }
             finally
             {
-                game.Kill();
+                Registry.Users.DeleteSubKey(storage, false);
+                File.Delete(Environment.GetEnvironmentVariable("GAME_LIST"));
             }
-            Assert.True(Eventually(() => Request("Gaming.FanCooling", "Get-SmartFanMode").Contains("<Value>2</Value>")));
-            File.Delete(Environment.GetEnvironmentVariable("GAME_LIST"));
         }
 
         [Fact]

@@ -24,6 +24,7 @@ namespace Backend.Tests
             Environment.SetEnvironmentVariable("USER_SID", Sid);
             Environment.SetEnvironmentVariable("USERPROFILE", Folder);
             Environment.SetEnvironmentVariable("SHELL_EXECUTE_LOG", ShellLog);
+            Environment.SetEnvironmentVariable("MACROKEY_STORE", Path.Combine(Folder, "macrokey.store"));
         }
 
         /// <summary>The Data of the final response of a request to the user plug-in.</summary>
@@ -78,6 +79,8 @@ namespace Backend.Tests
             Assert.Contains("<KeyboardType Type=\"2\">", all);
             Assert.Contains("<KeyMapMacro Key=\"NumPad3\" MacroName=\"4\" />", all);
             Assert.Contains("<MacroList Name=\"4\" Loop=\"1\" Delay=\"false\"><MacroKeySetting><MacroKey KeyValue=\"A\" KeyStatus=\"1\" TimeDelay=\"20\" /><MacroKey KeyValue=\"5\" KeyStatus=\"0\" TimeDelay=\"10\" /></MacroKeySetting></MacroList>", all);
+            // A new plug-in instance (another host process) reads the macro set back from the device.
+            Assert.Contains("MacroList Name=\"4\"", Host.RunProcess("request Gaming.MagicYKey Get-AllInfo --plugin ObdaZo.dll"));
 
             // A key the keyboard does not have is refused.
             Assert.Contains("Failed", Request("Gaming.MagicYKey", "Set-KeyMapMacro",

@@ -99,7 +99,7 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void Job2_AnUnansweredOfferTimesOutToItsWindowsAndWithoutADesktopUiItIsAnError()
+        public void Job2_AnUnansweredOfferTimesOutToItsWindowsAndWithoutADesktopUiItIsAnErrorReportedToSLRecs()
         {
             var message = new Message { Id = Guid.NewGuid(), Title = "Vantage.SLRecs.OnePage", MessageType = "SLRecsMessage", TemplateData = "{\"FriendlyName\":\"Vantage.SLRecs.OnePage\"}" };
             var timeOuts = 0;
@@ -113,8 +113,10 @@ namespace Backend.Tests
                 Assert.Equal(1, timeOuts);
 
                 Manager.WindowOpener = null;
+                Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(@"Software\Evritra\ImController\PluginData\GenericMessagingPlugin\SLRecs", false);
                 Assert.Equal(DisplayResult.Error, DesktopPopupAgent.GetInstance().DisplayMessageAsync(message, CancellationToken.None).Result);
                 Assert.Null(Manager.GetSLRecsNextMessage());
+                Assert.Equal("GenericMessagePlugin failed to show offer UI", SLRecs.SLSApiAgent.Read("UIResultDescription"));
             }
             finally
             {

@@ -11,16 +11,16 @@ using Xunit;
 
 namespace Backend.Tests
 {
-    /// <summary>Starts an X server for the Windows Forms timers that the menus start, where none is set; it stops when the run ends.</summary>
+    /// <summary>Starts an X server for the Windows Forms timers and windows that the tests start, where none is set. It stops
+    /// once this process, its one client, has ended (a server stopped before that would end the process from Xlib).</summary>
     public sealed class XDisplay
     {
         public XDisplay()
         {
             if (!string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY")))
                 return;
-            var server = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("Xvfb", "-displayfd 1 -nolisten tcp") { UseShellExecute = false, RedirectStandardOutput = true });
+            var server = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("Xvfb", "-displayfd 1 -nolisten tcp -terminate") { UseShellExecute = false, RedirectStandardOutput = true });
             Environment.SetEnvironmentVariable("DISPLAY", ":" + server.StandardOutput.ReadLine());
-            AppDomain.CurrentDomain.ProcessExit += (sender, e) => server.Kill();
         }
     }
 
@@ -94,8 +94,11 @@ namespace Backend.Tests
                     key.DeleteValue(name);
                 key.SetValue("ModeSwitcherState", 2);
             }
+            Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\Microsoft\Windows\CurrentVersion\AutoRotation", false);
             Assert.Equal(ViewModes.Single, DatabaseSettings.Instance.SelectedViewMode);
             Assert.Equal(MenuSettings.AlwaysAsk, DatabaseSettings.Instance.SelectedMenuSettings);
+            // Without the OS's rotation setting, rotation counts as enabled.
+            Assert.Equal(1, ModeSwitcherRegistry.Instance.GetKeyValue(RegistryType.RotationLockStateWhenKbdUndocked));
         }
 
         [Fact]

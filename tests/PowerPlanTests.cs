@@ -90,11 +90,12 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void TimeoutsGoToTheActivePlanBeforeTheActivePlanChanges()
+        public void GivenTimeoutsGoToTheActivePlanBeforeItChangesAndTheOthersStay()
         {
+            SetPlan(Timeouts);
             var all = SetPlan("<HDDTimeoutMinutesAC>7</HDDTimeoutMinutesAC><VideoTimeoutMinutesAC>4</VideoTimeoutMinutesAC><ActivePowerPlanName>Power saver</ActivePowerPlanName>");
             Assert.Equal("Power saver", (string)all.Element("ActivePowerPlan"));
-            Assert.Equal("0,0,7,4,0,0", Plan(all, "Balanced"));
+            Assert.Equal("30,60,7,4,0,0", Plan(all, "Balanced"));
         }
 
         [Fact]

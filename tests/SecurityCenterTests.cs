@@ -211,7 +211,8 @@ namespace Backend.Tests
             var settings = Path.Combine(_root, "data", "Packages", "windows.immersivecontrolpanel_cw5n1h2txyewy", "LocalState", "Indexed", "Settings");
             Directory.CreateDirectory(Path.Combine(settings, "en-US", "Evritra", "Companion", "cache"));
             Directory.CreateDirectory(Path.Combine(settings, "en-US", "Other", "Companion"));
-            Registry.LocalMachine.CreateSubKey(MachineKeys[1] + @"\com.evritra.companion").SetValue("Consent", "1");
+            // The companion's metrics setting, as the gaming plug-ins' MetricCollection reads it.
+            Registry.SetValue(@"HKEY_CURRENT_USER\" + MachineKeys[1], "com.evritra.companion", "1");
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(_root, "data"));
             // Forwarded to this plug-in itself (not handled there), so that no other plug-in starts in this test process.
             Environment.SetEnvironmentVariable("ElbeDex.AppEvents.InstallUninstall", "ElbeDex");
@@ -222,7 +223,7 @@ namespace Backend.Tests
             Assert.Contains("<Data>Uninstalled</Data>", AppEvent("Uninstall"));
             Assert.False(Directory.Exists(Path.Combine(settings, "en-US", "Evritra", "Companion")));
             Assert.True(Directory.Exists(Path.Combine(settings, "en-US", "Other", "Companion")));
-            Assert.Null(Registry.LocalMachine.OpenSubKey(MachineKeys[1] + @"\com.evritra.companion"));
+            Assert.Null(Registry.GetValue(@"HKEY_CURRENT_USER\" + MachineKeys[1], "com.evritra.companion", null));
             var log = Logs();
             Assert.Contains("Forwarding ElbeDex event as contract to Handle-AppInstall plugin", log);
             Assert.Contains("Forwarding ElbeDex event as contract to Handle-AppUninstall plugin", log);
@@ -234,13 +235,13 @@ namespace Backend.Tests
         public void DailyEventQueuesTheMetricsToastsOnTheMessagingContract()
         {
             // Run as the README does, in a host process of its own: the messaging plug-in answers there.
-            RunHost("event ElbeDex.dll SystemEventMonitor Daily");
+            Host.RunProcess("event ElbeDex.dll SystemEventMonitor Daily");
             Assert.Single(Succeeded(Logs()));
 
             using (var metrics = Registry.LocalMachine.CreateSubKey(MachineKeys[1]))
                 metrics.SetValue("DeviceMetrics", "1");
             Directory.Delete(Path.Combine(_root, "logs"), true);
-            RunHost("event ElbeDex.dll SystemEventMonitor Daily");
+            Host.RunProcess("event ElbeDex.dll SystemEventMonitor Daily");
             Assert.Equal(2, Succeeded(Logs()).Length);
         }
 
@@ -303,15 +304,6 @@ namespace Backend.Tests
             Directory.CreateDirectory(Path.GetDirectoryName(path));
             File.WriteAllText(path, content);
             return path;
-        }
-
-        private void RunHost(string arguments)
-        {
-            using (var process = Process.Start(new ProcessStartInfo("mono", "PluginHost.exe " + arguments) { UseShellExecute = false, WorkingDirectory = _bin, RedirectStandardOutput = true }))
-            {
-                process.StandardOutput.ReadToEnd();
-                process.WaitForExit();
-            }
         }
 
         private static int FreePort()

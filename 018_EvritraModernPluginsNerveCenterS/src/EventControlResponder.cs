@@ -23,7 +23,7 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
     {
         private ControlManager _controlManageInstance;
 
-        private Evritra.Modern.Plugins.GamingUtilities.WindowsMessageWatcher msgWatcher = null;
+        private WindowsMessageWatcher msgWatcher = null;
 
         static readonly object SynObject = new object();
 
@@ -66,7 +66,7 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
             }
 
             //windows message listen
-            msgWatcher = new Evritra.Modern.Plugins.GamingUtilities.WindowsMessageWatcher(WindowsMesasge);
+            msgWatcher = new WindowsMessageWatcher((msg, wparam, lparam) => WindowsMesasge(msg, wparam, new IntPtr(lparam)));
             msgWatcher.StartMessagePump();
         }
         ~EventControlResponder()

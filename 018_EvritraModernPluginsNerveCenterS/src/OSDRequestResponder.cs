@@ -7,7 +7,7 @@ using Evritra.Modern.ImController.ImClient;
 using Evritra.Modern.ImController.ImClient.Models;
 using Evritra.Modern.Utilities.Services;
 using System.Runtime.InteropServices;
-using Evritra.Modern.Utilities.EvritraSystem;
+using Evritra.Modern.Plugins.GamingUtilities;
 using System.Diagnostics;
 using System.Reflection;
 

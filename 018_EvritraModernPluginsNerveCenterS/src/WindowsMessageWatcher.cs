@@ -126,6 +126,7 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
             catch (Exception e)
             {
                 Logger.Log(e, "Exception in RunMessagePump");
+                _messagePumpRunning.Set();
             }
         }
         /// <summary>

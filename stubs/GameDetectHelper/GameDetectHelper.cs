@@ -33,17 +33,18 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
             var running = new List<RunGameInformation>();
             foreach (var process in Process.GetProcesses())
             {
-                string program;
+                string program, processName;
                 try
                 {
                     program = File.ReadAllText("/proc/" + process.Id + "/cmdline").Split('\0')[0];
+                    processName = process.ProcessName;
                 }
-                catch (IOException)
+                catch (Exception e) when (e is IOException || e is InvalidOperationException)
                 {
-                    continue;
+                    continue; // the process has ended
                 }
                 var name = Path.GetFileName(program);
-                if (games.Any(g => g == program || g == name || g == process.ProcessName))
+                if (games.Any(g => g == program || g == name || g == processName))
                     running.Add(new RunGameInformation { AppName = name, AppPath = program, processid = process.Id, isGameProcess = 1 });
             }
             return new GetRunningGamelistResponse { gameitem = running.ToArray() };

@@ -1,8 +1,9 @@
 /* Stand-in for the device's sensor and dock library (DeviceSensorDock.dll) that 014's sensor threads call.
    It keeps the device state (dock state, posture mode) and the callbacks registered for it.
    The app's side: GetDeviceDockState, DeviceDockState (reports the dock state once), DeviceDock (one
-   callback on the next dock change), RegisterOrientationChangeEvent, RegisterModeChangeEvent,
-   UnregisterEventHandler (drops the mode-change callback) and StopDockDeviceCallback.
+   callback on the next dock change), RegisterOrientationChangeEvent and RegisterModeChangeEvent (each registers
+   the sensor event handler with its callback), UnregisterEventHandler (no posture or orientation callback fires
+   until a callback is registered again) and StopDockDeviceCallback.
    The device's side: SetDeviceDockState, SetDeviceMode and RotateDevice change the state and call
    the registered callbacks on the caller's thread. */
 #include <pthread.h>
@@ -16,6 +17,7 @@ static int dock_state = 0;
 static int device_mode = 1; /* Laptop */
 static int_callback dock_callback, mode_callback;
 static void_callback orientation_callback;
+static int handler_registered;
 
 int GetDeviceDockState(int refresh) { (void)refresh; return dock_state; }
 
@@ -32,6 +34,7 @@ void RegisterOrientationChangeEvent(void_callback callback)
 {
     pthread_mutex_lock(&lock);
     orientation_callback = callback;
+    handler_registered = 1;
     pthread_mutex_unlock(&lock);
 }
 
@@ -39,13 +42,14 @@ void RegisterModeChangeEvent(int_callback callback)
 {
     pthread_mutex_lock(&lock);
     mode_callback = callback;
+    handler_registered = 1;
     pthread_mutex_unlock(&lock);
 }
 
 void UnregisterEventHandler(void)
 {
     pthread_mutex_lock(&lock);
-    mode_callback = NULL;
+    handler_registered = 0;
     pthread_mutex_unlock(&lock);
 }
 
@@ -72,7 +76,7 @@ void SetDeviceDockState(int state)
 void SetDeviceMode(int mode)
 {
     pthread_mutex_lock(&lock);
-    int_callback callback = mode != device_mode ? mode_callback : NULL;
+    int_callback callback = handler_registered && mode != device_mode ? mode_callback : NULL;
     device_mode = mode;
     pthread_mutex_unlock(&lock);
     if (callback)
@@ -82,7 +86,7 @@ void SetDeviceMode(int mode)
 void RotateDevice(void)
 {
     pthread_mutex_lock(&lock);
-    void_callback callback = orientation_callback;
+    void_callback callback = handler_registered ? orientation_callback : NULL;
     pthread_mutex_unlock(&lock);
     if (callback)
         callback();

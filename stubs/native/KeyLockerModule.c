@@ -2,7 +2,8 @@
    device. Its state is kept in a file shared by every process (KEYLOCKER_STORE, else keylocker.store beside this
    library): the locks the machine has (bit 0 touchpad, bit 1 Windows key), the locks on and the auto-lock switch.
    SetLockStatus(1) locks every lock the machine has, SetLockStatus(0) unlocks them; as the driver does, each lock's
-   state is written to the registry (TouchpadStatusEvent, WinKeyStatusEvent). EventHandle takes the plug-in's events
+   state is written to the registry (TouchpadStatusEvent, WinKeyStatusEvent), and SetAutoStatus writes the signed-in
+   user's auto-lock setting (AutoEnableKeyLock) that the plug-in reads when a game starts. EventHandle takes the plug-in's events
    (mouse change, resume, lock changes): with no device to re-arm here, it leaves the state as it is. */
 #define _GNU_SOURCE
 #include <pthread.h>
@@ -13,6 +14,7 @@
 #include "store.h"
 
 #define LOCKER_EVENTS "HKEY_LOCAL_MACHINE\\SOFTWARE\\Evritra\\ImController\\PluginData\\GamingPlugin\\Event\\KeyLockerPlugin\\"
+#define AUTO_ENABLE "SOFTWARE\\Evritra\\ImController\\PluginData\\GamingPlugin\\Data\\AutoEnableSettings\\AutoEnableKeyLock"
 
 static struct { int supported, locked, autoStatus; } store;
 static pthread_mutex_t guard = PTHREAD_MUTEX_INITIALIZER; /* one load-change-save at a time */
@@ -60,5 +62,9 @@ int SetAutoStatus(int status)
     store.autoStatus = status ? 1 : 0;
     int saved = save();
     pthread_mutex_unlock(&guard);
+    char key[512];
+    snprintf(key, sizeof key, "%s%s", registry_user_hive(), AUTO_ENABLE);
+    if (saved)
+        registry_set_dword(key, "AutoEnableKeyLock", store.autoStatus);
     return saved;
 }

@@ -3,7 +3,11 @@
    by Microsoft.Win32.Registry.SetValue(key, name, value). The caller is inside a P/Invoke call (a GC-safe region),
    so the call into the runtime runs in a GC-unsafe region. Included by the stand-ins that need it. */
 #include <dlfcn.h>
+#include <pwd.h>
 #include <stdint.h>
+#include <stdio.h>
+#include <stdlib.h>
+#include <unistd.h>
 
 typedef void *(*mono_ptr_fn)();
 
@@ -38,4 +42,23 @@ static int registry_set_dword(const char *key, const char *name, int32_t value)
     runtime_invoke(setValue, NULL, args, &exception);
     exit_unsafe(cookie, &stackdata);
     return exception == NULL;
+}
+
+/* The signed-in user's hive, where a driver writes the user's settings: HKEY_USERS\<SID>\, with the SID that the
+   user-information stand-in gives (USER_SID, else one derived from the user's name in the same way). */
+static const char *registry_user_hive(void)
+{
+    static char hive[128];
+    const char *sid = getenv("USER_SID");
+    char derived[64];
+    if (!sid || !*sid) {
+        struct passwd *user = getpwuid(getuid());
+        uint32_t hash = 2166136261u;
+        for (const char *c = user ? user->pw_name : ""; *c; c++)
+            hash = (hash ^ (unsigned char)*c) * 16777619u;
+        snprintf(derived, sizeof derived, "S-1-5-21-%u-1001", hash % 1000000000u);
+        sid = derived;
+    }
+    snprintf(hive, sizeof hive, "HKEY_USERS\\%s\\", sid);
+    return hive;
 }

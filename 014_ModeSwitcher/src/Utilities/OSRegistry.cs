@@ -45,7 +45,7 @@ namespace ModeSwitcher.Utilities
                 {
                     using (RegistryKey key = Registry.LocalMachine.OpenSubKey(AUTO_ROTATION_KEY))
                     {
-                        return Convert.ToInt32(key?.GetValue("Enable", (int)AutoRotationStates.Enabled));
+                        return Convert.ToInt32(key?.GetValue("Enable") ?? (int)AutoRotationStates.Enabled);
                     }
                 }
                 catch

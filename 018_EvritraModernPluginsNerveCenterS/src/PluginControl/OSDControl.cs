@@ -1,5 +1,4 @@
 using Evritra.Modern.Contracts.GameCommon;
-using Evritra.Modern.Contracts.OSD;
 using Evritra.Modern.ImController.EventLogging;
 using Evritra.Modern.ImController.EventLogging.Models;
 using Evritra.Modern.Utilities.Services;
@@ -44,6 +43,11 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin.PluginControl
         public override bool setStatus(OP_TYPE optype)
         {
             return false;
+        }
+
+        public override OP_TYPE getStatus()
+        {
+            return OP_TYPE.None;
         }
     }
 }

@@ -16,7 +16,7 @@ namespace Evritra.Modern.ImController.ImClient.Services
     {
         public Task<ImClientRequestTask> MakeRequestAsync(ContractRequest request, Func<BrokerResponseTask, bool> intermediateResponse, CancellationToken cancellationToken)
         {
-            var retrieval = Task.Run(() => new BrokerResponse
+            var retrieval = PluginBroker.Deliver(() => new BrokerResponse
             {
                 Task = PluginBroker.Request(request, intermediateResponse, cancellationToken)
             }, cancellationToken);

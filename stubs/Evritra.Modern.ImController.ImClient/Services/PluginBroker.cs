@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using Evritra.Modern.ImController.ImClient.Models;
 using Evritra.Modern.ImController.ImClient.Plugin;
 using Evritra.Modern.Utilities.Services;
@@ -17,6 +18,7 @@ namespace Evritra.Modern.ImController.ImClient.Services
     {
         private static readonly Dictionary<string, IPlugin> _plugins = new Dictionary<string, IPlugin>(StringComparer.OrdinalIgnoreCase);
         private static readonly object _lock = new object();
+        private static readonly AsyncLocal<List<Task>> _deliveries = new AsyncLocal<List<Task>>();
 
         private static string ManifestPath
         {
@@ -57,6 +59,42 @@ namespace Evritra.Modern.ImController.ImClient.Services
                     _plugins[fullPath] = plugin;
                 }
                 return plugin;
+            }
+        }
+
+        /// <summary>Runs a delivery (a broker request) on a pool thread; the host run that started it waits for it before it ends.</summary>
+        public static Task<T> Deliver<T>(Func<T> delivery, CancellationToken cancellationToken)
+        {
+            var task = Task.Run(delivery, cancellationToken);
+            var started = _deliveries.Value;
+            if (started != null)
+                lock (started)
+                    started.Add(task);
+            return task;
+        }
+
+        /// <summary>From here on, the deliveries that this run starts (also through what it starts) are its own.</summary>
+        public static void TrackDeliveries()
+        {
+            _deliveries.Value = new List<Task>();
+        }
+
+        /// <summary>Waits until this run's deliveries, and those that they start in turn, have ended.</summary>
+        public static void WaitForDeliveries()
+        {
+            var started = _deliveries.Value;
+            while (started != null)
+            {
+                Task[] pending;
+                lock (started)
+                {
+                    pending = started.ToArray();
+                    started.Clear();
+                }
+                if (pending.Length == 0)
+                    return;
+                // A failed or cancelled delivery is the sender's to see; here it has only ended.
+                Task.WaitAll(pending.Select(t => t.ContinueWith(_ => { })).ToArray());
             }
         }
 

@@ -23,7 +23,8 @@ namespace ElbeDex.Utilities
     }
 
     /// <summary>
-    /// The companion app's metrics settings: HKLM SOFTWARE\Evritra\Metrics, one sub key per app.
+    /// The metrics settings under SOFTWARE\Evritra\Metrics: the machine's in HKLM, the user's in HKCU, where the
+    /// companion app's setting is the value com.evritra.companion (read by the gaming plug-ins' MetricCollection).
     /// </summary>
     public class VantageMetricsRegistryAgent
     {
@@ -32,11 +33,11 @@ namespace ElbeDex.Utilities
 
         public bool RemoveRegistryKey()
         {
-            using (var metrics = Registry.LocalMachine.OpenSubKey(MetricsKey, true))
+            using (var metrics = Registry.CurrentUser.OpenSubKey(MetricsKey, true))
             {
-                if (metrics?.OpenSubKey(CompanionAppKey) == null)
+                if (metrics?.GetValue(CompanionAppKey) == null)
                     return false;
-                metrics.DeleteSubKeyTree(CompanionAppKey);
+                metrics.DeleteValue(CompanionAppKey);
                 return true;
             }
         }

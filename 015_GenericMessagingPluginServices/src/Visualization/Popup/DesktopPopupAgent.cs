@@ -14,7 +14,8 @@ namespace GenericMessagingPlugin.Visualization.Popup
     /// <summary>
     /// Shows desktop and recommendations (SLRecs) messages in the desktop UI through the desktop agent's
     /// MessageManager, waits for the UI's result, and tells the plug-in a used button names; the user's close or
-    /// button of an SLRecs offer also goes to 019 (its "close" choice, with the result's parameter).
+    /// button of an SLRecs offer also goes to 019 (its "close" choice, with the result's parameter), and so does an
+    /// offer that could not be shown (its "error" choice).
     /// </summary>
     public class DesktopPopupAgent : INotificationDisplayAgent
     {
@@ -47,6 +48,8 @@ namespace GenericMessagingPlugin.Visualization.Popup
                     lifetime.RaiseSystemTimeOut();
                 if (isSLRecs && (result.DesktopDisplayResult == DesktopDisplayResult.Closed || result.DesktopDisplayResult == DesktopDisplayResult.Clicked))
                     new SLRecsNotificationResponder().ReceiveNotification(SLRecsConstants.CloseChoice, result.EventParamForPlugin);
+                if (isSLRecs && result.DesktopDisplayResult == DesktopDisplayResult.Error)
+                    new SLRecsNotificationResponder().ReceiveNotification(SLRecsConstants.ErrorChoice, SLRecsConstants.UIDisplayError);
                 await MessageTemplate.NotifyPluginAsync(result.EventPlugin, message.Id.ToString(), result.EventParamForPlugin).ConfigureAwait(false);
                 switch (result.DesktopDisplayResult)
                 {

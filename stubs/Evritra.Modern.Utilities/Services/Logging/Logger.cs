@@ -65,6 +65,12 @@ namespace Evritra.Modern.Utilities.Services.Logging
             Write(severity, Format(format, args));
         }
 
+        /// <summary>A message and the exception that caused it.</summary>
+        public static void Log(LogSeverity severity, string logMessage, Exception exception)
+        {
+            Write(severity, logMessage + Environment.NewLine + exception);
+        }
+
         /// <summary>Also the form that callers use with the named argument logMessage.</summary>
         public static void Log(Exception exception, string logMessage, LogSeverity severity = LogSeverity.Error)
         {

@@ -275,8 +275,8 @@ namespace Evritra.Modern.Plugins.ThinkDPMPlugin
 
                 default:
                     {
-                        // Save the power plan Timeout settings
-                        PowerTimeoutSettings timeouts = new PowerTimeoutSettings();
+                        // Save the power plan Timeout settings; a timeout that the request does not give stays as it is
+                        PowerTimeoutSettings timeouts = _powerAgent.GetTimeoutSettings();
                         
                         if (null != reqPwader.HDDTimeoutMinutesAC)
                         {
