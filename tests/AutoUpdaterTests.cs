@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using AutoUpdaterDotNET;
 using AutoUpdaterExample;
 using Xunit;
@@ -19,11 +17,7 @@ namespace Backend.Tests
         public AutoUpdaterTests()
         {
             package = UpdateServer.MakePackage(work, "2.0.0.0");
-            var port = new TcpListener(IPAddress.Loopback, 0);
-            port.Start();
-            var prefix = $"http://127.0.0.1:{((IPEndPoint)port.LocalEndpoint).Port}/";
-            port.Stop();
-            server = new UpdateServer(prefix, "2.0.0.0", package);
+            server = new UpdateServer($"http://127.0.0.1:{SecurityCenterTests.FreePort()}/", "2.0.0.0", package);
         }
 
         private string Download => Path.Combine(work, "download");

@@ -75,6 +75,8 @@ namespace Backend.Tests
 
         private static object UserValue(string key, string name) => Registry.GetValue(@"HKEY_USERS\" + Sid + @"\" + GamingReg + @"\" + key, name, null);
 
+        private static void SetUserValue(string key, string name, object value) => Registry.SetValue(@"HKEY_USERS\" + Sid + @"\" + GamingReg + @"\" + key, name, value);
+
         private static object MachineValue(string key, string name) => Registry.GetValue(@"HKEY_LOCAL_MACHINE\" + GamingReg + @"\" + key, name, null);
 
         private static bool Eventually(Func<bool> condition)
@@ -246,7 +248,7 @@ namespace Backend.Tests
         {
             Switch("Gaming.FanCooling", "Set-PerformanceOCSwitch", "PerformanceOCSwitch", "on");
             Switch("Gaming.FanCooling", "Set-ThermalModeAutoSwitch", "ThermalModeAutoSwitch", "on");
-            Registry.SetValue(@"HKEY_USERS\" + Sid + @"\" + GamingReg + @"\Data\AutoEnableSettings\AutoEnableKeyLock", "AutoEnableKeyLock", 1);
+            SetUserValue(@"Data\AutoEnableSettings\AutoEnableKeyLock", "AutoEnableKeyLock", 1);
             Request("Gaming.Locker", "Set-LockAllKey");
 
             Request("AppEvents", "Handle-AppUninstall");
@@ -287,12 +289,12 @@ namespace Backend.Tests
             try
             {
                 Request("Gaming.Locker", "Set-UnLockAllKey");
-                Registry.SetValue(@"HKEY_USERS\" + Sid + @"\" + GamingReg + @"\Data\AutoEnableSettings\AutoEnableKeyLock", "AutoEnableKeyLock", 0);
+                SetUserValue(@"Data\AutoEnableSettings\AutoEnableKeyLock", "AutoEnableKeyLock", 0);
                 Request("Gaming.Locker", "Set-AutoStatus", "<CommonAutoStatusInformation><SettingList><Setting key=\"IsStart\">On</Setting></SettingList></CommonAutoStatusInformation>");
                 Switch("Gaming.FanCooling", "Set-ThermalModeAutoSwitch", "ThermalModeAutoSwitch", "on");
                 Request("Gaming.FanCooling", "Set-SmartFanMode", FanMode(2));
                 // A toast was shown within the day: the game's exit queues none (the messaging plug-in stays out of this run).
-                Registry.SetValue(@"HKEY_USERS\" + Sid + @"\" + GamingReg + @"\Toast", "Times", DateTime.Now.ToString("yyyy-MM-dd HH:mm"));
+                SetUserValue("Toast", "Times", DateTime.Now.ToString("yyyy-MM-dd HH:mm"));
                 var game = Process.Start(program, "60");
                 try
                 {
