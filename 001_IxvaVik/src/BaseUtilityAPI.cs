@@ -208,10 +208,12 @@ namespace IxvaVik
 
             // Looks the export up by name in whichever library DLL_HANDLE currently holds.
             IPTR = NativeMethods.GetProcAddress(DLL_HANDLE, strAPI);
-            // On a missing export null is returned, while DLL_HANDLE keeps the loaded module.
+            // On a missing export null is returned, and the loaded module is freed and DLL_HANDLE zeroed.
             if (IPTR == IntPtr.Zero)
             {
                 Logger.Log(Logger.LogSeverity.Warn, "Failed to locate method " + DLL_HANDLE.ToString());
+                NativeMethods.FreeLibrary(DLL_HANDLE);
+                DLL_HANDLE = IntPtr.Zero;
                 return null;
             }
 
