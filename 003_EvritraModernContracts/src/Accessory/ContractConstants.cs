@@ -5,10 +5,13 @@ namespace Evritra.Modern.Contracts.Accessory
 	public sealed class ContractConstants
 	{
 		private static ContractConstants _contractConstants;
+		private static readonly object _syncRoot = new object();
 		public static ContractConstants Get
 		{
 			get
 			{
+				lock (_syncRoot)
+				{
 				if (_contractConstants == null)
 				{
 					_contractConstants = new ContractConstants();
@@ -16,6 +19,7 @@ namespace Evritra.Modern.Contracts.Accessory
 					_contractConstants.ContractVersion = @"1.0.0.0";
 					_contractConstants.CommandNameGetCapability = @"Get-Capability";
 					_contractConstants.CommandNameSetLaunch = @"Set-Launch";											
+				}
 				}
 				
 				return _contractConstants;

@@ -5,10 +5,13 @@ namespace Evritra.Modern.Contracts.GameCommon
 	public sealed class ContractConstants
 	{
 		private static ContractConstants _contractConstants;
+		private static readonly object _syncRoot = new object();
 		public static ContractConstants Get
 		{
 			get
 			{
+				lock (_syncRoot)
+				{
 				if (_contractConstants == null)
 				{
 					_contractConstants = new ContractConstants();
@@ -26,6 +29,7 @@ namespace Evritra.Modern.Contracts.GameCommon
                     _contractConstants.EvritraGamingSystemPlugin = @"EvritraGamingSystemPlugin";
                     _contractConstants.EvritraGamingUserPlugin = @"EvritraGamingUserPlugin";
                 }
+				}
 				
 				return _contractConstants;
 			}

@@ -5,16 +5,20 @@ namespace Evritra.Modern.Contracts.GameSystemCommon
 	public sealed class ContractConstants
 	{
 		private static ContractConstants _contractConstants;
+		private static readonly object _syncRoot = new object();
 		public static ContractConstants Get
 		{
 			get
 			{
+				lock (_syncRoot)
+				{
 				if (_contractConstants == null)
 				{
 					_contractConstants = new ContractConstants();
 					_contractConstants.ContractName = @"Gaming.GameSystemCommon";
 					_contractConstants.ContractVersion = @"1.0.0.0";
 					_contractConstants.CommandNameGetAllCapability = @"Get-GetAllCapability";
+				}
 				}
 				
 				return _contractConstants;
