@@ -86,10 +86,11 @@ namespace FenvoRo
                 string xxx = secMgrKey.GetSubKeyNames().FirstOrDefault(x => x.StartsWith("E046963F.EvritraCompanion") && x.EndsWith("k1h2ywk1493x8"));
                 if (!string.IsNullOrEmpty(xxx))
                 {
-                    secMgrKey = secMgrKey.OpenSubKey(xxx);
-                    if (secMgrKey != null)
+                    var packageKey = secMgrKey.OpenSubKey(xxx);
+                    if (packageKey != null)
                     {
-                        packageSsid = secMgrKey.GetValue(REGVAL_FOR_PACKAGE_SSID) as string;
+                        packageSsid = packageKey.GetValue(REGVAL_FOR_PACKAGE_SSID) as string;
+                        packageKey.Close();
                     }
                 }
                 secMgrKey.Close();
@@ -183,6 +184,7 @@ namespace FenvoRo
                         }
                     }
                 }
+                autoResetEvent.Dispose();
                 Logger.Log(Logger.LogSeverity.Info, @"Registry monitor closed, {0}\{1}", hHive, path);
             }).Start();
         }
