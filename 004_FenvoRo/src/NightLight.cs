@@ -751,7 +751,8 @@ namespace FenvoRo
             }
             catch (Exception e)
             {
-
+                ErrorCode = e.HResult;
+                Logger.Log(Evritra.Modern.Utilities.Services.Logging.Logger.LogSeverity.Error, "SetColorTemp " + e.Message);
             }
         }
 
@@ -802,7 +803,8 @@ namespace FenvoRo
             }
             catch (Exception e)
             {
-
+                ErrorCode = e.HResult;
+                Logger.Log(Evritra.Modern.Utilities.Services.Logging.Logger.LogSeverity.Error, "SetEyeMode " + e.Message);
             }
         }
 
