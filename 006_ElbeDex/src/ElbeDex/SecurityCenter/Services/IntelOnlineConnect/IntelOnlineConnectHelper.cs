@@ -11,11 +11,12 @@ namespace ElbeDex.SecurityCenter.Services.IntelOnlineConnect
             bool installed = false;
 
             RegistryView registryView = RegistryView.Default;
-            RegistryKey key = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, registryView);
-
-            RegistryKey onlineConnectKey = key.OpenSubKey(iocInstallationKey);
-            if (onlineConnectKey != null && onlineConnectKey.GetValue("Version") != null)
-                installed = true;
+            using (RegistryKey key = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, registryView))
+            using (RegistryKey onlineConnectKey = key.OpenSubKey(iocInstallationKey))
+            {
+                if (onlineConnectKey != null && onlineConnectKey.GetValue("Version") != null)
+                    installed = true;
+            }
             
             return installed;
         }
