@@ -37,6 +37,12 @@ namespace ElbeDex.SecurityCenter.Services.SecurityCenterProducts
                 }
             }
 
+            if (_disposed)
+            {
+                item = default(T);
+                return false;
+            }
+
             _itemEnquedEvent.Reset();
             return _innerQueue.TryDequeue(out item);
         }
@@ -48,8 +54,9 @@ namespace ElbeDex.SecurityCenter.Services.SecurityCenterProducts
                 return;
             }
 
-            _itemEnquedEvent?.Dispose();
             _disposed = true;
+            _itemEnquedEvent?.Set();
+            _itemEnquedEvent?.Dispose();
         }
 
         public ConcurrentQueue<T> GetQueue()
