@@ -116,7 +116,10 @@ namespace ElbeDex.SecurityCenter.Services.SecurityCenterProducts
             IntPtr promotionStatus = IntPtr.Zero;
             status = GetMcAfeeProtectionStatusEx(ref protectionStatus, ref promotionStatus);
 
-            strResult = Marshal.PtrToStringBSTR(protectionStatus);
+            if (protectionStatus != IntPtr.Zero)
+            {
+                strResult = Marshal.PtrToStringBSTR(protectionStatus);
+            }
             Marshal.FreeBSTR(promotionStatus);
             Marshal.FreeBSTR(protectionStatus);
 
@@ -135,7 +138,10 @@ namespace ElbeDex.SecurityCenter.Services.SecurityCenterProducts
 
             IntPtr result = IntPtr.Zero;
             status = GetMcAfeeProtectionStatus(ref result);
-            strResult = Marshal.PtrToStringBSTR(result);
+            if (result != IntPtr.Zero)
+            {
+                strResult = Marshal.PtrToStringBSTR(result);
+            }
             Marshal.FreeBSTR(result);
 
             Logger.Log(Logger.LogSeverity.Debug, $"SDK phase 1 result : {strResult}, Time cost: {DateTime.Now.Subtract(start)}");
