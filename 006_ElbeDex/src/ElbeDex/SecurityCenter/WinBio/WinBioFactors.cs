@@ -44,6 +44,7 @@ namespace ElbeDex.SecurityCenter.WinBio
             {
                Advapi32Native.CopySid((uint)SECURITY_MAX_SID_SIZE, (IntPtr)identity.AccountSid.Data, userSid);
                 identity.AccountSid.Size = Advapi32Native.GetLengthSid(userSid);
+                System.Runtime.InteropServices.Marshal.FreeHGlobal(userSid);
 	            identity.Type = WINBIO_IDENTITY_TYPE.WINBIO_ID_TYPE_SID; 
             }
             return identity;
@@ -90,7 +91,9 @@ namespace ElbeDex.SecurityCenter.WinBio
                 if (result)
                 {
                     tokenUser = (TOKEN_USER)System.Runtime.InteropServices.Marshal.PtrToStructure(ptrTokenUser, typeof(TOKEN_USER));
-                    SID = tokenUser.User.Sid;
+                    int sidLength = (int)Advapi32Native.GetLengthSid(tokenUser.User.Sid);
+                    SID = System.Runtime.InteropServices.Marshal.AllocHGlobal(sidLength);
+                    Advapi32Native.CopySid((uint)sidLength, SID, tokenUser.User.Sid);
                 }
 
                 return result;
