@@ -32,7 +32,7 @@ namespace ElbeDex.SupportDocs.Services
 
                     if (isLaunchable.Item1)
                     {
-                        var process = Process.Start(file.FullName);
+                        using (var process = Process.Start(file.FullName))
                         if (process != null)
                         {
                             process.WaitForInputIdle();
