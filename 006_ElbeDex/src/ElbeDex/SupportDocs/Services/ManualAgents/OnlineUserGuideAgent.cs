@@ -33,7 +33,7 @@ namespace ElbeDex.SupportDocs.Services.ManualAgents
         {
             var result = string.Empty;
             var lc = GetLanguageCodeForOnlineSearch(locale);
-            if (!locale.ToLowerInvariant().Equals("zh-hans")) result = await GetWWUserGuideLinkAsync(lc);
+            if (!lc.Equals("zh-hans")) result = await GetWWUserGuideLinkAsync(lc);
             return result;
         }
 
