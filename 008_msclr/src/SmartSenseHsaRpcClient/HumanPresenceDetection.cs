@@ -155,9 +155,10 @@ namespace SmartSenseHsaRpcClient
 		public void raise_StatusUpdated()
 		{
 			// With no handlers this does nothing instead of throwing a null reference error.
-			if (_statusUpdated != null)
+			HPDStatusUpdated handler = _statusUpdated;
+			if (handler != null)
 			{
-				_statusUpdated();
+				handler();
 			}
 		}
 
@@ -332,7 +333,10 @@ namespace SmartSenseHsaRpcClient
 		{
 			// Reads the handle when the pool thread runs, not when the work was queued.
 			IntPtr pRpcClient = _rpcClient;
-			HPDRpcClientStartCallback(pRpcClient);
+			if (_statusUpdated != null && pRpcClient != IntPtr.Zero)
+			{
+				HPDRpcClientStartCallback(pRpcClient);
+			}
 			GC.KeepAlive(this);
 		}
 
