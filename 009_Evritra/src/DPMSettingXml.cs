@@ -17,7 +17,7 @@ internal class DPMSettingXml
         try
         {
             var xmlSerializer = new XmlSerializer(typeof(PowerPlanInfo));
-            file = new FileStream(strFileName, FileMode.Open);
+            file = new FileStream(strFileName, FileMode.Open, FileAccess.Read, FileShare.Read);
             XmlTextReader xmlTextReader = new XmlTextReader(file);
             xmlTextReader.XmlResolver = null;
             xmlReader = xmlTextReader;
@@ -82,6 +82,7 @@ internal class DPMSettingXml
 		}
 		catch (Exception exception)
 		{
+			throw;
 		}
 		finally
 		{
