@@ -39,11 +39,13 @@ namespace Evritra.Modern.Plugins.ThinkDPMPlugin
 			try
 			{
 				string path = PowerAgendaTaskSerializer.AgendaFile("DPMPlugIn_Exceptions.xml");
-				FileStream reader = new FileStream(path, FileMode.Open, FileAccess.Read);
-				XmlSerializer xs = new XmlSerializer(typeof(Evritra.Modern.Contracts.PowerProfile.PowerAgendaException));
-				var buf = xs.Deserialize(reader) as Evritra.Modern.Contracts.PowerProfile.PowerAgendaException;
-				reader.Close();
-				return buf;
+				using (FileStream reader = new FileStream(path, FileMode.Open, FileAccess.Read))
+				{
+					XmlSerializer xs = new XmlSerializer(typeof(Evritra.Modern.Contracts.PowerProfile.PowerAgendaException));
+					var buf = xs.Deserialize(reader) as Evritra.Modern.Contracts.PowerProfile.PowerAgendaException;
+					reader.Close();
+					return buf;
+				}
 			}
 			catch (Exception ex)
 			{
