@@ -45,11 +45,13 @@ namespace Evritra.Modern.Plugins.ThinkDPMPlugin
 			try
 			{
 				string path = PowerAgendaTaskSerializer.AgendaFile("DPMPlugIn_RunningTasks.xml");
-				FileStream reader = new FileStream(path, FileMode.Open, FileAccess.Read);
+				using (FileStream reader = new FileStream(path, FileMode.Open, FileAccess.Read))
+				{
 				XmlSerializer xs = new XmlSerializer(typeof(Evritra.Modern.Contracts.PowerProfile.RunningAgendaTaskCollection));
 				var buf = xs.Deserialize(reader) as Evritra.Modern.Contracts.PowerProfile.RunningAgendaTaskCollection;
 				reader.Close();
 				return buf;
+				}
 			}
 			catch (Exception ex)
 			{
