@@ -45,11 +45,13 @@ namespace Evritra.Modern.Plugins.ThinkDPMPlugin
 			try
 			{
 				string path = AgendaFile("DPMPlugIn_PowerAgendas.xml");
-				FileStream reader = new FileStream(path, FileMode.Open, FileAccess.Read);
-				XmlSerializer xs = new XmlSerializer(typeof(Evritra.Modern.Contracts.PowerProfile.PowerAgendaTaskList));
-				var buf = xs.Deserialize(reader) as Evritra.Modern.Contracts.PowerProfile.PowerAgendaTaskList;
-				reader.Close();
-				return buf;
+				using (FileStream reader = new FileStream(path, FileMode.Open, FileAccess.Read))
+				{
+					XmlSerializer xs = new XmlSerializer(typeof(Evritra.Modern.Contracts.PowerProfile.PowerAgendaTaskList));
+					var buf = xs.Deserialize(reader) as Evritra.Modern.Contracts.PowerProfile.PowerAgendaTaskList;
+					reader.Close();
+					return buf;
+				}
 			}
 			catch (Exception ex)
 			{
@@ -132,13 +134,15 @@ namespace Evritra.Modern.Plugins.ThinkDPMPlugin
 					processStartInfo.Arguments = @FolderPath + " /remove:g *S-1-5-32-545 everyone";
 					processStartInfo.CreateNoWindow = true;
 					processStartInfo.UseShellExecute = false;
-					Process p = new Process();
-					p.StartInfo = processStartInfo;
-					p.Start();
-					p.WaitForExit();
-					processStartInfo.Arguments = @FolderPath + " /grant:r *S-1-5-32-544:(OI)(CI)F SYSTEM:(OI)(CI)F /inheritance:r /t /c /q";
-					p.Start();
-					p.WaitForExit();
+					using (Process p = new Process())
+					{
+						p.StartInfo = processStartInfo;
+						p.Start();
+						p.WaitForExit();
+						processStartInfo.Arguments = @FolderPath + " /grant:r *S-1-5-32-544:(OI)(CI)F SYSTEM:(OI)(CI)F /inheritance:r /t /c /q";
+						p.Start();
+						p.WaitForExit();
+					}
 				}
 				catch (Exception ex)
 				{
