@@ -1,6 +1,7 @@
 // Stand-in for the Windows Runtime's media capture (Windows.Media.Capture, Windows.Media.Devices): a capture
 // session on a video device and its controller. This machine's cameras report no contrast, brightness or
 // exposure control, so those controls are unsupported: reads and writes fail and the range is empty.
+using System;
 using System.Threading.Tasks;
 using Windows.Media.Devices;
 
@@ -31,7 +32,7 @@ namespace Windows.Media.Capture
         public PhotoCaptureSource PhotoCaptureSource { get; set; }
     }
 
-    public class MediaCapture
+    public class MediaCapture : IDisposable
     {
         public VideoDeviceController VideoDeviceController { get; private set; }
 
@@ -39,6 +40,10 @@ namespace Windows.Media.Capture
         {
             VideoDeviceController = new VideoDeviceController();
             return Task.CompletedTask;
+        }
+
+        public void Dispose()
+        {
         }
     }
 }

@@ -92,7 +92,7 @@ namespace Evritra.Multimedia.Core.CoreCamera
                                     }
                                 });
 
-                                mc = null;
+                                mc.Dispose();
                             }
                             else if (item.EnclosureLocation.Panel == Panel.Back)
                             {
@@ -149,7 +149,7 @@ namespace Evritra.Multimedia.Core.CoreCamera
                                     }
                                 });
 
-                                mc = null;
+                                mc.Dispose();
                             }
                         }
                         catch (Exception ex)
@@ -201,7 +201,7 @@ namespace Evritra.Multimedia.Core.CoreCamera
 
                 foreach (DeviceInformation item in capDevices)
                 {
-                    if (item.EnclosureLocation.Panel == _panel)
+                    if (item.EnclosureLocation != null && item.EnclosureLocation.Panel == _panel)
                     {
                         TraceCore.Verbose("Name = " + item.Name);
                         TraceCore.Verbose("ID = " + item.Id);
@@ -294,7 +294,7 @@ namespace Evritra.Multimedia.Core.CoreCamera
                         }
 
 
-                        mc = null;
+                        mc.Dispose();
                     }
                 }
             }
@@ -317,7 +317,7 @@ namespace Evritra.Multimedia.Core.CoreCamera
             {
                 _optionsGet = options;
                 _panel = location[loc];
-                _resultsGet.Clear();
+                _resultsGet = new List<CameraMediaControlContext>();
                 AsyncHelper.RunSync(() => this.InitializeCameraForGet());
             }
             catch (Exception ex)
@@ -339,7 +339,7 @@ namespace Evritra.Multimedia.Core.CoreCamera
 
                 foreach (DeviceInformation item in capDevices)
                 {
-                    if (item.EnclosureLocation.Panel == _panel)
+                    if (item.EnclosureLocation != null && item.EnclosureLocation.Panel == _panel)
                     {
                         TraceCore.Verbose("Name = " + item.Name);
                         TraceCore.Verbose("ID = " + item.Id);
@@ -441,7 +441,7 @@ namespace Evritra.Multimedia.Core.CoreCamera
                             }
                         }
 
-                        mc = null;
+                        mc.Dispose();
                     }
                 }
             }
@@ -464,7 +464,7 @@ namespace Evritra.Multimedia.Core.CoreCamera
             {
                 _optionsSet = options;
                 _panel = location[loc];
-                _resultsSet.Clear();
+                _resultsSet = new List<CameraMediaControlContext>();
                 AsyncHelper.RunSync(() => this.InitializeCameraForSet());
             }
             catch (Exception ex)
@@ -552,7 +552,7 @@ namespace Evritra.Multimedia.Core.CoreCamera
                             });
                         }
 
-                        mc = null;
+                        mc.Dispose();
                     }
                 }
             }
