@@ -38,6 +38,10 @@ namespace Evritra.Multimedia.Core
                 LogHelper.WriteLog("CoreInfoSingleton: " + e.Message);
                 ci = null;
             }
+            finally
+            {
+                reader?.Dispose();
+            }
         }
 
         public CoreInfo GetCoreInfo()
