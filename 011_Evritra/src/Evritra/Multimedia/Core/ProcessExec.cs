@@ -23,12 +23,14 @@ namespace Evritra.Multimedia.Core
 
 			try
 			{
-				Process p = Process.Start(si);
-				if (wait)
+				using (Process p = Process.Start(si))
 				{
-					p.WaitForExit();
-					result = p.ExitCode;
-					p.Close();
+					if (wait)
+					{
+						p.WaitForExit();
+						result = p.ExitCode;
+						p.Close();
+					}
 				}
 			}
 			catch (Exception)
