@@ -20,10 +20,13 @@ namespace Evritra.Multimedia.Core
 			Boolean result = false;
 			try
 			{
-				RegistryKey rk = RegistryKey.OpenBaseKey(hive, view);
-				if (rk.OpenSubKey(keyPath) != null)
+				using (RegistryKey rk = RegistryKey.OpenBaseKey(hive, view))
+				using (RegistryKey subKey = rk.OpenSubKey(keyPath))
 				{
-					result = true;
+					if (subKey != null)
+					{
+						result = true;
+					}
 				}
 			}
 			catch (Exception)
@@ -37,9 +40,11 @@ namespace Evritra.Multimedia.Core
 			String result = "NULL";
 			try
 			{
-				RegistryKey rk = RegistryKey.OpenBaseKey(hive, view);
-				RegistryKey subKey1 = rk.OpenSubKey(keyPath);
-				result = (String)subKey1.GetValue(name);
+				using (RegistryKey rk = RegistryKey.OpenBaseKey(hive, view))
+				using (RegistryKey subKey1 = rk.OpenSubKey(keyPath))
+				{
+					result = (String)subKey1.GetValue(name);
+				}
 			}
 			catch (Exception e)
 			{
@@ -53,10 +58,13 @@ namespace Evritra.Multimedia.Core
 			Boolean result = false;
 			try
 			{
-				RegistryKey rk = RegistryKey.OpenBaseKey(hive, view);
+				using (RegistryKey rk = RegistryKey.OpenBaseKey(hive, view))
 				// CreateSubKey opens the key or creates it along with any missing parent keys, so
 				// a write also works when the path does not exist yet.
-				rk.CreateSubKey(keyPath).SetValue(name, data);
+				using (RegistryKey subKey = rk.CreateSubKey(keyPath))
+				{
+					subKey.SetValue(name, data);
+				}
 				result = true;
 			}
 			catch (Exception)
@@ -71,9 +79,11 @@ namespace Evritra.Multimedia.Core
 			Int32 result = -1;
 			try
 			{
-				RegistryKey rk = RegistryKey.OpenBaseKey(hive, view);
-				RegistryKey subKey1 = rk.OpenSubKey(keyPath);
-				result = (Int32)subKey1.GetValue(name);
+				using (RegistryKey rk = RegistryKey.OpenBaseKey(hive, view))
+				using (RegistryKey subKey1 = rk.OpenSubKey(keyPath))
+				{
+					result = (Int32)subKey1.GetValue(name);
+				}
 			}
 			catch (Exception)
 			{
