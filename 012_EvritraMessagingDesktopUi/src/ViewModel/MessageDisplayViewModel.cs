@@ -146,15 +146,15 @@ namespace Evritra.Messaging.Desktop.Ui.ViewModel
                     _expanderContent = value;
                     RaisePropertyChanged("ExpanderContent");
                     // The visibility flag follows the content: null or empty content gives false,
-                    // and anything else gives true. The field is set directly, not through
-                    // IsExpanderVisible.
+                    // and anything else gives true. It is set through IsExpanderVisible so the
+                    // change is notified.
                     if (!string.IsNullOrEmpty(_expanderContent))
                     {
-                        _isExpanderVisible = true;
+                        IsExpanderVisible = true;
                     }
                     else
                     {
-                        _isExpanderVisible = false;
+                        IsExpanderVisible = false;
                     }
                 }
             }
