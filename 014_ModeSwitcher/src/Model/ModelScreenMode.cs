@@ -1031,12 +1031,12 @@ namespace ModeSwitcher.Model
             if (sensororientation == DeviceSensorOrientations.Landscape
                     || sensororientation == DeviceSensorOrientations.LandscapeFlipped)
             {
-                if ((maximizedsameapparea.Width / 2) <= sameapparea.X)
+                if ((maximizedsameapparea.X + maximizedsameapparea.Width / 2) <= sameapparea.X)
                 {
                     computedsameapparea =
                         new Rectangle()
                         {
-                            X = (maximizedsameapparea.Width / 2),
+                            X = maximizedsameapparea.X + (maximizedsameapparea.Width / 2),
                             Y = maximizedsameapparea.Y,
                             Width = (maximizedsameapparea.Width / 2),
                             Height = maximizedsameapparea.Height
@@ -1056,13 +1056,13 @@ namespace ModeSwitcher.Model
             }
             else
             {
-                if ((maximizedsameapparea.Height / 2) <= sameapparea.Y)
+                if ((maximizedsameapparea.Y + maximizedsameapparea.Height / 2) <= sameapparea.Y)
                 {
                     computedsameapparea =
                         new Rectangle()
                         {
                             X = maximizedsameapparea.X,
-                            Y = (maximizedsameapparea.Height / 2),
+                            Y = maximizedsameapparea.Y + (maximizedsameapparea.Height / 2),
                             Width = maximizedsameapparea.Width,
                             Height = (maximizedsameapparea.Height / 2)
                         };
