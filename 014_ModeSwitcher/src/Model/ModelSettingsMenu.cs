@@ -50,6 +50,7 @@ namespace ModeSwitcher.Model
 
         private void StartCloseTimer()
         {
+            this.timer?.Dispose();
             this.timer = new System.Windows.Forms.Timer();
             this.timer.Interval = 500;
             this.timer.Tick += new EventHandler(TimerTick);
