@@ -39,7 +39,7 @@ namespace ModeSwitcher
             }
 
             WindowsIdentity windowsIdentity = WindowsIdentity.GetCurrent();
-            string mutexName = "DalviBex" + windowsIdentity.ToString();
+            string mutexName = "DalviBex" + windowsIdentity.User?.Value;
 
             bool createNew;
             _mutex = new Mutex(true, mutexName, out createNew); //If createNew is true, it means a unique mutex has been created

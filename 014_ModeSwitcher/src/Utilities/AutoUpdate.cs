@@ -22,7 +22,7 @@ namespace ModeSwitcher.Utilities
 
         public void ProcessAutoUpdate(string argument)
         {
-            WindowsIdentity user = WindowsIdentity.GetCurrent();
+            string user = WindowsIdentity.GetCurrent().User?.Value;
             if (argument.ToLower() == "-performselfupdate")
             {
                 LOG_INFORMATION(INFORMATION_CODE.APPLICATION_SELFUPDATE_LAUNCHED);
