@@ -526,7 +526,7 @@ namespace ModeSwitcher.Utilities
 
         private Rectangle GetComputedExtAppWindowAreaWithBorder(RECT windowclientarea)
         {
-            Rectangle area = new Rectangle(windowclientarea.left, windowclientarea.top, windowclientarea.right, windowclientarea.bottom);
+            Rectangle area = new Rectangle(windowclientarea.left, windowclientarea.top, windowclientarea.right - windowclientarea.left, windowclientarea.bottom - windowclientarea.top);
             return GetComputedExtAppWindowAreaWithBorder(area);
         }
         private Rectangle GetComputedExtAppWindowAreaWithBorder(Rectangle windowclientarea)
@@ -620,8 +620,8 @@ namespace ModeSwitcher.Utilities
 
             // A normal saved state first clears any minimized or maximized state so SetPosition
             // acts on a normal window, then applies the saved area.
-            if (IsMaximized) Restore();
             if (IsMinimized) Restore();
+            if (IsMaximized) Restore();
             RestoreSavedPosition();
         }
 
