@@ -193,11 +193,10 @@ namespace ModeSwitcher.Utilities
         private const uint LOGSEVERITY_CODE_INFORMATION = 0xFB;
         /// <summary>
         /// Layout: module in bits 48-63, severity in 32-47, code in 16-31 and val in 0-15. Example:
-        /// LOG_WARNING(DIVISION_BY_ZERO) gives 0xFFFE00FCF4080000. Nothing is masked, so a val
-        /// above 0xFFFF overlaps the code bits. A negative val makes Convert.ToUInt64 throw
-        /// OverflowException inside the LOG_* call.
+        /// LOG_WARNING(DIVISION_BY_ZERO) gives 0xFFFE00FCF4080000. Only the low 16 bits of val
+        /// are kept, so a val above 0xFFFF or below zero stays within bits 0-15.
         /// </summary>
-        static ulong ConstructLogCode(int logseveritycode, int code, int val) { return (Convert.ToUInt64(LogCodess.MODULE_CODE) << 48) | (Convert.ToUInt64(logseveritycode) << 32) | (Convert.ToUInt64(code) << 16) | Convert.ToUInt64(val); }
+        static ulong ConstructLogCode(int logseveritycode, int code, int val) { return (Convert.ToUInt64(LogCodess.MODULE_CODE) << 48) | (Convert.ToUInt64(logseveritycode) << 32) | (Convert.ToUInt64(code) << 16) | unchecked((ulong)(ushort)val); }
 
         public static void LOG_CRITICAL(CRITICAL_CODE code, int val = 0)
         {
