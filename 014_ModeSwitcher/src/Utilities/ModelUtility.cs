@@ -198,7 +198,7 @@ namespace ModeSwitcher.Utilities
                 for (int timeout = 0; !DeviceEmbeddedDisplay.IsDocked && timeout < 3000; timeout += 1000)
                 {
                     bool spinWaitSuccessful = SpinWait.SpinUntil(() => DeviceEmbeddedDisplay.IsDocked, 1000);
-                    if (spinWaitSuccessful)
+                    if (!spinWaitSuccessful)
                     {
                         if (timeout < 2000)
                         {
@@ -220,7 +220,7 @@ namespace ModeSwitcher.Utilities
                 for (int timeout = 0; DeviceEmbeddedDisplay.IsDocked && timeout < 3000; timeout += 1000)
                 {
                     bool spinWaitSuccessful = SpinWait.SpinUntil(() => !DeviceEmbeddedDisplay.IsDocked, 1000);
-                    if (spinWaitSuccessful)
+                    if (!spinWaitSuccessful)
                     {
                         if (timeout < 2000)
                         {
