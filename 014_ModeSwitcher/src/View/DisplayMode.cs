@@ -188,11 +188,10 @@ namespace ModeSwitcher.View
 
                 });
             }
-            catch
+            catch (Exception ex)
             {
                 LogCodess.LOG_ERROR(LogCodess.ERROR_CODE.THUMBNAIL_UI_DISPATCH_FAILED);
-                UIThumbnailScreen sec = new UIThumbnailScreen(this._thumbnailScreenArea, this._thumbnailSelectedAppArea);
-                sec.Show();
+                System.Diagnostics.Trace.TraceError(ex.ToString());
             }
            
         }
