@@ -56,7 +56,7 @@ namespace ModeSwitcher.View
             //Keep Only One UI Window Instance
             if (onfoldMenu != null)
             {
-                Close();
+                onfoldMenu.Close();
             }
 
             if (settingsMenu != null)
