@@ -128,7 +128,7 @@ namespace ModeSwitcher.View
             //Keep Only One UI Window Instance
             if (settingMenu != null)
             {
-                Close();
+                settingMenu.Close();
             }
 
             if (onFoldMenu != null)
