@@ -35,6 +35,10 @@ namespace ModeSwitcher.View
         };
         ModeSwitcher.Utilities.Win32.NotifyIcon.NOTIFYICONDATA _notifyIconData;
 
+        // Last started tray update thread, so updates run one after another in order
+        private Thread _lastSystemTrayThread;
+        private readonly object _systemTrayThreadLock = new object();
+
         #region Core methods
 
         public UISystemTrayIcon(IntPtr appHandle)
@@ -73,7 +77,14 @@ namespace ModeSwitcher.View
 
         void InitUpdateSystrayNotifyIcon(IconUpdateMode updateMode)
         {
-            Thread tempSystemTrayThread = new Thread(new ThreadStart(delegate () {
+            Thread previousSystemTrayThread;
+            Thread tempSystemTrayThread;
+            lock (_systemTrayThreadLock)
+            {
+            previousSystemTrayThread = _lastSystemTrayThread;
+            tempSystemTrayThread = new Thread(new ThreadStart(delegate () {
+                if (previousSystemTrayThread != null)
+                    previousSystemTrayThread.Join();
                 _notifyIconData = new NOTIFYICONDATA();
                 _notifyIconData.cbSize = (uint)Marshal.SizeOf(_notifyIconData);
                 _notifyIconData.uID = 0;
@@ -96,7 +107,9 @@ namespace ModeSwitcher.View
 
                     Shell_NotifyIcon(NIM.NIM_ADD, ref _notifyIconData);
             }));
+            _lastSystemTrayThread = tempSystemTrayThread;
             tempSystemTrayThread.Start();
+            }
             
         }
 
