@@ -45,17 +45,17 @@ namespace ModeSwitcher.ViewModel
 
             lock (_objSyncOrientation)
             {
-                _orientationThread.Abort();
+                _orientationThread?.Abort();
             }
 
             lock (_objSyncMode)
             {
-                _modeThread.Abort();
+                _modeThread?.Abort();
             }
 
             lock (_objSyncDock)
             {
-                _dockThread.Abort();
+                _dockThread?.Abort();
             }
         }
 
