@@ -47,6 +47,9 @@ namespace GenericMessagingPlugin.Services.Cloud
                     if ((_cachedUserDeviceData == null) || (String.IsNullOrWhiteSpace(_cachedUserDeviceData.AnonymousDeviceId)) || (_cachedUserDeviceData.AnonymousUserId.Equals(Guid.Empty.ToString())))
                     {
                         Logger.Log(Logger.LogSeverity.Error, $"UserDeviceDataAgent: unable to get necessary information. UID: {_cachedUserDeviceData.AnonymousUserId}, DID: {_cachedUserDeviceData.AnonymousDeviceId}");
+                        var incompleteUserDeviceData = _cachedUserDeviceData;
+                        _cachedUserDeviceData = null;
+                        return incompleteUserDeviceData;
                     }
                 }
             }
