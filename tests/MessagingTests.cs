@@ -140,6 +140,16 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void Job2_AMessageIsShownAllThroughItsLastDisplayDay()
+        {
+            var today = DateTime.Now.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture);
+            var file = Path.Combine(_site.Published, "lastday.json");
+            File.WriteAllText(file, "{\"Id\":\"10000000-0000-4000-8000-000000000032\",\"Title\":\"Last day\",\"Category\":\"Offers\",\"Association\":\"E046963F.EvritraCompanion_k1h2ywk1493x8\",\"FormatVersion\":\"1.0\",\"RequestRequired\":\"true\",\"MessageType\":\"WindowsToastMessage\",\"DisplayStartDate\":\"" + today + "\",\"DisplayEndDate\":\"" + today + "\",\"TemplateData\":\"<toast><visual><binding template=\\\"ToastGeneric\\\"><text>Last day</text></binding></visual></toast>\"}");
+
+            Assert.Equal(Result.Success, Queue("10000000-0000-4000-8000-000000000032", file).Result);
+        }
+
+        [Fact]
         public void Job2_ARequestWithoutIdIsRefused()
         {
             var result = Queue(string.Empty);

@@ -51,7 +51,7 @@ namespace GenericMessagingPlugin.Services.Evaluation
                 var start = DateTime.ParseExact(displayStartDate, "MM/dd/yyyy", CultureInfo.InvariantCulture);
                 var end = DateTime.ParseExact(displayEndDate, "MM/dd/yyyy", CultureInfo.InvariantCulture);
 
-                if (now >= start && now <= end)
+                if (now >= start && now < end.AddDays(1))
                 {
                     return new DisplayDateResult(EvaluationResult.Pass, ReasonType.TimeInDisplayRange);
                 }
