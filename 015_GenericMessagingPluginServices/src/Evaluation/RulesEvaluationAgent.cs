@@ -162,7 +162,7 @@ namespace GenericMessagingPlugin.Services.Evaluation
                         }
 
                         var lastDuplicateDisplay = duplicatetransactions.OrderBy(d => d.Occurance).LastOrDefault();
-                        if ((DateTime.Now - lastDuplicateDisplay.Occurance).TotalDays < daysBetween)
+                        if (lastDuplicateDisplay != null && (DateTime.Now - lastDuplicateDisplay.Occurance).TotalDays < daysBetween)
                         {
                             Logger.Log(Logger.LogSeverity.Verbose, $"OnHistoricalRepeatRule: The number of days of duplicate message: {msg} is less than days between repeats.");
                             return false;
@@ -188,7 +188,7 @@ namespace GenericMessagingPlugin.Services.Evaluation
 
                 var lastDisplay = displays.OrderBy(d => d.Occurance).LastOrDefault();
 
-                var interval = DateTime.Now - lastDisplay.Occurance;
+                var interval = lastDisplay != null ? DateTime.Now - lastDisplay.Occurance : TimeSpan.MaxValue;
                 if (interval.TotalDays < daysBetween)
                 {
                     Logger.Log(Logger.LogSeverity.Verbose, "EvaluateHistoricalRepeat: The number of days is less than the days specified between repeats.");
