@@ -458,7 +458,10 @@ namespace GenericMessagingPlugin.Services
             if (messagesToSchedule == null || !messagesToSchedule.Any())
             {
                 Logger.Log(Logger.LogSeverity.Warning, "MessagingEngine: Unable to retrieve any messages");
-                return;
+                if (messagesToSchedule == null)
+                {
+                    return;
+                }
             }
 
             var scheduledMessageList = _scheduleAgent.GetAllScheduled()?.ToList();
