@@ -13,6 +13,7 @@ namespace GenericMessagingPlugin.Services.Network
 
         public static bool CheckInternetConnectivity()
         {
+            connection = false;
             if (NetworkInterface.GetIsNetworkAvailable())
             {
                 NetworkInterface[] networkInterfaces = NetworkInterface.GetAllNetworkInterfaces();
