@@ -158,7 +158,7 @@ namespace GenericMessagingPlugin.Services.NotificationHandler
                 var adhocNative = new Event
                 {
                     Name = notificationAction.PluginName + "_MessagingNotification",
-                    EventArgs = @"{""notificationId"":""" + notificationAction.NotificationID + @""", ""notificationArguments"":""" + notificationAction.NotificationArguments + @""",""plugin"":""" + notificationAction.PluginName + @"""}"
+                    EventArgs = @"{""notificationId"":""" + HttpUtility.JavaScriptStringEncode(notificationAction.NotificationID) + @""", ""notificationArguments"":""" + HttpUtility.JavaScriptStringEncode(notificationAction.NotificationArguments) + @""",""plugin"":""" + HttpUtility.JavaScriptStringEncode(notificationAction.PluginName) + @"""}"
                 };
                 // using EventHub contract since this will be known to all plugins
                 var requestContract = new Request
@@ -224,6 +224,10 @@ namespace GenericMessagingPlugin.Services.NotificationHandler
                     // If a key repeats, the indexer returns all its values joined by commas.
                     foreach (var key in queryString)
                     {
+                        if (key == null)
+                        {
+                            continue;
+                        }
                         if (key.ToString().ToLowerInvariant() == "notificationid")  //In case if we have key value as "notificationId"
                         {
                             NotificationId = queryString[key.ToString()];
