@@ -120,6 +120,8 @@ namespace GenericMessagingPlugin.Services.Notify
                     // first.
                     if (message.TemplateName.ToLower().Contains("slrecsvariation"))
                     {
+                        global::SLRecs.SLRecsRequestResponder.GetInstance().UIDispayedHandle -=
+                            new global::SLRecs.SLRecsRequestResponder.UIDisplayedHandler(this.GetUiDisplayedStatus);
                         global::SLRecs.SLRecsRequestResponder.GetInstance().UIDispayedHandle +=
                             new global::SLRecs.SLRecsRequestResponder.UIDisplayedHandler(this.GetUiDisplayedStatus);
                         _isUiDisplayed = true;
