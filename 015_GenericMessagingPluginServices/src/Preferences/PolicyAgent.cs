@@ -77,7 +77,8 @@ namespace GenericMessagingPlugin.Services.Preferences
                     var categoryGetPreference = new CategoryGetPreference
                     {
                         CategoryId = category.CategoryId,
-                        Value = Preference.Disabled
+                        Value = Preference.Disabled,
+                        IsManaged = true
                     };
                     categoryPreferenceList.Add(categoryGetPreference);
                 }
