@@ -31,6 +31,7 @@ namespace GenericMessagingPlugin.Services.Repositories.Config
         private static string ConfigUri => Environment.GetEnvironmentVariable("MESSAGING_CONFIG_URL") ?? "https://downloads.example/enm/sift/msgs/config-3.2.xml";
         private const string ConfigFileName = "config.xml";
         private static ConfigurationUpdater _instance;
+        private static readonly object InstanceLock = new object();
         private readonly IMessageRespository _localMessageRepository;
         private readonly INetworkAgent _networkAgent;
         private readonly ITextFileReader _fileReader;
@@ -65,7 +66,10 @@ namespace GenericMessagingPlugin.Services.Repositories.Config
 
         public static ConfigurationUpdater GetInstance()
         {
-            return _instance ?? (_instance = new ConfigurationUpdater());
+            lock (InstanceLock)
+            {
+                return _instance ?? (_instance = new ConfigurationUpdater());
+            }
         }
 
         #endregion
