@@ -52,10 +52,13 @@ namespace Backend.Tests
             Assert.Equal(new[] { "66.67", DaysAgo(45), "2" }, Values(e, "RetentionRate", "FirstUseDate", "BatteryAgeInMonths"));
         }
 
-        [Fact]
-        public void BatteryWithoutDesignCapacityIsNotLoggedAndTheFlagIs999()
+        [Theory]
+        [InlineData("4500", "")]
+        [InlineData("", "5000")]
+        [InlineData("4500", "0")]
+        public void BatteryWithoutCapacitiesIsNotLoggedAndTheFlagIs999(string fullCharge, string design)
         {
-            Batteries(Battery("1", "4500", "", DaysAgo(10), ""));
+            Batteries(Battery("1", fullCharge, design, DaysAgo(10), ""));
 
             Assert.Empty(Run("BatteryUsage"));
             Assert.Equal("999", Registry("CurrentUser", ToastKey, "CollectBatteryUsage"));

@@ -140,9 +140,11 @@ namespace Evritra.Modern.Plugins.EvritraBatteryGaugePackage.IdeaIntelligentCooli
         private string GetRetentionRate(string fullChargeCapacity, string designCapacity)
         {
             if (designCapacity == null || designCapacity == "") return "";
+            if (fullChargeCapacity == null || fullChargeCapacity == "") return "";
 
             long nFullChargeCapacity = Convert.ToInt64(fullChargeCapacity);
             long nDesignCapacity = Convert.ToInt64(designCapacity);
+            if (nDesignCapacity == 0) return "";
             long t = (long)(0.5 + (10000.0 * nFullChargeCapacity / nDesignCapacity));
             return string.Format("{0}.{1:D2}", t / 100, t % 100);
         }
