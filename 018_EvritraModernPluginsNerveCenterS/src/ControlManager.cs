@@ -79,6 +79,8 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
                     GamingUtilities.MetricCollection.GetInstance().PluginStart(appVersion);
                 }, CancellationToken.None, TaskCreationOptions.LongRunning, TaskScheduler.Default);
                 
+                lock (_lockObj)
+                {
                 pluginControl.Add(new PluginControl.FanControl(true, HandleEvent));
                 pluginControl.Add(new PluginControl.LockerControl(true));
                 pluginControl.Add(new PluginControl.OverClockControl(true));
@@ -90,6 +92,7 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
                 pluginControl.Add(new PluginControl.GSyncControl(false));
                 pluginControl.Add(new PluginControl.ToastControl(true));
                 pluginControl.Add(new PluginControl.HardwareInfoControl(false));
+                }
 
                 //Last to launch hotkey
                 LaunchHotkey();
@@ -175,10 +178,10 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
         {
             try
             {
-                EventWaitHandle eventWaitHandleRecorder = new EventWaitHandle(false, EventResetMode.AutoReset, "Global\\GamingRecorderEvent");
-                EventWaitHandle eventWaitHandleFanControl = new EventWaitHandle(false, EventResetMode.AutoReset, "Global\\GamingExtremeCoolEvent");
-                EventWaitHandle eventWaitHandleLockerControl = new EventWaitHandle(false, EventResetMode.AutoReset, "Global\\GamingFasleTouchEvent");
-                EventWaitHandle eventWaitHandleMagicYKey = new EventWaitHandle(false, EventResetMode.AutoReset, "Global\\GamingMagicYKeyEvent");
+                using (EventWaitHandle eventWaitHandleRecorder = new EventWaitHandle(false, EventResetMode.AutoReset, "Global\\GamingRecorderEvent"))
+                using (EventWaitHandle eventWaitHandleFanControl = new EventWaitHandle(false, EventResetMode.AutoReset, "Global\\GamingExtremeCoolEvent"))
+                using (EventWaitHandle eventWaitHandleLockerControl = new EventWaitHandle(false, EventResetMode.AutoReset, "Global\\GamingFasleTouchEvent"))
+                using (EventWaitHandle eventWaitHandleMagicYKey = new EventWaitHandle(false, EventResetMode.AutoReset, "Global\\GamingMagicYKeyEvent"))
 
                 while (true)
                 {
