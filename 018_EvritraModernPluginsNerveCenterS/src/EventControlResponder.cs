@@ -448,11 +448,11 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
                     {
                         var value = RootKey1.GetValue(GameDetectRegString.RegGameEventValue);
                         Logger.Log(Logger.LogSeverity.Debug, "RegisterChange, Vaule: " + value);
-                        if ((int)value >= 1)
+                        if (value != null && (int)value >= 1)
                         {
                             _controlManageInstance.HandleEvent(PluginControl.EventType.GameEnter);
                         }
-                        else if ((int)value == 0)
+                        else if (value != null && (int)value == 0)
                         {
                             _controlManageInstance.HandleEvent(PluginControl.EventType.GameExit);
                         }
