@@ -75,9 +75,11 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
                 return new Contracts.GameCommon.GamingZoneCommonResponse { Didsuccess = "Success" };
             }
 
-            m_gamedetectstatus = info.benablemonitor;
-
             response = (Contracts.GameCommon.GamingZoneCommonResponse)m_methodSetGameDetectState.Invoke(m_gamedetecthelperobj, new object[] { info });
+            if (response != null && response.Didsuccess == "Success")
+            {
+                m_gamedetectstatus = info.benablemonitor;
+            }
             return response;
         }
 
@@ -104,12 +106,13 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
                 m_gamedetecthelprAmy = Assembly.LoadFrom(dllpath);
 
                 var TypeHelper = m_gamedetecthelprAmy.GetType("Evritra.Modern.Plugins.NerveCenterSPlugin.GameDetectHelper");
-                m_gamedetecthelperobj = Activator.CreateInstance(TypeHelper);
+                var helperobj = Activator.CreateInstance(TypeHelper);
 
                 m_methodCapability = TypeHelper.GetMethod("GetCapability");
                 m_methodGetRungamelist = TypeHelper.GetMethod("GetRunningGamelist");
                 m_methodSetGameDetectState = TypeHelper.GetMethod("SetGameDetectState");
                 m_methodRegisterGameEvent = TypeHelper.GetMethod("RegisterGameEventCallback");
+                Volatile.Write(ref m_gamedetecthelperobj, helperobj);
 
                 RegisterGameEventCallback(EventControlResponder.Instance.m_gamedetecthandle);
             }
