@@ -22,8 +22,10 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
             ManagementScope scope = new ManagementScope("ROOT\\WMI");
             scope.Connect();
             ObjectQuery query = new ObjectQuery(objStr);
-            ManagementObjectSearcher luObjSearcher = new ManagementObjectSearcher(scope, query);
-            return luObjSearcher.Get();
+            using (ManagementObjectSearcher luObjSearcher = new ManagementObjectSearcher(scope, query))
+            {
+                return luObjSearcher.Get();
+            }
         }
 
         /// GetObjectValue
@@ -531,6 +533,11 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
                 catch (Exception ex)
                 {
                     Logger.Log(Logger.LogSeverity.Debug, "WMIEvent Start exception " + ex.Message);
+                    if (wmi_watcher != null)
+                    {
+                        wmi_watcher.EventArrived -= callback;
+                        wmi_watcher.Dispose();
+                    }
                     wmi_watcher = null;
                 }
             }
@@ -541,6 +548,7 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
                     return;
 
                 wmi_watcher.Stop();
+                wmi_watcher.Dispose();
                 wmi_watcher = null;
             }
         }

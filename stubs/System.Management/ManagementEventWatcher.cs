@@ -26,7 +26,7 @@ namespace System.Management
         public string QueryString { get; }
     }
 
-    public class ManagementEventWatcher
+    public class ManagementEventWatcher : IDisposable
     {
         private const int PollMilliseconds = 500;
         private readonly WqlEventQuery _query;
@@ -56,6 +56,11 @@ namespace System.Management
         {
             _timer?.Dispose();
             _timer = null;
+        }
+
+        public void Dispose()
+        {
+            Stop();
         }
 
         private void Poll()
