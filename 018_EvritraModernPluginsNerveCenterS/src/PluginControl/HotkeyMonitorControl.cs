@@ -74,7 +74,7 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin.PluginControl
             HardwareInfoFromWMI wmiHardInfo = new HardwareInfoFromWMI();
             if (wmiHardInfo.IsSupportLedSwitchButton() || wmiHardInfo.IsSupportGameRecordButton())
             {
-                RegistryHelper.GetInstance().SetRegistryData(Registry.CurrentUser, @"SOFTWARE\WOW6432Node\Evritra\ImController\Applicability\Tags", "System.Profile.Gaming.Inputcontrol", "1");
+                RegistryHelper.GetInstance().SetRegistryData(Registry.LocalMachine, @"SOFTWARE\WOW6432Node\Evritra\ImController\Applicability\Tags", "System.Profile.Gaming.Inputcontrol", "1");
             }
             return true;
         }
@@ -108,6 +108,19 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin.PluginControl
             return true;
         }
 
+        private static bool IsProcessRunning(int id)
+        {
+            try
+            {
+                Process.GetProcessById(id);
+                return true;
+            }
+            catch (ArgumentException)
+            {
+                return false;
+            }
+        }
+
         /// <summary>
         /// Launch HotKey.dll
         /// </summary>
@@ -116,6 +129,10 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin.PluginControl
         {
             if (IsHasHotkeyFeature())
             {
+                if (_IsAlreadyRun && processId != 0 && !IsProcessRunning(processId))
+                {
+                    _IsAlreadyRun = false;
+                }
                 if (!_IsAlreadyRun)
                 {
                     for (int index = 0; index < 100; ++index)
@@ -139,8 +156,17 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin.PluginControl
                 if (processId != 0)
                 {
                     Logger.Log(Logger.LogSeverity.Info, "HotKey is killed.");
-                    Process p = Process.GetProcessById(processId);
-                    p.Kill();
+                    try
+                    {
+                        Process p = Process.GetProcessById(processId);
+                        p.Kill();
+                    }
+                    catch (ArgumentException)
+                    {
+                    }
+                    catch (InvalidOperationException)
+                    {
+                    }
                     processId = 0;
                     _IsAlreadyRun = false;
                 }
