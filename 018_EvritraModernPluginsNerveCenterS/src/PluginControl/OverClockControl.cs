@@ -230,14 +230,14 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin.PluginControl
 
         void OCStatusEventHandler(object sendder, System.Management.EventArrivedEventArgs e)
         {
-            RegistryKey key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\Evritra\\ImController\\PluginData\\GamingPlugin\\Event\\OverClockPlugin\\OCModeChangeEvent");
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\Evritra\\ImController\\PluginData\\GamingPlugin\\Event\\OverClockPlugin\\OCModeChangeEvent"))
             if (key != null)
             {
                 Object value = key.GetValue("OCMode");
                 Logger.Log(Logger.LogSeverity.Information, "OC status RegisterChange, Vaule: " + value);
 
                 HandleEvent(EventType.OCStatusChange);
-                if (value.ToString() == "1")
+                if (value != null && value.ToString() == "1")
                     ControlManager.getInstance().HandleEvent(EventType.FanDisableByOCOn);
                 key.Close();
             }
