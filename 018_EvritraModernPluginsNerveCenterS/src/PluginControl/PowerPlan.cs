@@ -36,7 +36,7 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin.PluginControl
         private Guid GetActiveGuid()
         {
             Guid actGuid = Guid.Empty;
-            IntPtr pGuid = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(IntPtr)));
+            IntPtr pGuid = IntPtr.Zero;
             if (Win32.PowerGetActiveScheme(IntPtr.Zero, out pGuid) == 0)
             {
                 actGuid = (Guid)Marshal.PtrToStructure(pGuid, typeof(Guid));
