@@ -83,12 +83,21 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin.PluginControl
                 {
                     if (mGameList.gameitem[i].isGameProcess == 1)
                     {
-                        var process = System.Diagnostics.Process.GetProcessById(mGameList.gameitem[i].processid);
-                        Logger.Log(Logger.LogSeverity.Info, "Theraml4 OpenGameSubmode game name {0} start time {1}:{2}:{3}", mGameList.gameitem[i].AppPath, process.StartTime.Hour, process.StartTime.Minute, process.StartTime.Second);
-                        if (DateTime.Compare(time, process.StartTime) >= 0)
+                        try
                         {
-                            path = mGameList.gameitem[i].AppPath;
-                            time = process.StartTime;
+                            using (var process = System.Diagnostics.Process.GetProcessById(mGameList.gameitem[i].processid))
+                            {
+                                Logger.Log(Logger.LogSeverity.Info, "Theraml4 OpenGameSubmode game name {0} start time {1}:{2}:{3}", mGameList.gameitem[i].AppPath, process.StartTime.Hour, process.StartTime.Minute, process.StartTime.Second);
+                                if (DateTime.Compare(time, process.StartTime) >= 0)
+                                {
+                                    path = mGameList.gameitem[i].AppPath;
+                                    time = process.StartTime;
+                                }
+                            }
+                        }
+                        catch (Exception ex)
+                        {
+                            Logger.Log(Logger.LogSeverity.Info, "Theraml4 OpenGameSubmode cannot read process {0}: {1}", mGameList.gameitem[i].processid, ex.Message);
                         }
                     }
                 }
