@@ -256,8 +256,8 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
                         RegistryKey mRegLocalMachineApp = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\WOW6432Node\Evritra\ImController\Applicability\Tags", true);
                         if (mRegLocalMachineApp == null)
                         {
-                            Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\WOW6432Node\Evritra\ImController\Applicability");
-                            Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\WOW6432Node\Evritra\ImController\Applicability\Tags");
+                            using (Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\WOW6432Node\Evritra\ImController\Applicability")) { }
+                            using (Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\WOW6432Node\Evritra\ImController\Applicability\Tags")) { }
                             Microsoft.Win32.Registry.LocalMachine.Close();
                             mRegLocalMachineApp = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\WOW6432Node\Evritra\ImController\Applicability\Tags", true);
                         }
