@@ -53,6 +53,10 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin.QuickSetting
                     result = await data.CreateEventResponse(() => { return _quickSettingAgent.GetStatus(request.Command.Parameter); }
                                         , intermediateResponseFunction, cancellationToken);
                 }
+                else
+                {
+                    result = Evritra.Modern.Plugins.GamingUtilities.ContractUtility.GetEmptyResponse();
+                }
 
             }catch(Exception e)
             {
