@@ -60,7 +60,7 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
         {
             try
             {
-                RegistryKey rsKey = Registry.LocalMachine.OpenSubKey(Evritra.Modern.Contracts.GameDetect.GameDetectRegString.RegGameEventPath);
+                using (RegistryKey rsKey = Registry.LocalMachine.OpenSubKey(Evritra.Modern.Contracts.GameDetect.GameDetectRegString.RegGameEventPath))
                 if (rsKey != null)
                 {
                     Object objRet = rsKey.GetValue(Evritra.Modern.Contracts.GameDetect.GameDetectRegString.RegGameEventValue);
