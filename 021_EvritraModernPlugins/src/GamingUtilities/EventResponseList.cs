@@ -79,6 +79,7 @@ namespace Evritra.Modern.Plugins.GamingUtilities
                 Logger.Log(Logger.LogSeverity.Error, "CreateEventResponse throw exception: " + ex.Message);
             }
             Del(handle);
+            handle.Dispose();
             string xmlDataRet = FunGetResponse.Invoke();
 
             return Task.FromResult(ContractUtility.CreateContractResponse(_version, ref xmlDataRet, _returnType, 100, true));
