@@ -74,7 +74,7 @@ namespace Evritra.Modern.Plugins.GamingUtilities
                 RegistryKey pKey = root.OpenSubKey(@subkey, false);
                 if (pKey != null)
                 {
-                    Value = (string)pKey.GetValue(name, "");
+                    Value = pKey.GetValue(name, "") as string ?? "";
                     pKey.Close();
                     root.Close();
                 }
@@ -123,7 +123,7 @@ namespace Evritra.Modern.Plugins.GamingUtilities
                     RegistryKey pKey = root.OpenSubKey(rootPath, true);
                     if (pKey == null)
                     {
-                        root.CreateSubKey(subkey);
+                        root.CreateSubKey(subkey)?.Close();
                         root.Close();
                     }
                     else
@@ -272,7 +272,7 @@ namespace Evritra.Modern.Plugins.GamingUtilities
 
                 CreateRegTree(root, upKey);
 
-                root.CreateSubKey(key);
+                root.CreateSubKey(key)?.Close();
                 root.Close();
             }
             else
