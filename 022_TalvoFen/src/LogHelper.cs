@@ -10,6 +10,7 @@ namespace TalvoFen
 
         public static Task m_Task = null;
         private static List<string> m_Data = new List<string>();
+        private static readonly object m_Lock = new object();
 
         public static void WriteLog(string strLogContent)
         {
@@ -17,6 +18,8 @@ namespace TalvoFen
             {
                 return;
             }
+            lock (m_Lock)
+            {
             if ((!String.IsNullOrEmpty(strLogContent)))
             {
                 m_Data.Add(DateTime.Now.ToString("HH:mm:ss_fff") + "\t" + strLogContent);
@@ -25,6 +28,7 @@ namespace TalvoFen
             {
                 m_Task = Task.Run(async () =>
                 {
+                    System.IO.StreamWriter _stream = null;
                     try
                     {
                         string strAppPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\Evritra\ImController\PluginData\TalvoFen";
@@ -32,15 +36,25 @@ namespace TalvoFen
                         {
                             System.IO.Directory.CreateDirectory(strAppPath);
                         }
-                        System.IO.StreamWriter _stream = new System.IO.StreamWriter(strAppPath + @"\CameraDebugLog.txt", true);
+                        _stream = new System.IO.StreamWriter(strAppPath + @"\CameraDebugLog.txt", true);
                         while (true)
                         {
-                            if (m_Data.Count > 0)
+                            string strContent = null;
+                            lock (m_Lock)
                             {
-                                string strContent = m_Data[0];
+                                if (m_Data.Count > 0)
+                                {
+                                    strContent = m_Data[0];
+                                }
+                            }
+                            if (strContent != null)
+                            {
                                 _stream.WriteLine(strContent);
                                 _stream.Flush();
-                                m_Data.RemoveAt(0);
+                                lock (m_Lock)
+                                {
+                                    m_Data.RemoveAt(0);
+                                }
                             }
                             else
                             {
@@ -50,8 +64,17 @@ namespace TalvoFen
                     }
                     catch
                     {
+                        if (_stream != null)
+                        {
+                            _stream.Dispose();
+                        }
+                        lock (m_Lock)
+                        {
+                            m_Task = null;
+                        }
                     }
                 });
+            }
             }
         }
     }
