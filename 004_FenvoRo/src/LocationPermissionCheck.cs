@@ -83,10 +83,10 @@ namespace FenvoRo
                 // "SID" of package "E046963F.EvritraCompanion_4.9.51.20_x64__k1h2ywk1493x8", equals to value of
                 // Applications\EvritraCompanion.exe_8cbe89db24dffb9d37abe6637e1c9ccba7f1c2ec_x86_x64\PackageSID
                 // there are some folder names starting with E046963F.EvritraCompanion, some of them are deleted, so use FirstOrDefalut.
-                string xxx = secMgrKey.GetSubKeyNames().FirstOrDefault(x => x.StartsWith("E046963F.EvritraCompanion") && x.EndsWith("k1h2ywk1493x8"));
-                if (!string.IsNullOrEmpty(xxx))
+                string packageKeyName = secMgrKey.GetSubKeyNames().FirstOrDefault(x => x.StartsWith("E046963F.EvritraCompanion") && x.EndsWith("k1h2ywk1493x8"));
+                if (!string.IsNullOrEmpty(packageKeyName))
                 {
-                    var packageKey = secMgrKey.OpenSubKey(xxx);
+                    var packageKey = secMgrKey.OpenSubKey(packageKeyName);
                     if (packageKey != null)
                     {
                         packageSsid = packageKey.GetValue(REGVAL_FOR_PACKAGE_SSID) as string;

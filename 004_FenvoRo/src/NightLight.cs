@@ -416,15 +416,15 @@ namespace FenvoRo
                     if (item.key == CTempContractConstants.Get.VarEyeModeState)
                     {
                         // set eye mode 
-                        bool var = item.value.ToLower() == "true" ? true : false;
-                        UserSetECMStatus = var;
-                        SetEyeMode(var);
+                        bool enabled = item.value.ToLower() == "true";
+                        UserSetECMStatus = enabled;
+                        SetEyeMode(enabled);
                     }
                     else if (item.key == CTempContractConstants.Get.VarMyScheduleState)
                     {
                         // set mySchedule 
-                        bool var = item.value.ToLower() == "true" ? true : false;
-                        SetMySchedule(var);
+                        bool enabled = item.value.ToLower() == "true";
+                        SetMySchedule(enabled);
                     }
                     else if (item.key == CTempContractConstants.Get.VarColorTemperature)
                     {
