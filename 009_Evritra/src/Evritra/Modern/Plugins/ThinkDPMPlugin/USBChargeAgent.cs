@@ -54,7 +54,7 @@ namespace Evritra.Modern.Plugins.ThinkDPMPlugin
 			uint uSBMode;
 			bool flag = false;
 			uSBMode = this.GetUSBMode();
-			if (uSBMode != 4294967295)
+			if (uSBMode != NoDevice)
 			{
 				flag = (~(uSBMode >> 3) & 1) != 0;
 			}
@@ -67,7 +67,7 @@ namespace Evritra.Modern.Plugins.ThinkDPMPlugin
 			uint uSBMode;
 			bool flag = false;
 			uSBMode = this.GetUSBMode();
-			if (uSBMode != 4294967295)
+			if (uSBMode != NoDevice)
 			{
 				flag = (uSBMode >> 1 & 1) != 0;
 			}
