@@ -896,7 +896,7 @@ namespace ModeSwitcher.Model
             {
                 try
                 {
-                    ModelUtility.FireKeyUp(91);
+                    ModelUtility.FireKeyUp((int)WindowsVirtualKey.VK_LWIN);
                 }
                 catch
                 {

@@ -154,8 +154,8 @@ namespace ModeSwitcher.Utilities
                     {
                         X = wa.left + lskymagincompensation,
                         Y = wa.top,
-                        Width = Convert.ToInt32(wa.right - wa.left),
-                        Height = Convert.ToInt32(wa.bottom - wa.top)
+                        Width = wa.right - wa.left,
+                        Height = wa.bottom - wa.top
                     };
                 }
             }
@@ -167,7 +167,7 @@ namespace ModeSwitcher.Utilities
             // DwmGetWindowAttribute returns an HRESULT. Only a success result (0) combined with a
             // nonzero attribute value counts as cloaked, so a failed query reports the window as
             // not cloaked.
-            if (0 == (int)Win32.NativeMethods.DwmGetWindowAttribute(
+            if (0 == Win32.NativeMethods.DwmGetWindowAttribute(
                 hWND,
                 (int)DWMWINDOWATTRIBUTE.Cloaked,
                 ref attributeRetVal,
@@ -497,11 +497,11 @@ namespace ModeSwitcher.Utilities
         {
             // Positioning a minimized or maximized window is still attempted; only a warning is
             // logged beforehand.
-            if (IsMinimized || IsMaximized) LogCodess.LOG_WARNING(LogCodess.WARNING_CODE.APPLICATION_ISMINIMIZED_NEED_TO_RESTORE, IsMinimized ? (int)1 : (int)0);
-            if (IsMinimized || IsMaximized) LogCodess.LOG_WARNING(LogCodess.WARNING_CODE.APPLICATION_ISMINIMIZED_NEED_TO_RESTORE, IsMaximized ? (int)1 : (int)0);
+            if (IsMinimized || IsMaximized) LogCodess.LOG_WARNING(LogCodess.WARNING_CODE.APPLICATION_ISMINIMIZED_NEED_TO_RESTORE, IsMinimized ? 1 : 0);
+            if (IsMinimized || IsMaximized) LogCodess.LOG_WARNING(LogCodess.WARNING_CODE.APPLICATION_ISMAXIMIZED_NEED_TO_RESTORE, IsMaximized ? 1 : 0);
             // The zero insert-after handle is HWND_TOP, so without SWP_NOZORDER in flag the window
             // is also brought to the top of the z-order.
-            NativeMethods.SetWindowPos(_hWND, IntPtr.Zero, Convert.ToInt32(area.X), Convert.ToInt32(area.Y), Convert.ToInt32(area.Width), Convert.ToInt32(area.Height), flag);
+            NativeMethods.SetWindowPos(_hWND, IntPtr.Zero, area.X, area.Y, area.Width, area.Height, flag);
             // The result is checked by reading back the window rect. A mismatch only logs
             // APPLICATION_NEEDS_REPOSITION and is not retried.
             if (!IsReplacedPlaceCorrect(area)) LogCodess.LOG_WARNING(LogCodess.WARNING_CODE.APPLICATION_NEEDS_REPOSITION);
@@ -546,9 +546,9 @@ namespace ModeSwitcher.Utilities
             // Acts only when the requested area exactly equals RightHalfScreenArea or
             // BottomHalfScreenArea of a new LarkScreenArea; any other area returns at once.
             LarkScreenArea larkscreenArea = new LarkScreenArea();
-            bool bLefthalfoffset = larkscreenArea.RightHalfScreenArea() == windowclientarea;
-            bool bRightHalfoffset = larkscreenArea.BottomHalfScreenArea() == windowclientarea;
-            if (!bLefthalfoffset && !bRightHalfoffset) return;
+            bool isRightHalfArea = larkscreenArea.RightHalfScreenArea() == windowclientarea;
+            bool isBottomHalfArea = larkscreenArea.BottomHalfScreenArea() == windowclientarea;
+            if (!isRightHalfArea && !isBottomHalfArea) return;
 
             RECT currentWindowArea;
             NativeMethods.GetWindowRect(_hWND, out currentWindowArea);
@@ -560,12 +560,12 @@ namespace ModeSwitcher.Utilities
             // If the window came out wider than asked, X moves left by the excess. For example,
             // supposed X 960 and width 814 with an actual width of 900 gives offset 86 and X 874.
             // If the window keeps width 900, its right edge stays at 1774.
-            if ((currentWindowWidth > supposedWindowArea.Width) && bLefthalfoffset)
+            if ((currentWindowWidth > supposedWindowArea.Width) && isRightHalfArea)
             {
                 offsetX = currentWindowWidth - supposedWindowArea.Width;
             }
             // The bottom-half case does the same vertically, moving Y up by the extra height.
-            if ((currentWindowHeight > supposedWindowArea.Height) && bRightHalfoffset)
+            if ((currentWindowHeight > supposedWindowArea.Height) && isBottomHalfArea)
             {
                 offsetY = currentWindowHeight - supposedWindowArea.Height;
             }
