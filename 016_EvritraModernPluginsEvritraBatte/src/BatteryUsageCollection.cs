@@ -158,8 +158,8 @@ namespace Evritra.Modern.Plugins.EvritraBatteryGaugePackage.IdeaIntelligentCooli
             DateTime t1 = Convert.ToDateTime(firstUseDate.Substring(0, 10));
             TimeSpan sp = now.Subtract(t1);
 
-            long nDays = 1 + Convert.ToInt64(sp.TotalDays) / 30;
-            return Convert.ToString(nDays);
+            long nMonths = 1 + Convert.ToInt64(sp.TotalDays) / 30;
+            return Convert.ToString(nMonths);
         }
 
         /// <summary>set the flag to indicate whether the battery usage is collected</summary>
