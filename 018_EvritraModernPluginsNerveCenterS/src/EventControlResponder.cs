@@ -130,7 +130,7 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
 
                                             if (RootKey1a != null)
                                             {
-                                                RootKey1a.SetValue("ACDCMode", 0, RegistryValueKind.DWord); //表示AC
+                                                RootKey1a.SetValue("ACDCMode", (int)ACDC_STATE.AC_MODE, RegistryValueKind.DWord); //表示AC
                                                 RootKey1a.Close();
                                             }
                                             _controlManageInstance.HandleEvent(PluginControl.EventType.AC);
@@ -142,7 +142,7 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
 
                                             if (RootKey1 != null)
                                             {
-                                                RootKey1.SetValue("ACDCMode", 1, RegistryValueKind.DWord); //表示DC
+                                                RootKey1.SetValue("ACDCMode", (int)ACDC_STATE.DC_MODE, RegistryValueKind.DWord); //表示DC
                                                 RootKey1.Close();
                                             }
                                             _controlManageInstance.HandleEvent(PluginControl.EventType.DC);
@@ -168,12 +168,12 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
                                 {
                                     if (powcondition == 1)
                                     {
-                                        PowerNotifyCallback(IntPtr.Zero, 18, IntPtr.Zero);
+                                        PowerNotifyCallback(IntPtr.Zero, Win32.PowerConstants.PBT_APMRESUMEAUTOMATIC, IntPtr.Zero);
                                         m_gamedetecthandle.Set();
                                     }
                                     else if (powcondition == 0)
                                     {
-                                        PowerNotifyCallback(IntPtr.Zero, 4, IntPtr.Zero);
+                                        PowerNotifyCallback(IntPtr.Zero, Win32.PowerConstants.PBT_APMSUSPEND, IntPtr.Zero);
                                     }
                                 }
                             }

@@ -121,10 +121,10 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin.PluginControl
                 regKey.GetRegistryInt(Registry.CurrentUser, @"SOFTWARE\Evritra\ImController\PluginData\GamingPlugin\Data" +
                     @"\AutoEnableSettings\AutoEnableKeyLock", "AutoEnableKeyLock", ref isEnabledByDefault);
 
-                //bug#687 lock/unlock key with delay,so only check whether Touchpad lock is enabled.
+                //lock/unlock key with delay,so only check whether Touchpad lock is enabled.
                 if ((1 == isEnabledByDefault) || (OP_TYPE.Close == optype))
                 {
-                    int state = ((int)optype == (int)OP_TYPE.Open) ? 1 : 0;
+                    int state = (optype == OP_TYPE.Open) ? 1 : 0;
                     LockerAgent agent = LockerAgent.GetInstance();
                     Log(LogSeverity.Info, getName() +
                         " setStatus: " + (state == 1 ? "Open" : "Close"));
