@@ -231,22 +231,22 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
             _realStatusEvent.SetEvent();
         }
 
-        private static FanAgent g_TestAgentAgent = null;
+        private static FanAgent g_instance = null;
         private static object g_lockObj = new Object();
         public static FanAgent GetInstance()
         {
-            if (g_TestAgentAgent == null)
+            if (g_instance == null)
             {
                 lock (g_lockObj)
                 {
-                    if (g_TestAgentAgent == null)
+                    if (g_instance == null)
                     {
-                        g_TestAgentAgent = new FanAgent();
+                        g_instance = new FanAgent();
                     }
                 }
             }
 
-            return g_TestAgentAgent;
+            return g_instance;
 
         }
     }

@@ -50,24 +50,24 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
             }
         }
 
-        private static LedSettingsAgent g_ocagent = null;
+        private static LedSettingsAgent g_instance = null;
 
         public static LedSettingsAgent GetInstance()
         {
-            if (g_ocagent == null)
+            if (g_instance == null)
             {
-                lock (g_oclockObj)
+                lock (g_lockObj)
                 {
-                    if (g_ocagent == null)
+                    if (g_instance == null)
                     {
-                        g_ocagent = new LedSettingsAgent();
+                        g_instance = new LedSettingsAgent();
                     }
                 }
             }
 
-            return g_ocagent;
+            return g_instance;
         }
-        private static object g_oclockObj = new object();
+        private static object g_lockObj = new object();
 
         
         public LedCapabiltyResponse GetCapability()

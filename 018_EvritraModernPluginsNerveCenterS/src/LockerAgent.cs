@@ -16,7 +16,7 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
 {
     class LockerAgent
     {
-        private static LockerAgent g_TestAgentAgent = null;
+        private static LockerAgent g_instance = null;
         private static object g_lockObj = new object();
 
         #region DLL Import
@@ -75,7 +75,7 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
             try
             {
                 int m_IsSupportLock = IsSupportKeyLock();
-                CapabilityType capabilityType = (CapabilityType)0;
+                CapabilityType capabilityType = CapabilityType.None;
                 if ((m_IsSupportLock & 0x01) == 0x01)
                 {
                     capabilityType |= CapabilityType.Touchpadlockfeature;
@@ -167,18 +167,18 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
         public static LockerAgent GetInstance()
         {
 
-            if (g_TestAgentAgent == null)
+            if (g_instance == null)
             {
                 lock (g_lockObj)
                 {
-                    if (g_TestAgentAgent == null)
+                    if (g_instance == null)
                     {
-                        g_TestAgentAgent = new LockerAgent();
+                        g_instance = new LockerAgent();
                     }
                 }
             }
 
-            return g_TestAgentAgent;
+            return g_instance;
         }
     }
 }

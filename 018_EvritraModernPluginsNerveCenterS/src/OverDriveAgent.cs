@@ -9,7 +9,7 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
 {
     class OverDriveAgent
     {
-        private static OverDriveAgent g_gsyncagent = null;
+        private static OverDriveAgent g_instance = null;
         private static readonly object g_lockObj = new object();
         private HardwareInfoFromWMI hardinfoWMI;
 
@@ -33,17 +33,17 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
 
         public static OverDriveAgent GetInstance()
         {
-            if (g_gsyncagent == null)
+            if (g_instance == null)
             {
                 lock (g_lockObj)
                 {
-                    if (g_gsyncagent == null)
+                    if (g_instance == null)
                     {
-                        g_gsyncagent = new OverDriveAgent();
+                        g_instance = new OverDriveAgent();
                     }
                 }
             }
-            return g_gsyncagent;
+            return g_instance;
         }
 
         public CapabilityResponse IsSupportOverDrive()

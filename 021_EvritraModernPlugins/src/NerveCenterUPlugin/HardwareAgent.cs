@@ -7,18 +7,18 @@ namespace Evritra.Modern.Plugins.NerveCenterUPlugin
     {
         public static HardwareAgent GetInstance()
         {
-            if (g_ocagent == null)
+            if (g_instance == null)
             {
-                lock (g_oclockObj)
+                lock (g_lockObj)
                 {
-                    if (g_ocagent == null)
+                    if (g_instance == null)
                     {
-                        g_ocagent = new HardwareAgent();
+                        g_instance = new HardwareAgent();
                     }
                 }
             }
 
-            return g_ocagent;
+            return g_instance;
         }
 
         public CapabilityResponse GetCapability()
@@ -44,7 +44,7 @@ namespace Evritra.Modern.Plugins.NerveCenterUPlugin
             return HardwarePlugin.GetInstance().HandleRequest(command, request);
         }
 
-        private static HardwareAgent g_ocagent = null;
-        private static object g_oclockObj = new object();
+        private static HardwareAgent g_instance = null;
+        private static object g_lockObj = new object();
     }
 }

@@ -14,7 +14,7 @@ namespace Evritra.Modern.Plugins.NerveCenterUPlugin
 
     class MacroKeyAgent
     {
-        private static MacroKeyAgent g_TestAgentAgent = null; 
+        private static MacroKeyAgent g_instance = null; 
         private static readonly object g_lockObj = new object();
         private static readonly object g_functionlockObj = new object();
 
@@ -487,15 +487,15 @@ namespace Evritra.Modern.Plugins.NerveCenterUPlugin
         //单例对象
         public static MacroKeyAgent GetInstance()
         {
-            if (g_TestAgentAgent == null)
+            if (g_instance == null)
             {
                 lock (g_lockObj)
                 {
-                    if (g_TestAgentAgent == null)
-                        g_TestAgentAgent = new MacroKeyAgent();
+                    if (g_instance == null)
+                        g_instance = new MacroKeyAgent();
                 }
             }
-            return g_TestAgentAgent;
+            return g_instance;
         }
     }
 }
