@@ -502,7 +502,7 @@ namespace TalvoFen
                                 if (String.Compare(key, Evritra.Multimedia.Contracts.Camera.Constants.Get.CameraBGBlurMode) == 0)
                                 {
                                     newData.mode = UInt32.Parse(value);
-                                    ret = SetBGBlur((int)BgDataKey.BlurProfile, (int)newData.data);
+                                    ret = SetBGBlur((int)BgDataKey.BlurProfile, newData.data);
                                     if (ret == 0)
                                     {
                                         curData.mode = newData.mode;
@@ -512,7 +512,7 @@ namespace TalvoFen
 
                             if (newData.ctrl != curData.ctrl)
                             {
-                                ret = SetBGBlur((int)BgDataKey.BlurEnable, (int)newData.data);
+                                ret = SetBGBlur((int)BgDataKey.BlurEnable, newData.data);
                                 if (ret == 0)
                                 {
                                     curData.ctrl = newData.ctrl;
@@ -901,7 +901,7 @@ namespace TalvoFen
                 BGBlurDll.BgData newData = curData;
                 newData.ctrl = on;
                 newData.mode = mode;
-                SetBGBlur((int)BgDataKey.BlurEnable, (int)newData.data);
+                SetBGBlur((int)BgDataKey.BlurEnable, newData.data);
             }
 
             BrokerResponseTask task = new BrokerResponseTask()
