@@ -429,12 +429,12 @@ namespace GenericMessagingPlugin.Services
                     if (MessageResourceModifier.ResolveResource(msgRepo.GetResource(message.Id), message, machineInformation))
                     {
                         var bwasQueued = queueAgent.AddToQueue(message);
-                        var description = messageResultList.Find((x) => (x.Id == message.Id));
-                        description.WasQueued = bwasQueued;
-                        description.Description = bwasQueued
+                        var messageResult = messageResultList.Find((x) => (x.Id == message.Id));
+                        messageResult.WasQueued = bwasQueued;
+                        messageResult.Description = bwasQueued
                             ? "Message successfully added to queue"
                             : "Message was not added to queue";
-                        Logger.Log(Logger.LogSeverity.Information, $"Message {description.Id} was queued? {description.WasQueued}");
+                        Logger.Log(Logger.LogSeverity.Information, $"Message {messageResult.Id} was queued? {messageResult.WasQueued}");
                     }
                 }
                 catch (Exception ex)
@@ -539,13 +539,13 @@ namespace GenericMessagingPlugin.Services
             var list = new List<Message> { message };
             var result = await FilterAndDisplayMessagesAsync(list, true, false, cancelToken).ConfigureAwait(false);
 
-            MessageResult description = result.FirstOrDefault(x => x.Id == message.Id);
+            MessageResult messageResult = result.FirstOrDefault(x => x.Id == message.Id);
 
-            if (description == null)
+            if (messageResult == null)
             {
                 return ExceedQuantityLimit;
             }
-            return new MessageRequestResult { Result = description.WasQueued ? Result.Success : Result.Failed, Description = description.Description ?? "NULL" };
+            return new MessageRequestResult { Result = messageResult.WasQueued ? Result.Success : Result.Failed, Description = messageResult.Description ?? "NULL" };
         }
 
         private async Task<IEnumerable<Message>> FilterMessagesBasedOnConditions(
