@@ -80,10 +80,6 @@ internal class DPMSettingXml
 			streamWriter = new StreamWriter(strFileName);
 			xmlSerializer.Serialize(streamWriter, powerPlanInfo);
 		}
-		catch (Exception exception)
-		{
-			throw;
-		}
 		finally
 		{
 			if (streamWriter != null)
