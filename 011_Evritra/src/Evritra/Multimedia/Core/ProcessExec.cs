@@ -29,7 +29,6 @@ namespace Evritra.Multimedia.Core
 					{
 						p.WaitForExit();
 						result = p.ExitCode;
-						p.Close();
 					}
 				}
 			}

@@ -43,7 +43,6 @@ namespace Evritra.Modern.Plugins.ThinkDPMPlugin
 				{
 					XmlSerializer xs = new XmlSerializer(typeof(Evritra.Modern.Contracts.PowerProfile.PowerAgendaException));
 					var buf = xs.Deserialize(reader) as Evritra.Modern.Contracts.PowerProfile.PowerAgendaException;
-					reader.Close();
 					return buf;
 				}
 			}

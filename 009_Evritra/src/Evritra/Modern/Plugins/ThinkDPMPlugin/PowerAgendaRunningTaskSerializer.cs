@@ -49,7 +49,6 @@ namespace Evritra.Modern.Plugins.ThinkDPMPlugin
 				{
 				XmlSerializer xs = new XmlSerializer(typeof(Evritra.Modern.Contracts.PowerProfile.RunningAgendaTaskCollection));
 				var buf = xs.Deserialize(reader) as Evritra.Modern.Contracts.PowerProfile.RunningAgendaTaskCollection;
-				reader.Close();
 				return buf;
 				}
 			}

@@ -49,7 +49,6 @@ namespace Evritra.Modern.Plugins.ThinkDPMPlugin
 				{
 					XmlSerializer xs = new XmlSerializer(typeof(Evritra.Modern.Contracts.PowerProfile.PowerAgendaTaskList));
 					var buf = xs.Deserialize(reader) as Evritra.Modern.Contracts.PowerProfile.PowerAgendaTaskList;
-					reader.Close();
 					return buf;
 				}
 			}
