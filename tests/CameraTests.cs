@@ -47,13 +47,15 @@ namespace Backend.Tests
             string Item(string key, string value) => $"<ControlItem><KeyValueControls><KeyValueControl><Key>{key}</Key><Value>{value}</Value></KeyValueControl></KeyValueControls></ControlItem>";
             var payload = "<GenericControlType><ControlItems>" + Item("UNKNOWN", "x") +
                 Item("SET_REGISTRY_DWORD", @"HKEY_CURRENT_USER;Software\Backend.Tests\Camera;Value;7") +
-                Item("GET_REGISTRY_DWORD", @"HKEY_CURRENT_USER;Software\Backend.Tests\Camera;Value") + "</ControlItems></GenericControlType>";
+                Item("GET_REGISTRY_DWORD", @"HKEY_CURRENT_USER;Software\Backend.Tests\Camera;Value") +
+                Item("GET_REGISTRY_SZ", @"HKEY_CURRENT_USER;Software\Backend.Tests\NoSuchKey;Value") + "</ControlItems></GenericControlType>";
 
             var result = Pairs(Request("GenericControl2", payload), "KeyValueControl");
 
             Assert.Equal("True", result[@"SET_REGISTRY_DWORD:HKEY_CURRENT_USER;Software\Backend.Tests\Camera;Value;7"]);
             Assert.Equal("7", result[@"GET_REGISTRY_DWORD:HKEY_CURRENT_USER;Software\Backend.Tests\Camera;Value"]);
-            Assert.Equal(2, result.Count);
+            Assert.Equal("NULL", result[@"GET_REGISTRY_SZ:HKEY_CURRENT_USER;Software\Backend.Tests\NoSuchKey;Value"]);
+            Assert.Equal(3, result.Count);
         }
 
         [Fact]

@@ -1,7 +1,7 @@
 /*
  * Wraps Windows registry access for a chosen hive and view (32-bit, 64-bit or default), opening
  * the base key on each call. Every method catches its own exceptions and reports failure through
- * its return value: false for key checks and writes, and -1 for integer reads.
+ * its return value: false for key checks and writes, -1 for integer reads and "NULL" for string reads.
  */
 using System;
 
@@ -46,9 +46,9 @@ namespace Evritra.Multimedia.Core
 					result = (String)subKey1.GetValue(name);
 				}
 			}
-			catch (Exception e)
+			catch (Exception)
 			{
-				result = e.Message;
+				result = "NULL";
 			}
 			return result;
 		}
