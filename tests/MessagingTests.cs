@@ -162,12 +162,30 @@ namespace Backend.Tests
         [InlineData("13", "AssociatedApp")]
         [InlineData("14", "Category")]
         [InlineData("15", "DisplayDate")]
-        [InlineData("16", "Rules")]
         public void EvaluationRulesRefuseTheMessage(string number, string reason)
         {
             var result = Queue("10000000-0000-4000-8000-0000000000" + number);
             Assert.Equal(Result.Failed, result.Result);
             Assert.Equal("Result: Fail, Description: " + reason, result.Description);
+        }
+
+        [Fact]
+        public void ASegmentRuleIsRefusedUntilTheSelfSelectConfigIsWritten()
+        {
+            const string gamers = "10000000-0000-4000-8000-000000000016";
+            var folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Evritra", "Vantage", "SystemData", "SelfSelect");
+            Assert.Equal("Result: Fail, Description: Rules", Queue(gamers).Description);
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "selfselect.config"), "{\"segment\":\"Gaming\"}");
+            try
+            {
+                Assert.Equal(Result.Success, Queue(gamers).Result);
+                Recorded(gamers, TransactionType.Displayed);
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
         }
 
         [Fact]

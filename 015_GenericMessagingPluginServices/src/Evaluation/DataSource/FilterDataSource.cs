@@ -53,9 +53,9 @@ namespace GenericMessagingPlugin.Services.Evaluation.DataSource
                 var filePath = GetConfigFilePath();
                 if (!_lastCfgFilePath.Equals(filePath))
                 {
-                    _lastCfgFilePath = filePath;
                     var fileContent = _fileReader.ReadAllText(filePath);
                     _cachedConfig = SelfSelectConfig.FromJson(fileContent);
+                    _lastCfgFilePath = filePath;
                 }
             }
             catch (Exception err)
