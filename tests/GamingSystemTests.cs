@@ -168,6 +168,7 @@ namespace Backend.Tests
             var changes = LongPoll("Gaming.Locker", "Reg-LockerChangeEvent");
             Assert.Contains("Success", Request("Gaming.Locker", "Set-LockAllKey"));
             Assert.Equal("<KeyLockInformation><TPstatus>On</TPstatus><WinKeystatus>On</WinKeystatus></KeyLockInformation>", Request("Gaming.Locker", "Get-LockStatus"));
+            Assert.Contains("<DataType>KeyLockInformation</DataType>", Host.Run("request", "Gaming.Locker", "Get-LockStatus", ""));
             Assert.Contains("TPstatus&gt;On", Next(changes));
             Request("Gaming.Locker", "Set-UnLockAllKey");
             Assert.Contains("<TPstatus>Off</TPstatus>", Request("Gaming.Locker", "Get-LockStatus"));

@@ -194,11 +194,11 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
             string data = Serializer.Serialize(_LockerPlugin.GetLock());
             contractResponse = new ContractResponse
             {
-                ContractVersion = Contracts.GameCommon.ContractConstants.Get.ContractVersion,
+                ContractVersion = Contracts.Locker.ContractConstants.Get.ContractVersion,
                 Response = new ResponseData
                 {
                     Data = data,
-                    DataType = Contracts.GameCommon.ContractConstants.Get.DataTypeGamingZoneCommonResponse
+                    DataType = Contracts.Locker.ContractConstants.Get.DataTypeKeyLockInformation
                 }
             };
             var result = new BrokerResponseTask
