@@ -17,6 +17,7 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
         /// </summary>
         private EventWaitHandle _messagePumpRunning = new EventWaitHandle(false, EventResetMode.AutoReset);
         private MessageHandlerWnd _messageHandlerWindow;
+        private ApplicationContext _messagePumpContext = new ApplicationContext();
         private WindowsMesasgeHandlerDelegate _WindowsMessageHandler = null;
         private System.Collections.Generic.List<AutoRelease> _powerSettingNotifications = new System.Collections.Generic.List<AutoRelease>();
         private AutoRelease _registeredDeviceHandle = new AutoRelease(h =>
@@ -64,7 +65,7 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
         {
             try
             {
-                Application.ExitThread();
+                _messagePumpContext.ExitThread();
                 _powerSettingNotifications.Clear();
                 _registeredDeviceHandle.Release();
                 if (null != _messageHandlerWindow)
@@ -121,7 +122,7 @@ namespace Evritra.Modern.Plugins.NerveCenterSPlugin
                 _messagePumpRunning.Set();
 
 
-                Application.Run();
+                Application.Run(_messagePumpContext);
             }
             catch (Exception e)
             {
