@@ -64,6 +64,16 @@ namespace Backend.Tests
             Assert.False(Directory.Exists(Installation));
         }
 
+        [Fact]
+        public void AFailedVersionCheckAfterAnEarlierOneStopsTheUpgrade()
+        {
+            var upgrade = Upgrade("1.0.0.0");
+            Assert.False(upgrade.IsLastAsync().Result);
+            server.Dispose();
+            upgrade.UpgradeAsync().Wait();
+            Assert.False(Directory.Exists(Download));
+        }
+
         public void Dispose()
         {
             server.Dispose();

@@ -51,6 +51,7 @@ namespace AutoUpdaterDotNET
             }
             catch(Exception ex)
             {
+                this.upgradeInfo = null;
                 this.logger.LoggerError("AutoUpgrade: IsLastAsync method produce a exception " + ex.Message);
                 return false;
             }
