@@ -314,9 +314,12 @@ namespace Evritra.Multimedia.Core.CoreCamera
             return ret;
         }
 
+        /// <summary>
+        /// The native camera layer has no flash control, so, like GetCameraFlash, this answers -1.
+        /// </summary>
         public int SetCameraFlash(string friendlyName, int state)
         {
-            return _nc.SetPrivacy(friendlyName, state);
+            return -1;
         }
 
         public int GetCameraFlash(string friendlyName)
