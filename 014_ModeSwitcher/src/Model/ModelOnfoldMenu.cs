@@ -123,11 +123,7 @@ namespace ModeSwitcher.Model
 
         private void SelectStartCloseTimer(int time)
         {
-            if (this.Select_timer != null)
-            {
-                this.Select_timer.Stop();
-                this.Select_timer.Tick -= new EventHandler(SelectTimerTick);
-            }
+            this.Select_timer?.Dispose();
             this.Select_timer = new System.Windows.Forms.Timer();
             this.Select_timer.Interval = time;
             this.Select_timer.Tick += new EventHandler(SelectTimerTick);
