@@ -37,8 +37,11 @@ int UnloadRequest(void) { return 1; }
 
 int IsSupport(void)
 {
+    pthread_mutex_lock(&guard);
     load();
-    return (store.version << 16) | store.modes;
+    int support = (store.version << 16) | store.modes;
+    pthread_mutex_unlock(&guard);
+    return support;
 }
 
 int SetSmartFan(int mode, int caller)
@@ -60,8 +63,8 @@ int SetSmartFan(int mode, int caller)
     return 1;
 }
 
-int GetSettingStatus(void) { load(); return store.mode; }
-int GetRealStatus(void) { load(); return store.mode; }
+int GetSettingStatus(void) { return store_read(&guard, load, &store.mode); }
+int GetRealStatus(void) { return store_read(&guard, load, &store.mode); }
 
 int EX_SetIntelligentSubMode(int submode)
 {

@@ -35,9 +35,9 @@ static int save(void) { return store_save(store_path(), &store, sizeof store); }
 int LoadRequest(void) { return 1; }
 int UnloadRequest(void) { return 1; }
 void EventHandle(int event) { (void)event; }
-int IsSupportKeyLock(void) { load(); return store.supported; }
-int GetLockStatus(void) { load(); return store.locked; }
-int GetAutoStatus(void) { load(); return store.autoStatus; }
+int IsSupportKeyLock(void) { return store_read(&guard, load, &store.supported); }
+int GetLockStatus(void) { return store_read(&guard, load, &store.locked); }
+int GetAutoStatus(void) { return store_read(&guard, load, &store.autoStatus); }
 
 int SetLockStatus(int status)
 {

@@ -1,9 +1,11 @@
 /* Shared by the device stand-ins here: the file that keeps a stand-in's state between processes (the file that the
-   environment variable names, else a file of the given name beside the stand-in's library), and its load and save. */
+   environment variable names, else a file of the given name beside the stand-in's library), its load and save, and a
+   field read under the stand-in's guard. */
 #ifndef STORE_H
 #define STORE_H
 #define _GNU_SOURCE
 #include <dlfcn.h>
+#include <pthread.h>
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
@@ -41,5 +43,15 @@ static int store_save(const char *path, const void *state, size_t size)
     fwrite(state, size, 1, file);
     fclose(file);
     return 1;
+}
+
+/* A field of the state, loaded under the stand-in's guard: a reader's load may not land inside another thread's change. */
+static int store_read(pthread_mutex_t *guard, void (*load)(void), const int *field)
+{
+    pthread_mutex_lock(guard);
+    load();
+    int value = *field;
+    pthread_mutex_unlock(guard);
+    return value;
 }
 #endif
